@@ -1,0 +1,452 @@
+// Part of the SQL Server stand-in: adapts each batch of T-SQL that the classes send to SQLite,
+// and no more than they need. String literals and quoted names are masked first, so that the
+// rewrites below only ever see code; the batch is then split into statements at paren depth 0.
+// Stored procedures are kept in the stand-in's own table StandIn_Procedure and run by
+// substituting the call's arguments into the stored body.
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
+
+namespace SqlServerStandIn
+{
+    public static class SqlTranslator
+    {
+        private const RegexOptions CI = RegexOptions.IgnoreCase | RegexOptions.Singleline;
+        private static readonly Regex Masked = new Regex("\u0001(\\d+)\u0001");
+        private static readonly Regex Word = new Regex(@"[A-Za-z_@#][\w@#$]*");
+        private static readonly string[] StatementWords = { "select", "insert", "update", "delete", "if", "declare", "exec", "execute", "create", "drop" };
+
+        public static string Translate(string arg_sql, SqliteConnection arg_conn)
+        {
+            List<string> v_literals = new List<string>();
+            string v_sql = Mask(arg_sql, v_literals);
+            if (Regex.IsMatch(v_sql, @"^\s*create\s+(proc|procedure)\b", CI))
+            {
+                return Unmask(CreateProcedure(v_sql, v_literals), v_literals);
+            }
+            v_sql = Rewrite(v_sql);
+            v_sql = IfExists(v_sql);
+            StringBuilder v_out = new StringBuilder();
+            foreach (string v_statement in Split(v_sql))
+            {
+                v_out.Append(Statement(v_statement, arg_conn, v_literals)).Append(";\n");
+            }
+            return Unmask(v_out.ToString(), v_literals);
+        }
+
+        #region 掩码
+        private static string Mask(string arg_sql, List<string> arg_literals)
+        {
+            StringBuilder v_out = new StringBuilder();
+            int i = 0;
+            while (i < arg_sql.Length)
+            {
+                char c = arg_sql[i];
+                if (c == '\'' || c == '"' || c == '[')
+                {
+                    char v_close = c == '[' ? ']' : c;
+                    int j = i + 1;
+                    while (j < arg_sql.Length)
+                    {
+                        if (arg_sql[j] == v_close)
+                        {
+                            if (v_close != ']' && j + 1 < arg_sql.Length && arg_sql[j + 1] == v_close) { j += 2; continue; }
+                            break;
+                        }
+                        j++;
+                    }
+                    string v_text = arg_sql.Substring(i, Math.Min(j + 1, arg_sql.Length) - i);
+                    if (c == '[') v_text = "\"" + v_text.Substring(1, v_text.Length - 2) + "\"";
+                    if (c == '\'' && v_out.Length > 0 && (v_out[v_out.Length - 1] == 'N' || v_out[v_out.Length - 1] == 'n')
+                        && (v_out.Length == 1 || !char.IsLetterOrDigit(v_out[v_out.Length - 2])))
+                    {
+                        v_out.Length--;
+                    }
+                    v_out.Append("\u0001" + arg_literals.Count + "\u0001");
+                    arg_literals.Add(v_text);
+                    i = j + 1;
+                    continue;
+                }
+                if (c == '-' && i + 1 < arg_sql.Length && arg_sql[i + 1] == '-')
+                {
+                    while (i < arg_sql.Length && arg_sql[i] != '\n') i++;
+                    continue;
+                }
+                v_out.Append(c);
+                i++;
+            }
+            return v_out.ToString();
+        }
+
+        private static string Unmask(string arg_sql, List<string> arg_literals)
+        {
+            while (Masked.IsMatch(arg_sql))
+            {
+                arg_sql = Masked.Replace(arg_sql, m => arg_literals[int.Parse(m.Groups[1].Value)]);
+            }
+            return arg_sql;
+        }
+
+        private static string Literal(string arg_text, List<string> arg_literals)
+        {
+            arg_literals.Add(arg_text);
+            return "\u0001" + (arg_literals.Count - 1) + "\u0001";
+        }
+        #endregion
+
+        #region 改写
+        private static string Rewrite(string arg_sql)
+        {
+            string v_sql = Regex.Replace(arg_sql, @"\bwith\s*\(\s*(nolock|readpast|rowlock)\s*\)|\(\s*(nolock|readpast)\s*\)", " ", CI);
+            v_sql = Regex.Replace(v_sql, @"\b(dbo)\.", "", CI);
+            v_sql = Regex.Replace(v_sql, @"\b(isnull|nvl)\s*\(", "ifnull(", CI);
+            v_sql = Regex.Replace(v_sql, @"\bgetdate\s*\(\s*\)", "datetime('now','localtime')", CI);
+            v_sql = Calls(v_sql, "convert", Convert);
+            v_sql = TopToLimit(v_sql);
+            v_sql = SelectAliases(v_sql);
+            return v_sql;
+        }
+
+        /// <summary>
+        /// 对每个 name( ... ) 调用按参数改写
+        /// </summary>
+        private static string Calls(string arg_sql, string arg_name, Func<List<string>, string> arg_rewrite)
+        {
+            Regex v_call = new Regex(@"\b" + arg_name + @"\s*\(", CI);
+            Match m = v_call.Match(arg_sql);
+            while (m.Success)
+            {
+                int v_open = m.Index + m.Length - 1;
+                int v_close = Close(arg_sql, v_open);
+                List<string> v_args = SplitTop(arg_sql.Substring(v_open + 1, v_close - v_open - 1), ',');
+                string v_new = arg_rewrite(v_args);
+                if (v_new == null)
+                {
+                    m = v_call.Match(arg_sql, v_open);
+                    continue;
+                }
+                arg_sql = arg_sql.Substring(0, m.Index) + v_new + arg_sql.Substring(v_close + 1);
+                m = v_call.Match(arg_sql, m.Index);
+            }
+            return arg_sql;
+        }
+
+        private static string Convert(List<string> arg_args)
+        {
+            Match v_type = Regex.Match(arg_args[0], @"^\s*n?(var)?char\s*\(\s*(\d+)\s*\)\s*$", CI);
+            if (v_type.Success)
+            {
+                return "substr(" + arg_args[1] + ",1," + v_type.Groups[2].Value + ")";
+            }
+            string v_affinity = Regex.IsMatch(arg_args[0], "int", CI) ? "integer" : Regex.IsMatch(arg_args[0], "char|text", CI) ? "text" : Regex.IsMatch(arg_args[0], "date|time", CI) ? "text" : "numeric";
+            return "cast(" + arg_args[1] + " as " + v_affinity + ")";
+        }
+
+        /// <summary>
+        /// select top n → limit n at the end of that select
+        /// </summary>
+        private static string TopToLimit(string arg_sql)
+        {
+            Regex v_top = new Regex(@"\bselect\s+(distinct\s+)?top\s*\(?\s*(\d+)\s*\)?\s", CI);
+            Match m = v_top.Match(arg_sql);
+            while (m.Success)
+            {
+                int v_end = ScopeEnd(arg_sql, m.Index);
+                arg_sql = arg_sql.Substring(0, v_end) + " limit " + m.Groups[2].Value + " " + arg_sql.Substring(v_end);
+                arg_sql = arg_sql.Substring(0, m.Index) + "select " + m.Groups[1].Value + arg_sql.Substring(m.Index + m.Length);
+                m = v_top.Match(arg_sql);
+            }
+            return arg_sql;
+        }
+
+        /// <summary>
+        /// select 列表中的 name=expr → expr as name
+        /// </summary>
+        private static string SelectAliases(string arg_sql)
+        {
+            Regex v_select = new Regex(@"\bselect\b", CI);
+            Regex v_alias = new Regex("^(\\s*)([A-Za-z_]\\w*|\u0001\\d+\u0001)\\s*=(?!=)(.*)$", CI);
+            int v_start = 0;
+            Match m;
+            while ((m = v_select.Match(arg_sql, v_start)).Success)
+            {
+                int v_from = m.Index + m.Length;
+                int v_end = ScopeEnd(arg_sql, m.Index);
+                Match v_fromword = FindTop(arg_sql, @"\bfrom\b", v_from, v_end);
+                if (v_fromword != null) v_end = v_fromword.Index;
+                List<string> v_items = SplitTop(arg_sql.Substring(v_from, v_end - v_from), ',');
+                for (int i = 0; i < v_items.Count; i++)
+                {
+                    Match a = v_alias.Match(v_items[i]);
+                    if (a.Success && !Regex.IsMatch(a.Groups[2].Value, "^(case|when|and|or|not)$", CI))
+                    {
+                        v_items[i] = a.Groups[1].Value + a.Groups[3].Value + " as " + a.Groups[2].Value + " ";
+                    }
+                }
+                arg_sql = arg_sql.Substring(0, v_from) + string.Join(",", v_items.ToArray()) + arg_sql.Substring(v_end);
+                v_start = v_from;
+            }
+            return arg_sql;
+        }
+
+        /// <summary>
+        /// IF [NOT] EXISTS (q) select a else select b → select case when [not] exists (q) then a else b end
+        /// </summary>
+        private static string IfExists(string arg_sql)
+        {
+            Regex v_if = new Regex(@"\bif\s+(not\s+)?exists\s*\(", CI);
+            Match m = v_if.Match(arg_sql);
+            while (m.Success)
+            {
+                int v_close = Close(arg_sql, m.Index + m.Length - 1);
+                Match v_then = Regex.Match(arg_sql.Substring(v_close + 1), @"^\s*select\s+(\S+)\s+else\s+select\s+([^\s;]+)", CI);
+                if (!v_then.Success) break;
+                string v_new = "select case when " + m.Groups[1].Value + "exists (" + arg_sql.Substring(m.Index + m.Length, v_close - m.Index - m.Length)
+                    + ") then " + v_then.Groups[1].Value + " else " + v_then.Groups[2].Value + " end ";
+                arg_sql = arg_sql.Substring(0, m.Index) + v_new + arg_sql.Substring(v_close + 1 + v_then.Length);
+                m = v_if.Match(arg_sql, m.Index + v_new.Length);
+            }
+            return arg_sql;
+        }
+        #endregion
+
+        #region 语句
+        private static string Statement(string arg_sql, SqliteConnection arg_conn, List<string> arg_literals)
+        {
+            string v_sql = arg_sql;
+            v_sql = Regex.Replace(v_sql, @"^\s*delete\s+(?!from\b)", "delete from ", CI);
+            v_sql = UpdateFrom(v_sql);
+            Match v_exec = Regex.Match(v_sql, "^\\s*(?:exec(?:ute)?\\s+)?([A-Za-z_#][\\w.#]*|\u0001\\d+\u0001)\\s*(.*)$", CI);
+            if (v_exec.Success)
+            {
+                string v_name = Unmask(v_exec.Groups[1].Value, arg_literals).Trim('"');
+                string v_body = Procedure(v_name, arg_conn);
+                if (v_body != null)
+                {
+                    return Literal(Call(v_body, v_exec.Groups[2].Value, arg_conn, arg_literals).TrimEnd(';', '\n'), arg_literals);
+                }
+            }
+            return v_sql;
+        }
+
+        /// <summary>
+        /// T-SQL UPDATE t SET .. FROM t JOIN u ON c WHERE w → UPDATE t SET .. FROM u WHERE c AND w
+        /// </summary>
+        private static string UpdateFrom(string arg_sql)
+        {
+            Match m = Regex.Match(arg_sql, @"^\s*update\s+(\S+)\s+set\s", CI);
+            if (!m.Success) return arg_sql;
+            Match v_from = FindTop(arg_sql, @"\bfrom\b", m.Index + m.Length, arg_sql.Length);
+            if (v_from == null) return arg_sql;
+            Match v_where = FindTop(arg_sql, @"\bwhere\b", v_from.Index, arg_sql.Length);
+            int v_fromend = v_where == null ? arg_sql.Length : v_where.Index;
+            string v_set = arg_sql.Substring(m.Index + m.Length, v_from.Index - m.Index - m.Length);
+            List<string> v_conds = new List<string>();
+            List<string> v_tables = new List<string>();
+            string v_target = m.Groups[1].Value;
+            string v_targettable = v_target;
+            string v_targetalias = "";
+            Regex v_item = new Regex(@"^\s*(\S+)(?:\s+(?:as\s+)?(?!on\b)([A-Za-z_]\w*))?(?:\s+on\s+(.*))?\s*$", CI);
+            string v_fromtext = Regex.Replace(arg_sql.Substring(v_from.Index + v_from.Length, v_fromend - v_from.Index - v_from.Length), @"\b(inner\s+|left\s+(outer\s+)?)?join\b", ",", CI);
+            foreach (string v_part in SplitTop(v_fromtext, ','))
+            {
+                Match a = v_item.Match(v_part);
+                if (a.Groups[3].Success) v_conds.Add("(" + a.Groups[3].Value + ")");
+                if (string.Equals(a.Groups[2].Value, v_target, StringComparison.OrdinalIgnoreCase)
+                    || (!a.Groups[2].Success && string.Equals(a.Groups[1].Value, v_target, StringComparison.OrdinalIgnoreCase)))
+                {
+                    v_targettable = a.Groups[1].Value;
+                    v_targetalias = a.Groups[2].Success ? " as " + a.Groups[2].Value : "";
+                    continue;
+                }
+                v_tables.Add(a.Groups[1].Value + (a.Groups[2].Success ? " " + a.Groups[2].Value : ""));
+            }
+            if (v_where != null) v_conds.Add("(" + arg_sql.Substring(v_where.Index + v_where.Length) + ")");
+            List<string> v_sets = SplitTop(v_set, ',');
+            for (int i = 0; i < v_sets.Count; i++)
+            {
+                v_sets[i] = Regex.Replace(v_sets[i], @"^\s*\w+\.", " ");
+            }
+            return "update " + v_targettable + v_targetalias + " set " + string.Join(",", v_sets.ToArray())
+                + (v_tables.Count > 0 ? " from " + string.Join(", ", v_tables.ToArray()) : "")
+                + (v_conds.Count > 0 ? " where " + string.Join(" and ", v_conds.ToArray()) : "");
+        }
+
+        private static string CreateProcedure(string arg_sql, List<string> arg_literals)
+        {
+            Match m = Regex.Match(arg_sql, "^\\s*create\\s+proc(?:edure)?\\s+(?:dbo\\.)?([\\w#]+|\u0001\\d+\u0001)(.*?)\\bas\\b(.*)$", CI);
+            string v_name = Unmask(m.Groups[1].Value, arg_literals).Trim('"');
+            List<string> v_params = new List<string>();
+            foreach (Match p in Regex.Matches(m.Groups[2].Value, @"@\w+"))
+            {
+                v_params.Add(p.Value);
+            }
+            return "insert or replace into StandIn_Procedure (name, params, body) values ("
+                + Literal("'" + v_name + "'", arg_literals) + "," + Literal("'" + string.Join(",", v_params.ToArray()) + "'", arg_literals) + ","
+                + Literal("'" + Unmask(m.Groups[3].Value, arg_literals).Replace("'", "''") + "'", arg_literals) + ")";
+        }
+
+        private static string Procedure(string arg_name, SqliteConnection arg_conn)
+        {
+            using (SqliteCommand v_cmd = arg_conn.CreateCommand())
+            {
+                v_cmd.CommandText = "select params || '|' || body from StandIn_Procedure where name = @name collate nocase";
+                v_cmd.Parameters.AddWithValue("@name", arg_name);
+                object v_body = v_cmd.ExecuteScalar();
+                return v_body == null || v_body == DBNull.Value ? null : (string)v_body;
+            }
+        }
+
+        /// <summary>
+        /// 把调用的参数代入存储过程体后转换
+        /// </summary>
+        private static string Call(string arg_procedure, string arg_args, SqliteConnection arg_conn, List<string> arg_literals)
+        {
+            int v_bar = arg_procedure.IndexOf('|');
+            string[] v_params = arg_procedure.Substring(0, v_bar).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            string v_body = arg_procedure.Substring(v_bar + 1);
+            List<string> v_args = SplitTop(arg_args, ',');
+            for (int i = 0; i < v_args.Count; i++)
+            {
+                string v_arg = Unmask(v_args[i], arg_literals).Trim();
+                if (v_arg.Length == 0) continue;
+                Match v_named = Regex.Match(v_arg, @"^(@\w+)\s*=\s*(.*)$", CI);
+                string v_param = v_named.Success ? v_named.Groups[1].Value : (i < v_params.Length ? v_params[i] : null);
+                string v_value = v_named.Success ? v_named.Groups[2].Value : v_arg;
+                if (v_param == null) continue;
+                v_body = Regex.Replace(v_body, Regex.Escape(v_param) + @"\b", v_value.Replace("$", "$$"), RegexOptions.IgnoreCase);
+            }
+            return Translate(v_body, arg_conn);
+        }
+        #endregion
+
+        #region 扫描
+        /// <summary>
+        /// 与 arg_open 处左括号配对的右括号位置
+        /// </summary>
+        private static int Close(string arg_sql, int arg_open)
+        {
+            int v_depth = 0;
+            for (int i = arg_open; i < arg_sql.Length; i++)
+            {
+                if (arg_sql[i] == '(') v_depth++;
+                else if (arg_sql[i] == ')' && --v_depth == 0) return i;
+            }
+            return arg_sql.Length - 1;
+        }
+
+        /// <summary>
+        /// 从 arg_start 起，所在括号层结束的位置
+        /// </summary>
+        private static int ScopeEnd(string arg_sql, int arg_start)
+        {
+            int v_depth = 0;
+            for (int i = arg_start; i < arg_sql.Length; i++)
+            {
+                if (arg_sql[i] == '(') v_depth++;
+                else if (arg_sql[i] == ')' && --v_depth < 0) return i;
+            }
+            return arg_sql.Length;
+        }
+
+        private static Match FindTop(string arg_sql, string arg_pattern, int arg_start, int arg_end)
+        {
+            Regex v_regex = new Regex(arg_pattern, CI);
+            for (Match m = v_regex.Match(arg_sql, arg_start); m.Success && m.Index < arg_end; m = m.NextMatch())
+            {
+                if (Depth(arg_sql, arg_start, m.Index) == 0) return m;
+            }
+            return null;
+        }
+
+        private static int Depth(string arg_sql, int arg_start, int arg_end)
+        {
+            int v_depth = 0;
+            for (int i = arg_start; i < arg_end; i++)
+            {
+                if (arg_sql[i] == '(') v_depth++;
+                else if (arg_sql[i] == ')') v_depth--;
+            }
+            return v_depth;
+        }
+
+        private static List<string> SplitTop(string arg_sql, char arg_separator)
+        {
+            List<string> v_parts = new List<string>();
+            int v_depth = 0, v_start = 0;
+            for (int i = 0; i < arg_sql.Length; i++)
+            {
+                char c = arg_sql[i];
+                if (c == '(') v_depth++;
+                else if (c == ')') v_depth--;
+                else if (c == arg_separator && v_depth == 0)
+                {
+                    v_parts.Add(arg_sql.Substring(v_start, i - v_start));
+                    v_start = i + 1;
+                }
+            }
+            v_parts.Add(arg_sql.Substring(v_start));
+            return v_parts;
+        }
+
+        /// <summary>
+        /// 按语句关键字把批处理分成语句
+        /// </summary>
+        private static List<string> Split(string arg_sql)
+        {
+            List<string> v_statements = new List<string>();
+            int v_start = 0, v_depth = 0, v_last = 0;
+            string v_first = null, v_previous = "";
+            bool v_insertselect = false;
+            for (int i = 0; i < arg_sql.Length; i++)
+            {
+                char c = arg_sql[i];
+                if (c == '(') { v_depth++; continue; }
+                if (c == ')') { v_depth--; v_previous = ")"; continue; }
+                if (c == ';' && v_depth == 0)
+                {
+                    v_statements.Add(arg_sql.Substring(v_start, i - v_start));
+                    v_start = i + 1; v_first = null; v_previous = "";
+                    continue;
+                }
+                if (v_depth != 0 || !(char.IsLetter(c) || c == '_' || c == '@' || c == '#') || (i > 0 && (char.IsLetterOrDigit(arg_sql[i - 1]) || arg_sql[i - 1] == '_' || arg_sql[i - 1] == '.' || arg_sql[i - 1] == '@')))
+                {
+                    continue;
+                }
+                Match w = Word.Match(arg_sql, i);
+                string v_word = w.Value.ToLowerInvariant();
+                if (v_first == null)
+                {
+                    v_first = v_word;
+                    v_insertselect = v_word == "insert";
+                }
+                else if (Array.IndexOf(StatementWords, v_word) >= 0
+                    || (v_word == "set" && Regex.IsMatch(arg_sql.Substring(i + 3), @"^\s*@")))
+                {
+                    bool v_join = (v_word == "select" && (v_previous == "union" || v_previous == "all" || v_previous == "except" || v_previous == "intersect" || v_insertselect))
+                        || v_first == "create" && Regex.IsMatch(arg_sql.Substring(v_start), @"^\s*create\s+(view|function)\b", CI);
+                    if (v_word == "select") v_insertselect = false;
+                    if (!v_join)
+                    {
+                        v_statements.Add(arg_sql.Substring(v_start, i - v_start));
+                        v_start = i; v_first = v_word;
+                        v_insertselect = v_word == "insert";
+                    }
+                }
+                else if (v_word == "values")
+                {
+                    v_insertselect = false;
+                }
+                v_previous = v_word;
+                v_last = i;
+                i += w.Length - 1;
+            }
+            v_statements.Add(arg_sql.Substring(v_start));
+            v_statements.RemoveAll(s => s.Trim().Length == 0);
+            return v_statements;
+        }
+        #endregion
+    }
+}
