@@ -101,6 +101,7 @@ namespace SqlServerStandIn
         {
             string v_sql = Regex.Replace(arg_sql, @"\bwith\s*\(\s*(nolock|readpast|rowlock)\s*\)|\(\s*(nolock|readpast)\s*\)", " ", CI);
             v_sql = Regex.Replace(v_sql, @"\b(dbo)\.", "", CI);
+            v_sql = Regex.Replace(v_sql, @"(?<![\w.])(\d+)(?=[A-Za-z_])", "$1 ");
             v_sql = Regex.Replace(v_sql, @"\b(isnull|nvl)\s*\(", "ifnull(", CI);
             v_sql = Regex.Replace(v_sql, @"\bgetdate\s*\(\s*\)", "datetime('now','localtime')", CI);
             v_sql = Calls(v_sql, "convert", Convert);
