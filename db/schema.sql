@@ -43,3 +43,99 @@ CREATE TABLE View_OutPlan (
 
 -- 库存
 CREATE TABLE StorageData (stotid bigint NOT NULL PRIMARY KEY, trackid bigint, lockreason int)
+
+-- 入库单表头（OparateInStore）
+CREATE TABLE WMS_St_StoreDetail (
+    F_StoreID bigint NOT NULL PRIMARY KEY, f_orgid int, f_csid bigint, f_shipperid varchar(50), f_consigneeid varchar(50), f_whsid bigint,
+    f_forwarderid varchar(50), f_currency varchar(20), f_F1 varchar(50), f_F2 varchar(50), f_F3 varchar(50), f_F4 varchar(50), f_F5 varchar(50),
+    f_F6 varchar(50), f_F7 varchar(50), f_F8 varchar(50), f_F9 varchar(50), f_F10 varchar(50), f_F11 varchar(50), f_F12 varchar(50),
+    f_F13 varchar(50), f_F14 varchar(50), f_F15 varchar(50), f_F16 varchar(50), f_F17 varchar(50), f_F18 varchar(50), f_F19 varchar(50),
+    f_F20 varchar(50), f_ToWhs bigint, f_type varchar(10), f_Approve_1 varchar(20), f_Approve_2 varchar(20), f_Approve_3 varchar(20),
+    f_Approve_4 varchar(20), f_Approve_5 varchar(20), f_Operator varchar(50), f_Operator_1 varchar(50), f_Operator_2 varchar(50),
+    f_Operator_3 varchar(50), f_Operator_4 varchar(50), f_Operator_5 varchar(50), F_retnoteid varchar(20), f_Affirm int, f_loaddate datetime,
+    f_saccount int, f_aaccount int, F_No5068 varchar(50), F_N4008 int, F_No5080 varchar(50), F_No5090 int, F_No5100 int, F_No4902 int,
+    f_userid bigint, f_DeptID bigint, f_creator varchar(50), f_dept varchar(50), F_No4992 varchar(50), F_No4998 varchar(50),
+    F_No4954 varchar(50), F_No5040 varchar(50), F_No5048 varchar(20), F_StatusID varchar(20), F_lock int, f_define10 varchar(50),
+    f_defineid10 varchar(50), F_FollowNo varchar(50), F_STYPE varchar(20), F_REMARK varchar(200), F_No5034 varchar(50),
+    F_NO2436 varchar(50), F_NO3164 varchar(50), F_NO3050 varchar(20), F_GOODSID bigint, F_PALLETTYPE varchar(20), F_LOTNO varchar(50),
+    F_MANUID bigint, F_PCOUNTER int, F_PALLETTYPEQTY int, F_QTY decimal(18,4), F_NET decimal(18,4), F_TARE decimal(18,4),
+    F_GROSS decimal(18,4), F_WEIGHT decimal(18,4), F_VOLUME decimal(18,4), F_TMP varchar(50), F_DetailID bigint, F_CT int, F_No5066 int)
+-- 入库单明细
+CREATE TABLE WMS_St_StoreDetailv2 (
+    F_DetailID bigint NOT NULL PRIMARY KEY, F_StoreID bigint, f_lotid int, f_goodsid varchar(50), f_manuid varchar(50), f_Pallettype varchar(20),
+    f_Calculateqty decimal(18,4), f_Pallettypeqty int, f_qty decimal(18,4), f_net decimal(18,4), f_gross decimal(18,4), f_tare decimal(18,4),
+    f_weight decimal(18,4), f_volume decimal(18,4), f_F1 varchar(50), f_F4 varchar(50), f_toareaid bigint,
+    f_ct int, f_VastID bigint, f_remark varchar(200), F_itmp int, f_csid bigint, F_FeeCalc decimal(18,4), F_No5028 varchar(50),
+    F_No5030 varchar(50), F_No5032 varchar(50), F_No5066 int, f_type varchar(10), F_OrderID bigint, F_PDID bigint, F_TrackNO bigint,
+    F_TrackID bigint, F_TrackN0 decimal(18,4), F_ChargeAbleWeight decimal(18,4), F_Feeqty decimal(18,4), f_customerid varchar(50),
+    f_operator_1 varchar(50), f_userid varchar(50), f_approve_1 varchar(20), F_No5068 varchar(50), F_No5080 varchar(50), f_Whsid varchar(50),
+    f_onlinefrom datetime, f_onlineto datetime, F_PDStatus varchar(20), F_ZDYNAME varchar(50), F_ZDYDEF10 varchar(50))
+-- 作业费用
+CREATE TABLE Fee_Operation (
+    F_LotID bigint NOT NULL PRIMARY KEY, F_StoreID bigint, F_BillType varchar(10), F_OPID int, F_level int, f_orgid int, F_Csid int,
+    F_DetailID bigint, F_Qty int, F_Amount varchar(20))
+-- 盘点单（理货单）
+CREATE TABLE WM_PD (
+    F_PDID bigint NOT NULL PRIMARY KEY, f_orgid int, F_FollowNo varchar(50), f_customerid varchar(50), f_Whsid varchar(50), f_creator varchar(50),
+    f_userid varchar(50), f_qty decimal(18,4), f_net decimal(18,4), f_weight decimal(18,4), f_F2 varchar(50), F_TrackNO bigint, F_TrackID bigint,
+    f_approve_1 varchar(20), f_F3 varchar(50), f_F4 varchar(50), F_No5068 varchar(50), F_No5080 varchar(50), f_volume decimal(18,4),
+    f_tare decimal(18,4), F_No5029 varchar(50), F_No5031 varchar(50), F_No5033 varchar(50), f_type varchar(10), F_VASTID bigint,
+    F_TrackN0 bigint, f_outstore varchar(10), F_Orderid bigint, F_CSID bigint, F_OPERATORID bigint, F_CONFIRMDATE datetime)
+CREATE TABLE WM_PD_D (KeyID bigint NOT NULL PRIMARY KEY, F_PDID bigint, f_goodsid varchar(50), f_qty decimal(18,4))
+-- 在途、库存、库位
+CREATE TABLE WM_InTransit (F_StoreID bigint, f_trackid bigint, f_totalqty decimal(18,4))
+CREATE TABLE WM_Stock (f_trackid bigint NOT NULL PRIMARY KEY, qty decimal(18,4))
+CREATE TABLE WM_Bin (F_WHSID bigint, f_binno varchar(50))
+-- 客户、仓库、货物等代码
+CREATE TABLE BS_Company (f_csid bigint NOT NULL PRIMARY KEY, f_csname varchar(100))
+CREATE TABLE WM_Whs (f_whsid bigint NOT NULL PRIMARY KEY, f_whsname varchar(100), F_whsname1 varchar(100))
+CREATE TABLE WMS_CardexST (f_billid bigint, F_TypeID bigint)
+CREATE TABLE WMS_Card_Type (F_TypeID bigint NOT NULL PRIMARY KEY, f_brandname varchar(100))
+CREATE TABLE CO_Operator (f_userid bigint, f_operatorid varchar(50), f_operatorname varchar(50), f_deptid bigint)
+CREATE TABLE CO_Customer (f_userid bigint, F_ID varchar(50), F_NAME varchar(100), f_customid varchar(50))
+CREATE TABLE CO_Dept (f_userid bigint, f_deptid bigint, f_deptname varchar(100))
+CREATE TABLE DEF_Warehouse (F_WhsID bigint NOT NULL PRIMARY KEY, F_WhsGuid varchar(50))
+CREATE TABLE DEF_Company (F_CsID bigint NOT NULL PRIMARY KEY, F_CSGUID varchar(50), F_csno varchar(50), F_csstatus int)
+CREATE TABLE DEF_Goods_Info (F_GoodsID bigint NOT NULL PRIMARY KEY, F_GOODSNO varchar(50), F_F2 varchar(50), F_TYPEID bigint, F_UNITID bigint, F_UNITPRICE decimal(18,4))
+CREATE TABLE GOODS_TYPE (F_TYPEID bigint NOT NULL PRIMARY KEY, F_TYPENAME varchar(50))
+CREATE TABLE DEF_UNIT (F_UNITID bigint NOT NULL PRIMARY KEY, F_UNITNO varchar(20), F_UNITNAME varchar(50))
+CREATE TABLE DEF_Manufacturer (F_MANUID bigint NOT NULL PRIMARY KEY, F_MANUNO varchar(20), F_MANUNAME varchar(100))
+CREATE TABLE DEF_Pallet (F_PALLETTYPE varchar(20) NOT NULL PRIMARY KEY, F_PALLETNAME varchar(50), F_PALLETNAME2 varchar(50))
+CREATE TABLE DEF_BilityCs (F_CSID bigint NOT NULL PRIMARY KEY, F_CSNO varchar(50), F_CSTYPE varchar(20))
+CREATE TABLE DEF_ReferenceRela (F_CSID bigint NOT NULL PRIMARY KEY, F_CSNO varchar(50), F_CSTYPE varchar(20),
+    F_PRICE decimal(18,4), F_PRICEU varchar(10), F_PRICE2 decimal(18,4), F_PRICEU2 varchar(10), F_PRICE3 decimal(18,4), F_PRICEU3 varchar(10),
+    F_PRICE4 decimal(18,4), F_PRICEU4 varchar(10), F_PRICE5 decimal(18,4), F_PRICEU5 varchar(10), F_PRICE6 decimal(18,4), F_PRICEU6 varchar(10),
+    F_PRICE7 decimal(18,4), F_PRICEU7 varchar(10), F_PRICE8 decimal(18,4), F_PRICEU8 varchar(10), F_PRICE9 decimal(18,4), F_PRICEU9 varchar(10),
+    F_PRICE10 decimal(18,4), F_PRICEU10 varchar(10), F_PRICE11 decimal(18,4), F_PRICEU11 varchar(10), F_PRICE12 decimal(18,4), F_PRICEU12 varchar(10),
+    F_PRICE13 decimal(18,4), F_PRICEU13 varchar(10), F_PRICE14 decimal(18,4), F_PRICEU14 varchar(10), F_PRICE15 decimal(18,4), F_PRICEU15 varchar(10),
+    F_PRICE16 decimal(18,4), F_PRICEU16 varchar(10), F_PRICE17 decimal(18,4), F_PRICEU17 varchar(10), F_PRICE18 decimal(18,4), F_PRICEU18 varchar(10),
+    F_PRICE19 decimal(18,4), F_PRICEU19 varchar(10), F_PRICE20 decimal(18,4), F_PRICEU20 varchar(10))
+CREATE TABLE DEF_ReferenceRela_2 (F_CSID bigint NOT NULL PRIMARY KEY, F_REFERENCENO varchar(50))
+CREATE TABLE DEF_ReferenceRela_3 (F_CSID bigint NOT NULL PRIMARY KEY, F_REFERENCENO varchar(50))
+CREATE TABLE DEF_ReferenceRela_4 (F_csid bigint, F_OrgID int, F_Storage decimal(18,4))
+CREATE TABLE BS_OriginInstockNt (F_DNID varchar(50) NOT NULL PRIMARY KEY, f_remark varchar(200))
+CREATE TABLE BS_DestinationNt (F_DNID varchar(50) NOT NULL PRIMARY KEY, f_remark varchar(200))
+-- 用户权限
+CREATE TABLE BS_UserComRight (f_userid bigint, f_nodeid bigint)
+CREATE TABLE BS_UserWarehouseRight (f_userid bigint, f_nodeid bigint)
+CREATE TABLE BS_UserStoreType (f_userid bigint, F_StoreType varchar(20))
+GO
+CREATE VIEW WMS_St_StoreDetail_View AS
+SELECT a.*, c.f_csname, w.f_whsname FROM WMS_St_StoreDetail a LEFT JOIN BS_Company c ON a.f_csid = c.f_csid LEFT JOIN WM_Whs w ON a.f_whsid = w.f_whsid
+GO
+CREATE VIEW VM_WMS_St_StoreDetail_View AS
+SELECT d.*, g.F_GOODSNO, u.F_UNITNAME FROM WMS_St_StoreDetailv2 d LEFT JOIN DEF_Goods_Info g ON g.F_GoodsID = d.f_goodsid LEFT JOIN DEF_UNIT u ON u.F_UNITID = g.F_UNITID
+GO
+CREATE VIEW f_wmstock AS
+SELECT a.F_StoreID AS f_storeid, a.f_F1, a.f_loaddate, c.f_csname, d.F_DetailID, d.f_goodsid, d.f_qty, d.f_net, d.f_weight, d.f_volume
+FROM WMS_St_StoreDetail a INNER JOIN WMS_St_StoreDetailv2 d ON d.F_StoreID = a.F_StoreID LEFT JOIN BS_Company c ON c.f_csid = a.f_csid
+GO
+-- 入库作业单：@F_Type 作业类型，@F_StoreID 入库单
+CREATE PROCEDURE WS_InStoreWorksheet @F_Type int, @F_StoreID bigint AS
+SELECT @F_Type AS F_Type, a.F_StoreID, a.f_F1, c.f_csname, w.f_whsname FROM WMS_St_StoreDetail a LEFT JOIN BS_Company c ON a.f_csid = c.f_csid LEFT JOIN WM_Whs w ON a.f_whsid = w.f_whsid WHERE a.F_StoreID = @F_StoreID
+SELECT d.F_DetailID, d.f_goodsid, d.f_qty, d.f_weight, d.f_volume FROM WMS_St_StoreDetailv2 d WHERE d.F_StoreID = @F_StoreID ORDER BY d.F_DetailID
+GO
+-- 上架作业单
+CREATE PROCEDURE WS_OutWMStockWorksheet @F_StoreID bigint AS
+SELECT d.F_DetailID, d.f_goodsid, d.f_qty, d.F_TrackID, d.f_toareaid FROM WMS_St_StoreDetailv2 d WHERE d.F_StoreID = @F_StoreID ORDER BY d.F_DetailID
+GO

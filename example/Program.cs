@@ -18,7 +18,7 @@ namespace Example
             File.Delete("example.db");
             foreach (string v_batch in Regex.Split(File.ReadAllText("schema.sql"), @"^\s*GO\s*$", RegexOptions.Multiline))
             {
-                BaseOp.ExcSql(v_batch);
+                if (v_batch.Trim().Length > 0) BaseOp.ExcSql(v_batch);
             }
             BaseOp.ExcSql("insert into tb_Comp (comp_id, comp_name) values (1, 'Org One') insert into tb_dept (dept_id, dept_name) values ('D01', 'Stores') insert into Tb_Muserinfo (u_code, u_name) values ('wang', 'Wang Wu')");
             BaseOp.Userid = 7;

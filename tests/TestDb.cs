@@ -26,7 +26,7 @@ namespace StoreLogic.Tests
             string v_schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql"));
             foreach (string v_batch in Regex.Split(v_schema, @"^\s*GO\s*$", RegexOptions.Multiline))
             {
-                BaseOp.ExcSql(v_batch);
+                if (v_batch.Trim().Length > 0) BaseOp.ExcSql(v_batch);
             }
             BaseOp.Userid = 7;
             BaseOp.Orgid = 1;
@@ -52,6 +52,35 @@ namespace StoreLogic.Tests
         public static string Value(string arg_sql)
         {
             return BaseOp.ReturnValu(arg_sql);
+        }
+    }
+}
+
+namespace StoreLogic.Tests
+{
+    /// <summary>
+    /// 回答下一个消息框（在消息框的模态循环里由窗体计时器关闭它）
+    /// </summary>
+    public static class MessageAnswer
+    {
+        public static bool Answered;
+
+        public static void Next(System.Windows.Forms.DialogResult arg_answer)
+        {
+            Answered = false;
+            System.Windows.Forms.Timer v_timer = new System.Windows.Forms.Timer();
+            v_timer.Interval = 200;
+            v_timer.Tick += delegate
+            {
+                foreach (System.Windows.Forms.Form v_form in System.Windows.Forms.Application.OpenForms)
+                {
+                    v_timer.Stop();
+                    Answered = true;
+                    v_form.DialogResult = arg_answer;
+                    return;
+                }
+            };
+            v_timer.Start();
         }
     }
 }

@@ -104,6 +104,7 @@ namespace SqlServerStandIn
             v_sql = Regex.Replace(v_sql, @"(?<![\w.])(\d+)(?=[A-Za-z_])", "$1 ");
             v_sql = Regex.Replace(v_sql, @"\b(isnull|nvl)\s*\(", "ifnull(", CI);
             v_sql = Regex.Replace(v_sql, @"\bgetdate\s*\(\s*\)", "datetime('now','localtime')", CI);
+            v_sql = Regex.Replace(v_sql, "\\s*\\+\\s*(?=\u0001)|(?<=\u0001)\\s*\\+\\s*", "||");
             v_sql = Calls(v_sql, "convert", Convert);
             v_sql = TopToLimit(v_sql);
             v_sql = SelectAliases(v_sql);
@@ -219,6 +220,7 @@ namespace SqlServerStandIn
             string v_sql = arg_sql;
             v_sql = Regex.Replace(v_sql, @"^\s*delete\s+(?!from\b)", "delete from ", CI);
             v_sql = UpdateFrom(v_sql);
+            v_sql = OrderByNames(v_sql);
             Match v_exec = Regex.Match(v_sql, "^\\s*(?:exec(?:ute)?\\s+)?([A-Za-z_#][\\w.#]*|\u0001\\d+\u0001)\\s*(.*)$", CI);
             if (v_exec.Success)
             {
@@ -251,12 +253,22 @@ namespace SqlServerStandIn
             string v_targetalias = "";
             Regex v_item = new Regex(@"^\s*(\S+)(?:\s+(?:as\s+)?(?!on\b)([A-Za-z_]\w*))?(?:\s+on\s+(.*))?\s*$", CI);
             string v_fromtext = Regex.Replace(arg_sql.Substring(v_from.Index + v_from.Length, v_fromend - v_from.Index - v_from.Length), @"\b(inner\s+|left\s+(outer\s+)?)?join\b", ",", CI);
-            foreach (string v_part in SplitTop(v_fromtext, ','))
+            List<string> v_parts = SplitTop(v_fromtext, ',');
+            int v_targetpart = -1;
+            for (int i = v_parts.Count - 1; i >= 0; i--)
             {
-                Match a = v_item.Match(v_part);
-                if (a.Groups[3].Success) v_conds.Add("(" + a.Groups[3].Value + ")");
+                Match a = v_item.Match(v_parts[i]);
                 if (string.Equals(a.Groups[2].Value, v_target, StringComparison.OrdinalIgnoreCase)
-                    || (!a.Groups[2].Success && string.Equals(a.Groups[1].Value, v_target, StringComparison.OrdinalIgnoreCase)))
+                    || (v_targetpart < 0 && string.Equals(a.Groups[1].Value, v_target, StringComparison.OrdinalIgnoreCase)))
+                {
+                    v_targetpart = i;
+                }
+            }
+            for (int i = 0; i < v_parts.Count; i++)
+            {
+                Match a = v_item.Match(v_parts[i]);
+                if (a.Groups[3].Success) v_conds.Add("(" + a.Groups[3].Value + ")");
+                if (i == v_targetpart)
                 {
                     v_targettable = a.Groups[1].Value;
                     v_targetalias = a.Groups[2].Success ? " as " + a.Groups[2].Value : "";
@@ -273,6 +285,34 @@ namespace SqlServerStandIn
             return "update " + v_targettable + v_targetalias + " set " + string.Join(",", v_sets.ToArray())
                 + (v_tables.Count > 0 ? " from " + string.Join(", ", v_tables.ToArray()) : "")
                 + (v_conds.Count > 0 ? " where " + string.Join(" and ", v_conds.ToArray()) : "");
+        }
+
+        /// <summary>
+        /// ORDER BY name, where the select list has x.name: SQL Server takes the selected column
+        /// </summary>
+        private static string OrderByNames(string arg_sql)
+        {
+            Match v_select = Regex.Match(arg_sql, @"^\s*select\b", CI);
+            Match v_order = FindTop(arg_sql, @"\border\s+by\b", 0, arg_sql.Length);
+            if (!v_select.Success || v_order == null) return arg_sql;
+            Match v_from = FindTop(arg_sql, @"\bfrom\b", 0, arg_sql.Length);
+            string v_list = arg_sql.Substring(v_select.Length, (v_from == null ? v_order.Index : v_from.Index) - v_select.Length);
+            List<string> v_terms = SplitTop(arg_sql.Substring(v_order.Index + v_order.Length), ',');
+            for (int i = 0; i < v_terms.Count; i++)
+            {
+                Match v_name = Regex.Match(v_terms[i], @"^(\s*)([A-Za-z_]\w*)(\s+(asc|desc))?\s*$", CI);
+                if (!v_name.Success) continue;
+                foreach (string v_item in SplitTop(v_list, ','))
+                {
+                    Match v_column = Regex.Match(v_item, @"^\s*(\w+\." + v_name.Groups[2].Value + @")\s*$", CI);
+                    if (v_column.Success)
+                    {
+                        v_terms[i] = v_name.Groups[1].Value + v_column.Groups[1].Value + v_name.Groups[3].Value + " ";
+                        break;
+                    }
+                }
+            }
+            return arg_sql.Substring(0, v_order.Index + v_order.Length) + string.Join(",", v_terms.ToArray());
         }
 
         private static string CreateProcedure(string arg_sql, List<string> arg_literals)
