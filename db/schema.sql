@@ -119,6 +119,68 @@ CREATE TABLE BS_DestinationNt (F_DNID varchar(50) NOT NULL PRIMARY KEY, f_remark
 CREATE TABLE BS_UserComRight (f_userid bigint, f_nodeid bigint)
 CREATE TABLE BS_UserWarehouseRight (f_userid bigint, f_nodeid bigint)
 CREATE TABLE BS_UserStoreType (f_userid bigint, F_StoreType varchar(20))
+
+-- 出入仓单（OparateOutStore）
+CREATE TABLE store (
+    ORG_ID varchar(100), CREATE_ID varchar(100), CREATE_NAME varchar(100), CREATE_DEPT varchar(100), CREATE_DEPTID varchar(100),
+    CREATE_USERID varchar(100), CREATE_TIME datetime, APPROVE varchar(100), PRV_ID varchar(100), PRV_TIME datetime,
+    DEL_FLAG varchar(100), DEL_TIME datetime, STORE_ID bigint NOT NULL PRIMARY KEY, STORE_B varchar(100), WHS_ADDRESS varchar(100),
+    WHS_NAME varchar(100), WHS_TYPE varchar(100), YS_ORDER_NO varchar(100), IN_TYPE varchar(100), LINK_NO varchar(100),
+    CS varchar(100), CS_TYPE varchar(100), CS_CONTACT varchar(100), CS_NO varchar(100), CS_TEL varchar(100),
+    CS_ADDRESS varchar(100), SHIP varchar(100), ARRIVAL_DESTINATION varchar(100), ARRIVAL_WAY varchar(100),
+    ARRIVAL_WAYNO varchar(100), ARRIVAL_FLY_NO varchar(100), ARRIVAL_VESSEL varchar(100), ARRIVAL_VOYAGE varchar(100),
+    ARRIVAL_TRAIN_NO varchar(100), ARRIVAL_TRAIN_CARRIAGE varchar(100), LIGHTER_TYPE varchar(100), ARRIVAL_SHIPNO varchar(100),
+    LIGHTER_ID bigint, ORDER_NO varchar(100), IN_STORE_NO varchar(100), HS_NO varchar(100), HS_DANJIA varchar(100),
+    FLY_WAY varchar(100), CARRIAGE_MODE varchar(100), SHIP_AGENT varchar(100), IN_SEALNO varchar(100), IN_PLACE varchar(100),
+    EI_PLACE varchar(100), SH_CS varchar(100), SH_CS_NO varchar(100), SH_CS_TYPE varchar(100), SH_CS_CONTACT varchar(100),
+    SH_CS_ADDRESS varchar(100), SH_CS_TEL varchar(100), SH_CLASS varchar(100), TRANS_ATTRIBUTE varchar(100), BONDED varchar(100),
+    INCOME varchar(100), IS_PRODUCE varchar(100), SH_QTY decimal(18,4), SH_NET_WEIGHT decimal(18,4), SH_GROSS_WEIGHT decimal(18,4),
+    SH_VOLUME decimal(18,4), SH_LONG decimal(18,4), SH_WIDTH decimal(18,4), SH_HIGH decimal(18,4), BEG_STORE_DATE datetime,
+    TRUCK_NUMBER varchar(100), SH_TRAIN_NO varchar(100), SH_TRAIN_CARRIAGE varchar(100), SH_INVOICE varchar(100),
+    SH_INVOICE_EXPLAIN varchar(100), SH_INVOICE_DESCP varchar(100), CO_CUSTOM varchar(100), CO_CUSTOM_NO varchar(100),
+    CO_CUSTOM_TYPE varchar(100), CO_CUSTOM_ADDRESS varchar(100), CO_CUSTOM_CONTACT varchar(100), CO_CUSTOM_TEL varchar(100),
+    VERIFY_STORE_DATE datetime, VERIFY_ORDER_NO varchar(100), VERIFY_QTY decimal(18,4), ACTUAL_QTY decimal(18,4),
+    ABNORMAL_QTY decimal(18,4), END_STORE_DATE datetime, VERIFY_NO varchar(100), VERIFY_REQUEST varchar(100),
+    VERIFY_USER varchar(100), VERIFY_USER_TEL varchar(100), VERIFY_DATE datetime, REMARK varchar(100), REMARK1 varchar(100),
+    REMARK2 varchar(100), REMARK3 varchar(100), REMARK4 varchar(100), REMARK5 varchar(100), REMARK6 varchar(100),
+    REMARK7 varchar(100), REMARK8 varchar(100), REMARK9 varchar(100), REMARK10 varchar(100), COMPLETE varchar(100),
+    IN_VOLUME decimal(18,4), IN_WEIGHT decimal(18,4), IN_WEIGHTC decimal(18,4), ORDER_TYPE varchar(100), ORDER_ID varchar(100),
+    CO_CUSTOMID varchar(100), IS_CHARGE varchar(100), MODIFY_TIME datetime, ARRIVAL_PORT varchar(100), ORIGIN_COUNTRY varchar(100),
+    WORK_REQ varchar(100), PAY_BILL varchar(100), BOX_NO varchar(100), SHARE varchar(100), CONTRACT_NO varchar(100),
+    GOVERN_PERMIT varchar(100), VOYAGE_NO varchar(100), KP varchar(100), FILE_NO varchar(100), REPORT_TYPE_HEADER varchar(100),
+    TASK_NO varchar(100), MODIFY_ID varchar(100), MODIFY_NAME varchar(100), CUST_NO varchar(100), CZ_ADDRESS varchar(100),
+    CZ_CONTACT varchar(100), CZ_ISGZ varchar(100), XSRBH varchar(100), XSRSH varchar(100), XSRMC varchar(100),
+    TRAILER_NO varchar(100), BL_GRP varchar(100), GUARANTEE varchar(100), CS_ID bigint, WHS_CODE varchar(20))
+CREATE TABLE storedetail (
+    STORE_ID bigint, ORDER_NO varchar(100), ORDERS_NO varchar(100), PRE_ID bigint NOT NULL PRIMARY KEY, YS_GOODSNO varchar(100),
+    GOODSNO varchar(100), CARGO_DESCRIPTION varchar(100), CUR_CODE varchar(100), PACK_KIND varchar(100), IN_QTY decimal(18,4),
+    IN_NET_WEIGHT decimal(18,4), IN_GROSS_WEIGHT decimal(18,4), IN_VOLUME decimal(18,4), IN_LONG decimal(18,4),
+    IN_WIDTH decimal(18,4), IN_HIGH decimal(18,4), IN_UNIT_RATE decimal(18,4), IN_VOLUME_RATE decimal(18,4),
+    IN_UNIT_WEIGHT decimal(18,4), VERIFY_QTY decimal(18,4), ACTUAL_QTY decimal(18,4), VERIFY_NET_WEIGHT decimal(18,4),
+    VERIFY_GROSS_WEIGHT decimal(18,4), VERIFY_VOLUME decimal(18,4), WHS_PLACE varchar(100), WHS_PLACE_ID bigint,
+    WHS_LAYER varchar(100), WHS_LAYER_ID bigint, WHS_ROOM varchar(100), WHS_ROOM_ID bigint, WHS_CELL varchar(100),
+    WHS_CELL_ID bigint, ITEM_SEQNO bigint, GOODS_CATEGORY bigint, COM_REMARK varchar(100), MARK_NO varchar(100),
+    LOT_NO varchar(100), WORK_REQ varchar(100), P_BOX varchar(100), UNIT varchar(100), PRODUCT_RECORD varchar(100),
+    MODIFY_TIME varchar(100), ISCREATEQR varchar(100), ISPRINTLABLE varchar(100), CM_CODE varchar(100), INVOICENOS varchar(100),
+    JY_REQ varchar(100), TRACK_ID varchar(100), GOODSNO_DESCP varchar(100), JY_REQ_DESCP varchar(100), UNBINDQTY decimal(18,4),
+    PRO_CODE varchar(100), SUP_NO varchar(100), STORAGE_CONTRACT_DETAIL_ID bigint, STORE_DETAIL_ID bigint, pre_type varchar(10))
+CREATE TABLE fee_d (
+    FeeDSheetID varchar(100), FeeCode varchar(100), STORE_ID bigint, CURR varchar(100), RATE decimal(18,4), AMT decimal(18,4),
+    MOU varchar(100), OT decimal(18,4), QTY decimal(18,4), PAY_RULE_ID bigint NOT NULL PRIMARY KEY, ACC_NO varchar(100),
+    REMARK varchar(100), REMARK1 varchar(100), CREATE_ID varchar(100), CREATE_NAME varchar(100), CREATE_DEPT varchar(100),
+    CREATE_DEPTID varchar(100), CREATE_USERID varchar(100), CREATE_TIME datetime, MODIFY_ID varchar(100), MODIFY_NAME varchar(100),
+    MODIFY_TIME datetime, APPROVE varchar(100), PRV_ID varchar(100), PRV_TIME datetime, DEL_FLAG varchar(100), DEL_TIME datetime,
+    INVOICENO varchar(100), Class varchar(100), ORG_ID varchar(100))
+CREATE TABLE operateinstore (store_id bigint)
+CREATE TABLE operateoutstore (store_ID bigint, status int)
+CREATE TABLE tr_test_rule (store_id bigint)
+CREATE TABLE destination_BL (storeb_id bigint)
+-- 库存跟踪（库位上的数量）
+CREATE TABLE battrack_whscell_rl (track_id bigint NOT NULL PRIMARY KEY, org_id int, c_qty decimal(18,4))
+CREATE TABLE store_App_d (pre_id bigint, qty decimal(18,4))
+-- 司机提货提示
+CREATE TABLE tc_drivertipsrl (TIPS_NO varchar(50), cs_id bigint, DEL_FLAG int, TIPS varchar(200))
+CREATE TABLE tc_trackdrivertipsrl (TIPS_NO varchar(50), PALLET_NO varchar(50), DEL_FLAG int)
 GO
 CREATE VIEW WMS_St_StoreDetail_View AS
 SELECT a.*, c.f_csname, w.f_whsname FROM WMS_St_StoreDetail a LEFT JOIN BS_Company c ON a.f_csid = c.f_csid LEFT JOIN WM_Whs w ON a.f_whsid = w.f_whsid

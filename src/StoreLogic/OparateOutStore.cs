@@ -100,6 +100,7 @@ namespace StoreLogic
         {
             arg_table.Columns.Add("ORG_ID", Type.GetType("System.String"));
             arg_table.Columns.Add("CREATE_ID", Type.GetType("System.String"));
+            arg_table.Columns.Add("WHS_CODE", Type.GetType("System.String"));
             arg_table.Columns.Add("CREATE_NAME", Type.GetType("System.String"));
             arg_table.Columns.Add("CREATE_DEPT", Type.GetType("System.String"));
             arg_table.Columns.Add("CREATE_DEPTID", Type.GetType("System.String"));

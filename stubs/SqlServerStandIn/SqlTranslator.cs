@@ -103,7 +103,7 @@ namespace SqlServerStandIn
             v_sql = Regex.Replace(v_sql, @"\b(dbo)\.", "", CI);
             v_sql = Regex.Replace(v_sql, @"(?<![\w.])(\d+)(?=[A-Za-z_])", "$1 ");
             v_sql = Regex.Replace(v_sql, @"\b(isnull|nvl)\s*\(", "ifnull(", CI);
-            v_sql = Regex.Replace(v_sql, @"\bgetdate\s*\(\s*\)", "datetime('now','localtime')", CI);
+            v_sql = Regex.Replace(v_sql, @"\bgetdate\s*\(\s*\)|\bsysdate\b", "datetime('now','localtime')", CI);
             v_sql = Regex.Replace(v_sql, "\\s*\\+\\s*(?=\u0001)|(?<=\u0001)\\s*\\+\\s*", "||");
             v_sql = Calls(v_sql, "convert", Convert);
             v_sql = TopToLimit(v_sql);
