@@ -141,6 +141,17 @@ namespace StoreLogic.Tests
         }
 
         [Fact]
+        public void O5_HisStorageFeeList_and_its_show_list_come_from_the_server()
+        {
+            TestDb.Exec("insert into StandIn_HisDayWhsPd (csid, bgdate, countday, show, store_no, fee_amt) values (5, '2026-11-01', '30', 0, 'A1', 10)");
+            TestDb.Exec("insert into StandIn_HisDayWhsPd (csid, bgdate, countday, show, store_no, fee_amt) values (5, '2026-11-01', '30', 0, 'A2', 20)");
+            TestDb.Exec("insert into StandIn_HisDayWhsPd (csid, bgdate, countday, show, store_no, fee_amt) values (5, '2026-11-01', '30', 1, 'A1', 30)");
+            Assert.Equal(2, _out.HisStorageFeeList(5, "2026-11-01", "30").Rows.Count);
+            Assert.Equal(30m, Convert.ToDecimal(_out.HisStorageFeeShowList(5, "2026-11-01", "30").Rows[0]["fee_amt"]));
+            Assert.Empty(_out.HisStorageFeeList(6, "2026-11-01", "30").Rows);
+        }
+
+        [Fact]
         public void O15_stock_and_remaining_quantities()
         {
             TestDb.Exec("insert into battrack_whscell_rl (track_id, org_id, c_qty) values (501, 1, 7.5)");
