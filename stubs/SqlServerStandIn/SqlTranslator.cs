@@ -438,7 +438,7 @@ namespace SqlServerStandIn
         private static List<string> Split(string arg_sql)
         {
             List<string> v_statements = new List<string>();
-            int v_start = 0, v_depth = 0, v_last = 0;
+            int v_start = 0, v_depth = 0;
             string v_first = null, v_previous = "";
             bool v_insertselect = false;
             for (int i = 0; i < arg_sql.Length; i++)
@@ -481,7 +481,6 @@ namespace SqlServerStandIn
                     v_insertselect = false;
                 }
                 v_previous = v_word;
-                v_last = i;
                 i += w.Length - 1;
             }
             v_statements.Add(arg_sql.Substring(v_start));
