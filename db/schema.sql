@@ -150,7 +150,9 @@ CREATE TABLE store (
     GOVERN_PERMIT varchar(100), VOYAGE_NO varchar(100), KP varchar(100), FILE_NO varchar(100), REPORT_TYPE_HEADER varchar(100),
     TASK_NO varchar(100), MODIFY_ID varchar(100), MODIFY_NAME varchar(100), CUST_NO varchar(100), CZ_ADDRESS varchar(100),
     CZ_CONTACT varchar(100), CZ_ISGZ varchar(100), XSRBH varchar(100), XSRSH varchar(100), XSRMC varchar(100),
-    TRAILER_NO varchar(100), BL_GRP varchar(100), GUARANTEE varchar(100), CS_ID bigint, WHS_CODE varchar(20))
+    TRAILER_NO varchar(100), BL_GRP varchar(100), GUARANTEE varchar(100), CS_ID bigint, WHS_CODE varchar(20), q varchar(50), p_box decimal(18,4), sh_cs_name varchar(100),
+    tran_indirect varchar(50), burden_plase varchar(100), factory_no varchar(50), mark_no varchar(100), begging int, FEE_REFERED varchar(1),
+    fee_uname varchar(50), beg_type varchar(20), ys_carryno varchar(50), ys_cs varchar(100), in_traffic_no varchar(50), shiptime varchar(20))
 CREATE TABLE storedetail (
     STORE_ID bigint, ORDER_NO varchar(100), ORDERS_NO varchar(100), PRE_ID bigint NOT NULL PRIMARY KEY, YS_GOODSNO varchar(100),
     GOODSNO varchar(100), CARGO_DESCRIPTION varchar(100), CUR_CODE varchar(100), PACK_KIND varchar(100), IN_QTY decimal(18,4),
@@ -163,7 +165,10 @@ CREATE TABLE storedetail (
     LOT_NO varchar(100), WORK_REQ varchar(100), P_BOX varchar(100), UNIT varchar(100), PRODUCT_RECORD varchar(100),
     MODIFY_TIME varchar(100), ISCREATEQR varchar(100), ISPRINTLABLE varchar(100), CM_CODE varchar(100), INVOICENOS varchar(100),
     JY_REQ varchar(100), TRACK_ID varchar(100), GOODSNO_DESCP varchar(100), JY_REQ_DESCP varchar(100), UNBINDQTY decimal(18,4),
-    PRO_CODE varchar(100), SUP_NO varchar(100), STORAGE_CONTRACT_DETAIL_ID bigint, STORE_DETAIL_ID bigint, pre_type varchar(10))
+    PRO_CODE varchar(100), SUP_NO varchar(100), STORAGE_CONTRACT_DETAIL_ID bigint, STORE_DETAIL_ID bigint, pre_type varchar(10), PAY_RULE_ID varchar(20), commodity_descp varchar(200), spec varchar(100),
+    WHS_LONG decimal(18,4), WHS_WIDTH decimal(18,4), WHS_HIGH decimal(18,4), remark7 varchar(100), remark2 varchar(100), pallet_no varchar(50),
+    PALLET_ID bigint, ALL_QTY decimal(18,4), ALL_WEIGHT decimal(18,4), ALL_VOLUME decimal(18,4), CHECK_QTY decimal(18,4), REMARK varchar(200),
+    S_NO varchar(50), YS_DECLARE_NO varchar(50), PASS_NO varchar(50), ENTRUST_CODE varchar(50))
 CREATE TABLE fee_d (
     FeeDSheetID varchar(100), FeeCode varchar(100), STORE_ID bigint, CURR varchar(100), RATE decimal(18,4), AMT decimal(18,4),
     MOU varchar(100), OT decimal(18,4), QTY decimal(18,4), PAY_RULE_ID bigint NOT NULL PRIMARY KEY, ACC_NO varchar(100),
@@ -181,6 +186,32 @@ CREATE TABLE store_App_d (pre_id bigint, qty decimal(18,4))
 -- 司机提货提示
 CREATE TABLE tc_drivertipsrl (TIPS_NO varchar(50), cs_id bigint, DEL_FLAG int, TIPS varchar(200))
 CREATE TABLE tc_trackdrivertipsrl (TIPS_NO varchar(50), PALLET_NO varchar(50), DEL_FLAG int)
+-- 出入仓单的权限、商品、库位等
+CREATE TABLE SYS_USER_CS (USER_ID bigint, ORG_ID bigint, CS_ID bigint, DEL_FLAG varchar(1))
+CREATE TABLE SYS_USER_WHS (USER_ID bigint, ORG_ID bigint, WHS_CODE varchar(20), DEL_FLAG varchar(1))
+CREATE TABLE SYS_USER_STORETYPE (USER_ID bigint, ORG_ID bigint, WHS_TYPE varchar(10), STORE_TYPE varchar(20), DEL_FLAG varchar(1))
+CREATE TABLE DELIVERYSHEET (STORE_DETAIL_ID bigint NOT NULL PRIMARY KEY, ORG_ID bigint, STORE_ID bigint, CM_CODE varchar(50), GOODSNO varchar(50), DEL_FLAG varchar(1), MASTER_ID bigint)
+CREATE TABLE R_COMMODITY_CM (ORG_ID bigint, CM_CODE varchar(50), C_NAME varchar(100), DEL_FLAG varchar(1))
+CREATE TABLE r_commodity_info (ORG_ID bigint, COMMODITY_NO varchar(50), PC_ID bigint, c_name varchar(100), DEL_FLAG varchar(1))
+CREATE TABLE P_COMMODITY_CATEGORY (PC_ID bigint NOT NULL PRIMARY KEY, p_id bigint, ORG_ID bigint, NAME varchar(100))
+CREATE TABLE bas_warehouse (whs_id bigint NOT NULL PRIMARY KEY, whs_code varchar(20), cs_id bigint)
+CREATE TABLE bas_whs_cell_rl (whs_cell_id bigint NOT NULL PRIMARY KEY, whs_id bigint, org_id bigint, used_flag varchar(1), cell_no varchar(20),
+    room_no varchar(20), layer_no varchar(20), p_width decimal(18,4), p_height decimal(18,4), p_long decimal(18,4))
+CREATE TABLE s_storedetail (pre_id bigint NOT NULL PRIMARY KEY, store_id bigint, ORG_ID bigint, track_id bigint, qty decimal(18,4), ACCOUNTS_ID bigint,
+    YS_GOODSNO varchar(50), PACK_KIND decimal(18,4), COMMODITY_DESCP varchar(200), CONSIGNOR varchar(100), TRUCK_NO varchar(50),
+    STORE_DESCP varchar(50), IN_UNIT_RATE decimal(18,4), IN_VOLUME_RATE decimal(18,4), MARK_NO varchar(100))
+CREATE TABLE STOREACCOUNTS (ACCOUNTS_ID bigint NOT NULL PRIMARY KEY, ORG_ID bigint, ORDER_DATE datetime, order_no varchar(50))
+CREATE TABLE r_battrack_storage (track_id bigint NOT NULL PRIMARY KEY, pre_type int, whs_name varchar(50), c_cell_no varchar(20), c_lot_no varchar(50))
+CREATE TABLE battrack_storage (track_id bigint NOT NULL PRIMARY KEY)
+CREATE TABLE storage (store_id bigint, source_sn varchar(50))
+CREATE TABLE sd_pallet (pallet_id bigint NOT NULL PRIMARY KEY, store_id bigint, pallet_no varchar(50))
+CREATE TABLE fee_stockage (STORE_ID bigint NOT NULL PRIMARY KEY, FeeDSheetID bigint, org_id bigint, p_id bigint, s_id bigint, T_ID bigint,
+    VOLUME decimal(18,4), WEIGHT decimal(18,4))
+CREATE TABLE partner (cs_id bigint NOT NULL PRIMARY KEY, cs_no varchar(50), cs varchar(100))
+CREATE TABLE partnercescension (dept_id bigint, PARA_NAME1 varchar(100))
+CREATE TABLE BASECOLLECT (c_no varchar(20), c_name varchar(50))
+CREATE TABLE ldep_sheetrl (store_id bigint, sheet_no varchar(20), sheet_content varchar(100))
+CREATE TABLE P_PALLET (PALLET_ID bigint NOT NULL PRIMARY KEY, PALLET_SHOW_NO varchar(50))
 GO
 CREATE VIEW WMS_St_StoreDetail_View AS
 SELECT a.*, c.f_csname, w.f_whsname FROM WMS_St_StoreDetail a LEFT JOIN BS_Company c ON a.f_csid = c.f_csid LEFT JOIN WM_Whs w ON a.f_whsid = w.f_whsid
@@ -200,4 +231,30 @@ GO
 -- 上架作业单
 CREATE PROCEDURE WS_OutWMStockWorksheet @F_StoreID bigint AS
 SELECT d.F_DetailID, d.f_goodsid, d.f_qty, d.F_TrackID, d.f_toareaid FROM WMS_St_StoreDetailv2 d WHERE d.F_StoreID = @F_StoreID ORDER BY d.F_DetailID
+GO
+-- 货主编码：按类型和密钥给出的编码，这里就是代码本身
+CREATE FUNCTION GetCheckSum(@type varchar(20), @key varchar(200), @value varchar(50)) RETURNS varchar(50) AS
+BEGIN RETURN @value END
+GO
+-- 盘差明细的来源单号
+CREATE FUNCTION pd_source(@pre_id bigint) RETURNS varchar(50) AS
+BEGIN RETURN (SELECT s.STORE_B FROM s_storedetail d JOIN store s ON s.STORE_ID = d.store_id WHERE d.pre_id = @pre_id) END
+GO
+-- 出仓单打印：表头、明细
+CREATE PROCEDURE ShippingBillSql_Print @sv_id bigint AS
+SELECT * FROM store WHERE STORE_ID = @sv_id
+SELECT * FROM storedetail WHERE STORE_ID = @sv_id ORDER BY PRE_ID
+GO
+-- 拆单打印：表头、托盘
+CREATE PROCEDURE ShippingBillSqlSplit_Print @sv_id bigint AS
+SELECT * FROM store WHERE STORE_ID = @sv_id
+SELECT * FROM sd_pallet WHERE store_id = @sv_id ORDER BY pallet_id
+GO
+-- 卸货单
+CREATE PROCEDURE RKDSql_Print @sv_id bigint AS
+SELECT s.STORE_ID, s.CS, d.YS_GOODSNO, d.GOODSNO, d.IN_QTY, d.MARK_NO FROM store s JOIN storedetail d ON d.STORE_ID = s.STORE_ID WHERE s.STORE_ID = @sv_id ORDER BY d.PRE_ID
+GO
+-- 内部操作单
+CREATE PROCEDURE InstorePrint_cmd @arg_id bigint AS
+SELECT s.STORE_ID, s.WHS_CODE, d.PRE_ID, d.TRACK_ID, d.IN_QTY FROM store s JOIN storedetail d ON d.STORE_ID = s.STORE_ID WHERE s.STORE_ID = @arg_id ORDER BY d.PRE_ID
 GO

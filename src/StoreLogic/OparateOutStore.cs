@@ -246,6 +246,7 @@ namespace StoreLogic
             arg_table.Columns.Add("ORDER_NO", Type.GetType("System.String"));
             arg_table.Columns.Add("ORDERS_NO", Type.GetType("System.String"));
             arg_table.Columns.Add("PRE_ID", Type.GetType("System.Int64"));
+            arg_table.Columns.Add("PAY_RULE_ID", Type.GetType("System.String"));
             arg_table.Columns.Add("YS_GOODSNO", Type.GetType("System.String"));
             arg_table.Columns.Add("GOODSNO", Type.GetType("System.String"));
             arg_table.Columns.Add("CARGO_DESCRIPTION", Type.GetType("System.String"));
@@ -482,16 +483,16 @@ namespace StoreLogic
                                        select STORE.STORE_ID, STORE.WHS_CODE as 仓库代码, STORE.STORE_B as 仓库单号, STORE.IN_TYPE, STORE.LINK_NO as 客户单号, STORE.CS as 货主,
                                               STORE.WHS_ADDRESS as 预计进仓库房, STORE.ORDER_NO as 运单号, STORE.BEG_STORE_DATE as 开始进仓日期,
                                               GetCheckSum('CS_HEAD','950D64B55CFC421B8D3D3B0184A704EEAACF6B537FE64051B1FCB4041565C6CB69A873520E484284B105F6269E9DC45D',STORE.CS_NO) as 货主编码,
-                                              STORE.IN_STORE_NO as 入仓通知号,STORE.q, STORE.p_box,STORE.complete ,store.cz_contact ,store.cz_isgz ,store.sh_cs_no ,store.burden_plase ,CM.c_name as 商品名称
-                                              ,pc_naem as 商品分类,store.cust_no,store.task_no,STORE.cs_type,store.sh_cs_name,store.tran_indirect,store.CS_CONTACT,STORE.CS_ADDRESS,CO_CUSTOM as CHECK_NAME,STORE.CO_CUSTOMID as CHECK_NO,
+                                              STORE.IN_STORE_NO as 入仓通知号,STORE.q, STORE.p_box,STORE.complete ,store.cz_contact ,store.cz_isgz ,store.sh_cs_no ,store.burden_plase ,g_name as 商品名称
+                                              ,class_name as 商品分类,store.cust_no,store.task_no,STORE.cs_type,store.sh_cs_name,store.tran_indirect,store.CS_CONTACT,STORE.CS_ADDRESS,CO_CUSTOM as CHECK_NAME,STORE.CO_CUSTOMID as CHECK_NO,
 	                        store.bl_grp,store.xsrmc,STORE.xsrbh,STORE.xsrsh,STORE.mark_no,STORE.trailer_no,store.guarantee
                                          from STORE
-                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as g_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME1 ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CM.C_NAME as C_NAME1 FROM DELIVERYSHEET STD , R_COMMODITY_CM CM WHERE STD.ORG_ID = CM.ORG_ID AND STD.CM_CODE = CM.CM_CODE AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CM.DEL_FLAG,'0') = '0' AND CM.CM_CODE IS NOT NULL AND STD.MASTER_ID IS NULL GROUP BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME,STORE_DETAIL_ID,CM.C_NAME) P WHERE ROW_ID <= 4 AND STD.ORG_ID = P.ORG_ID AND STD.STORE_ID = P.STORE_ID) FIST ON FIST.ORG_ID = STORE.ORG_ID AND FIST.STORE_ID = STORE.STORE_ID
-                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as class_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CG.NAME as C_NAME1 FROM DELIVERYSHEET STD , r_commodity_info CI LEFT JOIN P_COMMODITY_CATEGORY CG ON CG.PC_ID = CI.PC_ID AND CG.ORG_ID = CI.ORG_ID WHERE STD.ORG_ID = CI.ORG_ID AND STD.GOODSNO = CI.COMMODITY_NO AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CI.DEL_FLAG,'0') = '0' AND CG.PC_ID IS NOT NULL  AND STD.MASTER_ID IS NULL) P WHERE ROW_ID <= 4 AND STD.ORG_ID = P.ORG_ID AND STD.STORE_ID = P.STORE_ID) FIRST ON FIRST.ORG_ID = STORE.ORG_ID AND FIRST.STORE_ID = STORE.STORE_ID
+                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as g_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CM.C_NAME as C_NAME1 FROM DELIVERYSHEET STD , R_COMMODITY_CM CM WHERE STD.ORG_ID = CM.ORG_ID AND STD.CM_CODE = CM.CM_CODE AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CM.DEL_FLAG,'0') = '0' AND CM.CM_CODE IS NOT NULL AND STD.MASTER_ID IS NULL GROUP BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME,STORE_DETAIL_ID,CM.C_NAME) P WHERE ROW_ID <= 4 AND P.ORG_ID = P.ORG_ID AND P.STORE_ID = P.STORE_ID) FIST ON FIST.ORG_ID = STORE.ORG_ID AND FIST.STORE_ID = STORE.STORE_ID
+                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as class_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CG.NAME as C_NAME1 FROM DELIVERYSHEET STD , r_commodity_info CI LEFT JOIN P_COMMODITY_CATEGORY CG ON CG.PC_ID = CI.PC_ID AND CG.ORG_ID = CI.ORG_ID WHERE STD.ORG_ID = CI.ORG_ID AND STD.GOODSNO = CI.COMMODITY_NO AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CI.DEL_FLAG,'0') = '0' AND CG.PC_ID IS NOT NULL  AND STD.MASTER_ID IS NULL) P WHERE ROW_ID <= 4 AND P.ORG_ID = P.ORG_ID AND P.STORE_ID = P.STORE_ID) FIRST ON FIRST.ORG_ID = STORE.ORG_ID AND FIRST.STORE_ID = STORE.STORE_ID
 
                                         where nvl(STORE.DEL_FLAG,'0')<>'1' and nvl(STORE.COMPLETE,'2')<>'3'
                                            and nvl(STORE.WHS_TYPE,'Z')='Z'
-                                           and nvl(store.approve,0)<>0 and nvl(STORE.store_b,'LT' || STORE.WHS_CODE<>'LT')
+                                           and nvl(store.approve,0)<>0 and nvl(STORE.store_b,'LT' || STORE.WHS_CODE)<>'LT'
                     ");
 
             v_sql.Append(CreateWhere(Arg_where));
@@ -510,16 +511,16 @@ namespace StoreLogic
                                        select STORE.STORE_ID, STORE.WHS_CODE as 仓库代码, STORE.STORE_B as 仓库单号, STORE.IN_TYPE, STORE.LINK_NO as 客户单号, STORE.CS as 货主,
                                               STORE.WHS_ADDRESS as 预计进仓库房, STORE.ORDER_NO as 运单号, STORE.BEG_STORE_DATE as 开始进仓日期,
                                               GetCheckSum('CS_HEAD','950D64B55CFC421B8D3D3B0184A704EEAACF6B537FE64051B1FCB4041565C6CB69A873520E484284B105F6269E9DC45D',STORE.CS_NO) as 货主编码,
-                                              STORE.IN_STORE_NO as 入仓通知号,STORE.p_box,store.cz_contact ,store.cz_isgz ,store.sh_cs_no ,store.factory_no ,CM.c_name as 商品名称,pc_naem as 商品分类
+                                              STORE.IN_STORE_NO as 入仓通知号,STORE.p_box,store.cz_contact ,store.cz_isgz ,store.sh_cs_no ,store.factory_no ,g_name as 商品名称,class_name as 商品分类
                                               ,store.burden_plase ,store.cust_no,store.task_no,STORE.cs_type,store.sh_cs_name,store.tran_indirect,store.CS_CONTACT,STORE.CS_ADDRESS,
 	                            store.bl_grp,store.xsrmc,STORE.xsrbh,STORE.xsrsh,STORE.mark_no,store.guarantee
                                          from STORE
-                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as g_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME1 ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CM.C_NAME as C_NAME1 FROM DELIVERYSHEET STD , R_COMMODITY_CM CM WHERE STD.ORG_ID = CM.ORG_ID AND STD.CM_CODE = CM.CM_CODE AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CM.DEL_FLAG,'0') = '0' AND CM.CM_CODE IS NOT NULL AND STD.MASTER_ID IS NULL GROUP BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME,STORE_DETAIL_ID,CM.C_NAME) P WHERE ROW_ID <= 4 AND STD.ORG_ID = P.ORG_ID AND STD.STORE_ID = P.STORE_ID) FIST ON FIST.ORG_ID = STORE.ORG_ID AND FIST.STORE_ID = STORE.STORE_ID
-                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as class_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CG.NAME as C_NAME1 FROM DELIVERYSHEET STD , r_commodity_info CI LEFT JOIN P_COMMODITY_CATEGORY CG ON CG.PC_ID = CI.PC_ID AND CG.ORG_ID = CI.ORG_ID WHERE STD.ORG_ID = CI.ORG_ID AND STD.GOODSNO = CI.COMMODITY_NO AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CI.DEL_FLAG,'0') = '0' AND CG.PC_ID IS NOT NULL  AND STD.MASTER_ID IS NULL) P WHERE ROW_ID <= 4 AND STD.ORG_ID = P.ORG_ID AND STD.STORE_ID = P.STORE_ID) FIRST ON FIRST.ORG_ID = STORE.ORG_ID AND FIRST.STORE_ID = STORE.STORE_ID
+                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as g_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CM.C_NAME as C_NAME1 FROM DELIVERYSHEET STD , R_COMMODITY_CM CM WHERE STD.ORG_ID = CM.ORG_ID AND STD.CM_CODE = CM.CM_CODE AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CM.DEL_FLAG,'0') = '0' AND CM.CM_CODE IS NOT NULL AND STD.MASTER_ID IS NULL GROUP BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME,STORE_DETAIL_ID,CM.C_NAME) P WHERE ROW_ID <= 4 AND P.ORG_ID = P.ORG_ID AND P.STORE_ID = P.STORE_ID) FIST ON FIST.ORG_ID = STORE.ORG_ID AND FIST.STORE_ID = STORE.STORE_ID
+                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as class_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CG.NAME as C_NAME1 FROM DELIVERYSHEET STD , r_commodity_info CI LEFT JOIN P_COMMODITY_CATEGORY CG ON CG.PC_ID = CI.PC_ID AND CG.ORG_ID = CI.ORG_ID WHERE STD.ORG_ID = CI.ORG_ID AND STD.GOODSNO = CI.COMMODITY_NO AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CI.DEL_FLAG,'0') = '0' AND CG.PC_ID IS NOT NULL  AND STD.MASTER_ID IS NULL) P WHERE ROW_ID <= 4 AND P.ORG_ID = P.ORG_ID AND P.STORE_ID = P.STORE_ID) FIRST ON FIRST.ORG_ID = STORE.ORG_ID AND FIRST.STORE_ID = STORE.STORE_ID
 
                                         where nvl(STORE.DEL_FLAG,'0')<>'1' and nvl(STORE.COMPLETE,'2')<>'3'
                                            and nvl(STORE.WHS_TYPE,'Z')='Z'
-                                           and nvl(store.approve,0) = 0 and nvl(STORE.store_b,'LT' || STORE.WHS_CODE<>'LT')
+                                           and nvl(store.approve,0) = 0 and nvl(STORE.store_b,'LT' || STORE.WHS_CODE)<>'LT'
                     ");
 
             v_sql.Append(CreateWhere(Arg_where));
@@ -538,16 +539,16 @@ namespace StoreLogic
                                        select STORE.STORE_ID, STORE.WHS_CODE as 仓库代码, STORE.STORE_B as 仓库单号, STORE.IN_TYPE, STORE.LINK_NO as 客户单号, STORE.CS as 货主,
                                               STORE.WHS_ADDRESS as 预计进仓库房, STORE.ORDER_NO as 运单号, STORE.BEG_STORE_DATE as 开始进仓日期,STORE.IS_CHARGE as 计费状态,
                                               GetCheckSum('CS_HEAD','950D64B55CFC421B8D3D3B0184A704EEAACF6B537FE64051B1FCB4041565C6CB69A873520E484284B105F6269E9DC45D',STORE.CS_NO) as 货主编码,
-                                              STORE.IN_STORE_NO as 入仓通知号,STORE.q, STORE.p_box,STORE.complete ,store.sh_cs_no ,store.factory_no ,CM.c_name as 商品名称,pc_naem as 商品分类
+                                              STORE.IN_STORE_NO as 入仓通知号,STORE.q, STORE.p_box,STORE.complete ,store.sh_cs_no ,store.factory_no ,g_name as 商品名称,class_name as 商品分类
                                               ,store.burden_plase ,store.cz_contact ,store.cz_isgz,store.cust_no,store.task_no,STORE.cs_type,store.sh_cs_name,store.tran_indirect,store.CS_CONTACT,STORE.CS_ADDRESS,
 	                            store.bl_grp,STORE.xsrmc,store.xsrbh,STORE.xsrsh,STORE.mark_no,store.guarantee
                                          from STORE
-                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as g_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME1 ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CM.C_NAME as C_NAME1 FROM DELIVERYSHEET STD , R_COMMODITY_CM CM WHERE STD.ORG_ID = CM.ORG_ID AND STD.CM_CODE = CM.CM_CODE AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CM.DEL_FLAG,'0') = '0' AND CM.CM_CODE IS NOT NULL AND STD.MASTER_ID IS NULL GROUP BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME,STORE_DETAIL_ID,CM.C_NAME) P WHERE ROW_ID <= 4 AND STD.ORG_ID = P.ORG_ID AND STD.STORE_ID = P.STORE_ID) FIST ON FIST.ORG_ID = STORE.ORG_ID AND FIST.STORE_ID = STORE.STORE_ID
-                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as class_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CG.NAME as C_NAME1 FROM DELIVERYSHEET STD , r_commodity_info CI LEFT JOIN P_COMMODITY_CATEGORY CG ON CG.PC_ID = CI.PC_ID AND CG.ORG_ID = CI.ORG_ID WHERE STD.ORG_ID = CI.ORG_ID AND STD.GOODSNO = CI.COMMODITY_NO AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CI.DEL_FLAG,'0') = '0' AND CG.PC_ID IS NOT NULL  AND STD.MASTER_ID IS NULL) P WHERE ROW_ID <= 4 AND STD.ORG_ID = P.ORG_ID AND STD.STORE_ID = P.STORE_ID) FIRST ON FIRST.ORG_ID = STORE.ORG_ID AND FIRST.STORE_ID = STORE.STORE_ID
+                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as g_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CM.C_NAME as C_NAME1 FROM DELIVERYSHEET STD , R_COMMODITY_CM CM WHERE STD.ORG_ID = CM.ORG_ID AND STD.CM_CODE = CM.CM_CODE AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CM.DEL_FLAG,'0') = '0' AND CM.CM_CODE IS NOT NULL AND STD.MASTER_ID IS NULL GROUP BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME,STORE_DETAIL_ID,CM.C_NAME) P WHERE ROW_ID <= 4 AND P.ORG_ID = P.ORG_ID AND P.STORE_ID = P.STORE_ID) FIST ON FIST.ORG_ID = STORE.ORG_ID AND FIST.STORE_ID = STORE.STORE_ID
+                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as class_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CG.NAME as C_NAME1 FROM DELIVERYSHEET STD , r_commodity_info CI LEFT JOIN P_COMMODITY_CATEGORY CG ON CG.PC_ID = CI.PC_ID AND CG.ORG_ID = CI.ORG_ID WHERE STD.ORG_ID = CI.ORG_ID AND STD.GOODSNO = CI.COMMODITY_NO AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CI.DEL_FLAG,'0') = '0' AND CG.PC_ID IS NOT NULL  AND STD.MASTER_ID IS NULL) P WHERE ROW_ID <= 4 AND P.ORG_ID = P.ORG_ID AND P.STORE_ID = P.STORE_ID) FIRST ON FIRST.ORG_ID = STORE.ORG_ID AND FIRST.STORE_ID = STORE.STORE_ID
 
                                         where nvl(STORE.DEL_FLAG,'0')<>'1' and nvl(STORE.COMPLETE,'2')<>'3'
                                            and nvl(STORE.WHS_TYPE,'Z')='Z'
-                                           and nvl(STORE.store_b,'LT' || STORE.WHS_CODE<>'LT')
+                                           and nvl(STORE.store_b,'LT' || STORE.WHS_CODE)<>'LT'
                     ");
 
             v_sql.Append(CreateWhere(Arg_where));
@@ -569,8 +570,8 @@ namespace StoreLogic
                                          from (SELECT STORE_ID, TRUNC(MODIFY_TIME) as statdate
                                          from FEE_d where (DEL_FLAG IS NULL OR DEL_FLAG = '0') AND TRUNC(MODIFY_TIME) = TRUNC(sysdate) GROUP BY STORE_ID, TRUNC(MODIFY_TIME) HAVING COUNT(*) > 0) storefee 
                                          join store on store.store_id=storefee.store_id
-                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as g_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME1 ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CM.C_NAME as C_NAME1 FROM DELIVERYSHEET STD , R_COMMODITY_CM CM WHERE STD.ORG_ID = CM.ORG_ID AND STD.CM_CODE = CM.CM_CODE AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CM.DEL_FLAG,'0') = '0' AND CM.CM_CODE IS NOT NULL AND STD.MASTER_ID IS NULL GROUP BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME,STORE_DETAIL_ID,CM.C_NAME) P WHERE ROW_ID <= 4 AND STD.ORG_ID = P.ORG_ID AND STD.STORE_ID = P.STORE_ID) FIST ON FIST.ORG_ID = STORE.ORG_ID AND FIST.STORE_ID = STORE.STORE_ID
-                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as class_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CG.NAME as C_NAME1 FROM DELIVERYSHEET STD , r_commodity_info CI LEFT JOIN P_COMMODITY_CATEGORY CG ON CG.PC_ID = CI.PC_ID AND CG.ORG_ID = CI.ORG_ID WHERE STD.ORG_ID = CI.ORG_ID AND STD.GOODSNO = CI.COMMODITY_NO AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CI.DEL_FLAG,'0') = '0' AND CG.PC_ID IS NOT NULL  AND STD.MASTER_ID IS NULL) P WHERE ROW_ID <= 4 AND STD.ORG_ID = P.ORG_ID AND STD.STORE_ID = P.STORE_ID) FIRST ON FIRST.ORG_ID = STORE.ORG_ID AND FIRST.STORE_ID = STORE.STORE_ID
+                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as g_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CM.C_NAME as C_NAME1 FROM DELIVERYSHEET STD , R_COMMODITY_CM CM WHERE STD.ORG_ID = CM.ORG_ID AND STD.CM_CODE = CM.CM_CODE AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CM.DEL_FLAG,'0') = '0' AND CM.CM_CODE IS NOT NULL AND STD.MASTER_ID IS NULL GROUP BY STD.ORG_ID, STD.STORE_ID, CM.C_NAME,STORE_DETAIL_ID,CM.C_NAME) P WHERE ROW_ID <= 4 AND P.ORG_ID = P.ORG_ID AND P.STORE_ID = P.STORE_ID) FIST ON FIST.ORG_ID = STORE.ORG_ID AND FIST.STORE_ID = STORE.STORE_ID
+                                        LEFT JOIN (SELECT DISTINCT P.ORG_ID, P.STORE_ID, P.c_name1 as class_name FROM (SELECT ROW_NUMBER() OVER(PARTITION BY STD.ORG_ID, STD.STORE_ID ORDER BY STD.STORE_DETAIL_ID) AS ROW_ID, STD.ORG_ID, STD.STORE_ID, CG.NAME as C_NAME1 FROM DELIVERYSHEET STD , r_commodity_info CI LEFT JOIN P_COMMODITY_CATEGORY CG ON CG.PC_ID = CI.PC_ID AND CG.ORG_ID = CI.ORG_ID WHERE STD.ORG_ID = CI.ORG_ID AND STD.GOODSNO = CI.COMMODITY_NO AND NVL(STD.DEL_FLAG,'0') = '0' AND NVL(CI.DEL_FLAG,'0') = '0' AND CG.PC_ID IS NOT NULL  AND STD.MASTER_ID IS NULL) P WHERE ROW_ID <= 4 AND P.ORG_ID = P.ORG_ID AND P.STORE_ID = P.STORE_ID) FIRST ON FIRST.ORG_ID = STORE.ORG_ID AND FIRST.STORE_ID = STORE.STORE_ID
                                         where nvl(STORE.DEL_FLAG,'0')<>'1' and nvl(STORE.COMPLETE,'2')<>'3'
                                            and nvl(STORE.WHS_TYPE,'Z')='Z'
                                            and nvl(store.approve,0)<>0
@@ -607,7 +608,7 @@ namespace StoreLogic
         public DataTable HisStorageFeeList(string Arg_where)
         {
             StringBuilder v_sql = new StringBuilder();
-            v_sql.Append(@" select  STORE.WHS_CODE as 仓库代码, '' as STORE_B,store_id,'' as in_type, STORE.LINK_NO as 客户单号, STORE.CS as 货主,
+            v_sql.Append(@" select  STORE.WHS_CODE as 仓库代码, '' as STORE_B,store.store_id,'' as in_type, STORE.LINK_NO as 客户单号, STORE.CS as 货主,
                                               STORE.WHS_ADDRESS as 预计进仓库房, STORE.ORDER_NO as 运单号, STORE.BEG_STORE_DATE as 开始进仓日期,
                                               GetCheckSum('CS_HEAD','950D64B55CFC421B8D3D3B0184A704EEAACF6B537FE64051B1FCB4041565C6CB69A873520E484284B105F6269E9DC45D',STORE.CS_NO) as 货主编码,
                                               STORE.IN_STORE_NO as 入仓通知号
@@ -736,9 +737,9 @@ namespace StoreLogic
             }
             mysql.Append(@" order by w.whs_code,wd.layer_no,wd.room_no,wd.cell_no");
             v_table = BaseOp.ReturnDataTable(mysql.ToString());
-            v_table.Columns.Add("STORE_ID", Type.GetType("System.Int64"), "battrack_whscell_rl.org_id=1");
-            v_table.Columns.Add("USER_ID", Type.GetType("System.Int64"), "battrack_whscell_rl.org_id=1");
-            v_table.Columns.Add("ORG_ID", Type.GetType("System.Int64"), "battrack_whscell_rl.org_id=1");
+            v_table.Columns.Add("STORE_ID", Type.GetType("System.Int64"));
+            v_table.Columns.Add("USER_ID", Type.GetType("System.Int64"));
+            v_table.Columns.Add("ORG_ID", Type.GetType("System.Int64"));
             return v_table;
         }
 
@@ -1137,15 +1138,15 @@ namespace StoreLogic
             DataTable v_table = null;
             string v_precode = arg_row["YS_GOODSNO"].ToString();
             string v_sql = @"SELECT store.cs as 货主主面 ,store.store_b as 出仓单号,COMMODITY_DESCP as 货名,store.link_no as 客户单号,b.ORDER_DATE as 出仓日期, 
-                             a.PACK_KIND as 出仓数量,nvl(store.sh_qty,0) as 入仓数量,CONSIGNOR as 出仓客户,TRUCK_NO as 出仓车号,b.order_no as 出运单号
+                             a.PACK_KIND as 出仓数量,nvl(store.sh_qty,0) as 入仓数量,CONSIGNOR as 出仓客户,TRUCK_NO as 出仓车号,b.order_no as 出运单号,a.IN_UNIT_RATE,a.IN_VOLUME_RATE,a.MARK_NO
                              FROM s_storedetail a, STOREACCOUNTS b, store 
                              WHERE a.ACCOUNTS_ID = b.ACCOUNTS_ID(+) AND a.STORE_ID = store.STORE_ID(+) AND 
                              a.ORG_ID = store.ORG_ID(+) AND a.ORG_ID = b.ORG_ID(+) 
                              and STORE_DESCP!='预约单' and YS_GOODSNO='" + v_precode.Replace("'", "''") + "'";
             v_table = BaseOp.ReturnDataTable(v_sql);
-            v_table.Columns.Add("IN_QTY", Type.GetType("System.Decimal"), "Child.入仓数量");
-            v_table.Columns.Add("OUT_QTY", Type.GetType("System.Decimal"), "Child.入仓数量");
-            v_table.Columns.Add("OUT_BRANCHING_QTY", Type.GetType("System.Decimal"), "Child.出仓数量");
+            v_table.Columns.Add("IN_QTY", Type.GetType("System.Decimal"), "入仓数量");
+            v_table.Columns.Add("OUT_QTY", Type.GetType("System.Decimal"), "入仓数量");
+            v_table.Columns.Add("OUT_BRANCHING_QTY", Type.GetType("System.Decimal"), "出仓数量");
             if (v_table.Rows.Count > 0)
             {
                 decimal m_unit_rate = v_table.Rows[0]["IN_UNIT_RATE"] == System.DBNull.Value ? 0 : Convert.ToDecimal(v_table.Rows[0]["IN_UNIT_RATE"]);
@@ -1287,7 +1288,7 @@ namespace StoreLogic
                          " '' as CO_CUSTOM_TYPE,'' as CO_CUSTOM_ADDRESS,'' as CO_CUSTOM_CONTACT,'' as CO_CUSTOM_TEL,'' as VERIFY_STORE_DATE,'' as VERIFY_ORDER_NO,'' as VERIFY_QTY," +
                          " '' as ACTUAL_QTY,'' as ABNORMAL_QTY,'' as END_STORE_DATE,'' as VERIFY_NO,'' as VERIFY_REQUEST,'' as VERIFY_USER,'' as VERIFY_USER_TEL,'' as VERIFY_DATE,'' as REMARK," +
                          " '' as REMARK1,'' as REMARK2,'' as REMARK3,'' as REMARK4,'' as REMARK5,'' as REMARK6,'' as REMARK7,'' as REMARK8,'' as REMARK9,'' as REMARK10,'' as COMPLETE,'' as BURDEN_PLASE," +
-                         " '' as IN_VOLUME,'' as IN_WEIGHT,'' as IN_WEIGHTC,'' as ORDER_TYPE,'' as ORDER_ID,'' as CO_CUSTOMID,1 as IS_CHARGE,'' as COORDER_NO,2 as COORDER_APR,'' as COORDER_USER,'' as COORDER_DATE,'' as COORDER_REMARK,''as COORDER_IS ,'' as CUST_NO ,'' as CZ_ADDRESS ,'' as CZ_CONTACT ,'' as CZ_ISGZ  from store a where rownum<=1");
+                         " '' as IN_VOLUME,'' as IN_WEIGHT,'' as IN_WEIGHTC,'' as ORDER_TYPE,'' as ORDER_ID,'' as CO_CUSTOMID,1 as IS_CHARGE,'' as COORDER_NO,2 as COORDER_APR,'' as COORDER_USER,'' as COORDER_DATE,'' as COORDER_REMARK,''as COORDER_IS ,'' as CUST_NO ,'' as CZ_ADDRESS ,'' as CZ_CONTACT ,'' as CZ_ISGZ,a.CREATE_TIME,a.CREATE_ID,a.CREATE_DEPT,a.CREATE_DEPTID,a.CREATE_USERID,a.APPROVE,a.DEL_FLAG,a.WHS_CODE  from store a where rownum<=1");
             v_sql.Append(";select a.ORG_ID as ORG_ID,'' as STORE_ID,'' as PALLET_NO,a.YS_GOODSNO as SHEET_NO,a.YS_GOODSNO,a.CM_CODE,a.ALL_QTY,a.ALL_WEIGHT,a.ALL_VOLUME,a.MARK_NO,a.COM_REMARK,a.STORE_DETAIL_ID,a.UNIT as UNIT,a.IN_QTY,a.CHECK_QTY,a.PACK_KIND as P_WEIGHT,a.P_BOX " +
                          ",a.IN_UNIT_RATE as IN_NUM,a.REMARK as PRT_POS,a.S_NO,a.LOT_NO,a.YS_DECLARE_NO,a.PASS_NO,a.ENTRUST_CODE,'' as COMMODITY_DESCP,'' as GOODSNO,'' as PACK_CODE from storedetail a where rownum<=1");
             v_sql.Append(";select FeeDSheetID as ORG_ID,'' as STORE_ID,FeeCode from fee_d where rownum<=1");

@@ -1,8 +1,12 @@
 // Part of the SQL Server stand-in: adapts each batch of T-SQL that the classes send to SQLite,
 // and no more than they need. String literals and quoted names are masked first, so that the
 // rewrites below only ever see code; the batch is then split into statements at paren depth 0.
-// Stored procedures are kept in the stand-in's own table StandIn_Procedure and run by
-// substituting the call's arguments into the stored body.
+// Stored procedures and scalar functions are kept in the stand-in's own table StandIn_Procedure:
+// a procedure runs by substituting the call's arguments into the stored body, a function call is
+// replaced by its RETURN expression with the arguments substituted.
+// Oracle forms the outbound bills use: nvl, sysdate, trunc, decode, rownum<=n, the jiekou. and
+// carinfo. schemas, and start with .. connect by prior (a recursive CTE). Approximated: an outer
+// join written with (+) is taken as an inner join, so rows without a match are left out.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -22,10 +26,11 @@ namespace SqlServerStandIn
         {
             List<string> v_literals = new List<string>();
             string v_sql = Mask(arg_sql, v_literals);
-            if (Regex.IsMatch(v_sql, @"^\s*create\s+(proc|procedure)\b", CI))
+            if (Regex.IsMatch(v_sql, @"^\s*create\s+(proc|procedure|function)\b", CI))
             {
                 return Unmask(CreateProcedure(v_sql, v_literals), v_literals);
             }
+            v_sql = Functions(v_sql, arg_conn, v_literals);
             v_sql = Rewrite(v_sql);
             v_sql = IfExists(v_sql);
             StringBuilder v_out = new StringBuilder();
@@ -100,13 +105,18 @@ namespace SqlServerStandIn
         private static string Rewrite(string arg_sql)
         {
             string v_sql = Regex.Replace(arg_sql, @"\bwith\s*\(\s*(nolock|readpast|rowlock)\s*\)|\(\s*(nolock|readpast)\s*\)", " ", CI);
-            v_sql = Regex.Replace(v_sql, @"\b(dbo)\.", "", CI);
+            v_sql = Regex.Replace(v_sql, @"\b(dbo|jiekou|carinfo|whbpro)\.", "", CI);
+            v_sql = Regex.Replace(v_sql, @"\(\s*\+\s*\)", "");
+            v_sql = Regex.Replace(v_sql, @"\btrunc\s*\(", "date(", CI);
+            v_sql = Regex.Replace(v_sql, @"\(\s*select\s+\*\s+from\s+(\w+)\s+start\s+with\s+(.+?)\s+connect\s+by\s+prior\s+(\w+)\s*=\s*(\w+)\s*\)",
+                "(with recursive standin_tree as (select * from $1 where $2 union all select $1.* from $1 join standin_tree on $1.$4 = standin_tree.$3) select * from standin_tree)", CI);
             v_sql = Regex.Replace(v_sql, @"(?<![\w.])(\d+)(?=[A-Za-z_])", "$1 ");
             v_sql = Regex.Replace(v_sql, @"\b(isnull|nvl)\s*\(", "ifnull(", CI);
             v_sql = Regex.Replace(v_sql, @"\bgetdate\s*\(\s*\)|\bsysdate\b", "datetime('now','localtime')", CI);
             v_sql = Regex.Replace(v_sql, "\\s*\\+\\s*(?=\u0001)|(?<=\u0001)\\s*\\+\\s*", "||");
             v_sql = Calls(v_sql, "convert", Convert);
-            v_sql = TopToLimit(v_sql);
+            v_sql = Calls(v_sql, "decode", Decode);
+            v_sql = Calls(v_sql, "left", delegate(List<string> a) { return "substr(" + a[0] + ",1," + a[1] + ")"; });
             v_sql = SelectAliases(v_sql);
             return v_sql;
         }
@@ -146,19 +156,54 @@ namespace SqlServerStandIn
             return "cast(" + arg_args[1] + " as " + v_affinity + ")";
         }
 
+        private static string Decode(List<string> arg_args)
+        {
+            StringBuilder v_case = new StringBuilder("case " + arg_args[0]);
+            for (int i = 1; i + 1 < arg_args.Count; i += 2)
+            {
+                v_case.Append(" when " + arg_args[i] + " then " + arg_args[i + 1]);
+            }
+            if (arg_args.Count % 2 == 0) v_case.Append(" else " + arg_args[arg_args.Count - 1]);
+            return v_case.Append(" end").ToString();
+        }
+
         /// <summary>
-        /// select top n → limit n at the end of that select
+        /// select top n, and Oracle's rownum&lt;=n → limit n at the end of that select
         /// </summary>
         private static string TopToLimit(string arg_sql)
         {
-            Regex v_top = new Regex(@"\bselect\s+(distinct\s+)?top\s*\(?\s*(\d+)\s*\)?\s", CI);
+            Regex v_top = new Regex(@"\bselect\s+(distinct\s+)?top\s*\(?\s*(\d+)\s*\)?\s|\brownum\s*<=\s*(\d+)", CI);
             Match m = v_top.Match(arg_sql);
             while (m.Success)
             {
                 int v_end = ScopeEnd(arg_sql, m.Index);
-                arg_sql = arg_sql.Substring(0, v_end) + " limit " + m.Groups[2].Value + " " + arg_sql.Substring(v_end);
-                arg_sql = arg_sql.Substring(0, m.Index) + "select " + m.Groups[1].Value + arg_sql.Substring(m.Index + m.Length);
+                arg_sql = arg_sql.Substring(0, v_end) + " limit " + m.Groups[2].Value + m.Groups[3].Value + " " + arg_sql.Substring(v_end);
+                arg_sql = arg_sql.Substring(0, m.Index) + (m.Groups[3].Success ? "1=1" : "select " + m.Groups[1].Value) + arg_sql.Substring(m.Index + m.Length);
                 m = v_top.Match(arg_sql);
+            }
+            return arg_sql;
+        }
+
+        /// <summary>
+        /// 标量函数调用换成其 RETURN 表达式
+        /// </summary>
+        private static string Functions(string arg_sql, SqliteConnection arg_conn, List<string> arg_literals)
+        {
+            List<string[]> v_functions = new List<string[]>();
+            using (SqliteCommand v_cmd = arg_conn.CreateCommand())
+            {
+                v_cmd.CommandText = "select name, params, body from StandIn_Procedure where kind='F'";
+                using (SqliteDataReader v_reader = v_cmd.ExecuteReader())
+                {
+                    while (v_reader.Read()) v_functions.Add(new[] { v_reader.GetString(0), v_reader.GetString(1), v_reader.GetString(2) });
+                }
+            }
+            foreach (string[] v_function in v_functions)
+            {
+                arg_sql = Calls(arg_sql, v_function[0], delegate(List<string> a)
+                {
+                    return "(" + Mask(Substitute(v_function[2], v_function[1], a, arg_literals), arg_literals) + ")";
+                });
             }
             return arg_sql;
         }
@@ -219,6 +264,7 @@ namespace SqlServerStandIn
         {
             string v_sql = arg_sql;
             v_sql = Regex.Replace(v_sql, @"^\s*delete\s+(?!from\b)", "delete from ", CI);
+            v_sql = TopToLimit(v_sql);
             v_sql = UpdateFrom(v_sql);
             v_sql = OrderByNames(v_sql);
             Match v_exec = Regex.Match(v_sql, "^\\s*(?:exec(?:ute)?\\s+)?([A-Za-z_#][\\w.#]*|\u0001\\d+\u0001)\\s*(.*)$", CI);
@@ -317,23 +363,29 @@ namespace SqlServerStandIn
 
         private static string CreateProcedure(string arg_sql, List<string> arg_literals)
         {
-            Match m = Regex.Match(arg_sql, "^\\s*create\\s+proc(?:edure)?\\s+(?:dbo\\.)?([\\w#]+|\u0001\\d+\u0001)(.*?)\\bas\\b(.*)$", CI);
-            string v_name = Unmask(m.Groups[1].Value, arg_literals).Trim('"');
+            Match m = Regex.Match(arg_sql, "^\\s*create\\s+(proc|procedure|function)\\s+(?:dbo\\.)?([\\w#]+|\u0001\\d+\u0001)(.*?)\\bas\\b(.*)$", CI);
+            string v_name = Unmask(m.Groups[2].Value, arg_literals).Trim('"');
+            bool v_function = m.Groups[1].Value.ToLowerInvariant() == "function";
             List<string> v_params = new List<string>();
-            foreach (Match p in Regex.Matches(m.Groups[2].Value, @"@\w+"))
+            foreach (Match p in Regex.Matches(Regex.Replace(m.Groups[3].Value, @"\breturns\b.*$", "", CI), @"@\w+"))
             {
                 v_params.Add(p.Value);
             }
-            return "insert or replace into StandIn_Procedure (name, params, body) values ("
-                + Literal("'" + v_name + "'", arg_literals) + "," + Literal("'" + string.Join(",", v_params.ToArray()) + "'", arg_literals) + ","
-                + Literal("'" + Unmask(m.Groups[3].Value, arg_literals).Replace("'", "''") + "'", arg_literals) + ")";
+            string v_body = m.Groups[4].Value;
+            if (v_function)
+            {
+                v_body = Regex.Match(v_body, @"^\s*begin\s+return\s+(.*?)\s*end\s*$", CI).Groups[1].Value;
+            }
+            return "insert or replace into StandIn_Procedure (name, kind, params, body) values ("
+                + Literal("'" + v_name + "'", arg_literals) + ",'" + (v_function ? "F" : "P") + "'," + Literal("'" + string.Join(",", v_params.ToArray()) + "'", arg_literals) + ","
+                + Literal("'" + Unmask(v_body, arg_literals).Replace("'", "''") + "'", arg_literals) + ")";
         }
 
         private static string Procedure(string arg_name, SqliteConnection arg_conn)
         {
             using (SqliteCommand v_cmd = arg_conn.CreateCommand())
             {
-                v_cmd.CommandText = "select params || '|' || body from StandIn_Procedure where name = @name collate nocase";
+                v_cmd.CommandText = "select params || '|' || body from StandIn_Procedure where name = @name collate nocase and kind='P'";
                 v_cmd.Parameters.AddWithValue("@name", arg_name);
                 object v_body = v_cmd.ExecuteScalar();
                 return v_body == null || v_body == DBNull.Value ? null : (string)v_body;
@@ -346,20 +398,27 @@ namespace SqlServerStandIn
         private static string Call(string arg_procedure, string arg_args, SqliteConnection arg_conn, List<string> arg_literals)
         {
             int v_bar = arg_procedure.IndexOf('|');
-            string[] v_params = arg_procedure.Substring(0, v_bar).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            string v_body = arg_procedure.Substring(v_bar + 1);
-            List<string> v_args = SplitTop(arg_args, ',');
-            for (int i = 0; i < v_args.Count; i++)
+            string v_body = Substitute(arg_procedure.Substring(v_bar + 1), arg_procedure.Substring(0, v_bar), SplitTop(arg_args, ','), arg_literals);
+            return Translate(v_body, arg_conn);
+        }
+
+        /// <summary>
+        /// 把参数（按名或按位置）代入过程体或函数体
+        /// </summary>
+        private static string Substitute(string arg_body, string arg_params, List<string> arg_args, List<string> arg_literals)
+        {
+            string[] v_params = arg_params.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < arg_args.Count; i++)
             {
-                string v_arg = Unmask(v_args[i], arg_literals).Trim();
+                string v_arg = Unmask(arg_args[i], arg_literals).Trim();
                 if (v_arg.Length == 0) continue;
                 Match v_named = Regex.Match(v_arg, @"^(@\w+)\s*=\s*(.*)$", CI);
                 string v_param = v_named.Success ? v_named.Groups[1].Value : (i < v_params.Length ? v_params[i] : null);
                 string v_value = v_named.Success ? v_named.Groups[2].Value : v_arg;
                 if (v_param == null) continue;
-                v_body = Regex.Replace(v_body, Regex.Escape(v_param) + @"\b", v_value.Replace("$", "$$"), RegexOptions.IgnoreCase);
+                arg_body = Regex.Replace(arg_body, Regex.Escape(v_param) + @"\b", v_value.Replace("$", "$$"), RegexOptions.IgnoreCase);
             }
-            return Translate(v_body, arg_conn);
+            return arg_body;
         }
         #endregion
 

@@ -39,10 +39,10 @@ namespace SqlServerStandIn
         public override void Open()
         {
             Inner.Open();
-            // the stand-in's own tables: stored procedures, and those of the application server stand-in
+            // the stand-in's own tables: stored procedures and functions, and those of the application server stand-in
             using (SqliteCommand v_cmd = Inner.CreateCommand())
             {
-                v_cmd.CommandText = "create table if not exists StandIn_Procedure (name varchar(128) primary key, params text, body text);" + BaseClient.CallCommonService.StandInTables;
+                v_cmd.CommandText = "create table if not exists StandIn_Procedure (name varchar(128) primary key, kind varchar(1), params text, body text);" + BaseClient.CallCommonService.StandInTables;
                 v_cmd.ExecuteNonQuery();
             }
         }
