@@ -123,7 +123,7 @@ CREATE TABLE BS_UserStoreType (f_userid bigint, F_StoreType varchar(20))
 -- 出入仓单（OparateOutStore）
 CREATE TABLE store (
     ORG_ID varchar(100), CREATE_ID varchar(100), CREATE_NAME varchar(100), CREATE_DEPT varchar(100), CREATE_DEPTID varchar(100),
-    CREATE_USERID varchar(100), CREATE_TIME datetime, APPROVE varchar(100), PRV_ID varchar(100), PRV_TIME datetime,
+    CREATE_USERID varchar(100), CREATE_TIME datetime, APPROVE int, PRV_ID varchar(100), PRV_TIME datetime,
     DEL_FLAG varchar(100), DEL_TIME datetime, STORE_ID bigint NOT NULL PRIMARY KEY, STORE_B varchar(100), WHS_ADDRESS varchar(100),
     WHS_NAME varchar(100), WHS_TYPE varchar(100), YS_ORDER_NO varchar(100), IN_TYPE varchar(100), LINK_NO varchar(100),
     CS varchar(100), CS_TYPE varchar(100), CS_CONTACT varchar(100), CS_NO varchar(100), CS_TEL varchar(100),

@@ -140,8 +140,58 @@ namespace StoreLogic.Tests
             Assert.Equal(12m, Convert.ToDecimal(v_fee.Rows[0]["fee_amt"]));
         }
 
+
         [Fact]
-        public void O5_HisStorageFeeList_and_its_show_list_come_from_the_server()
+        public void O4_lists_show_bills_by_state_within_the_data_range_and_rights()
+        {
+            long v_first = Id(SavedBill("R1"));
+            long v_second = Id(SavedBill("R2"));
+            TestDb.Exec("update store set CS_NO='C01', WHS_CODE='W01', STORE_B='LT01'");
+            TestDb.Exec("update store set BEG_STORE_DATE='2026-01-01', APPROVE='0' where STORE_ID=" + v_first);
+            TestDb.Exec("insert into DELIVERYSHEET (STORE_DETAIL_ID, ORG_ID, STORE_ID, CM_CODE, GOODSNO) values (1, 1, " + v_second + ", 'CM1', 'G1')");
+            TestDb.Exec("insert into R_COMMODITY_CM (ORG_ID, CM_CODE, C_NAME) values (1, 'CM1', 'Tea')");
+            TestDb.Exec("insert into r_commodity_info (ORG_ID, COMMODITY_NO, PC_ID) values (1, 'G1', 5)");
+            TestDb.Exec("insert into P_COMMODITY_CATEGORY (PC_ID, ORG_ID, NAME) values (5, 1, 'Drinks')");
+            BaseOp.Datarang = "0";
+            DataTable v_inform = _out.InformList(" and 1=1");
+            Assert.Single(v_inform.Rows);
+            Assert.Equal(v_second, Convert.ToInt64(v_inform.Rows[0]["STORE_ID"]));
+            Assert.Equal("C01", v_inform.Rows[0]["货主编码"]);
+            Assert.Equal("Tea", v_inform.Rows[0]["商品名称"]);
+            Assert.Equal("Drinks", v_inform.Rows[0]["商品分类"]);
+            Assert.Equal(v_first, Convert.ToInt64(_out.AffirmList("").Rows[0]["STORE_ID"]));
+            DataTable v_all = _out.ReturnList("");
+            Assert.Equal(2, v_all.Rows.Count);
+            Assert.Equal(v_second, Convert.ToInt64(v_all.Rows[0]["STORE_ID"]));
+
+            GetBaseData.UserWhs.Columns.Add("WHS_CODE");
+            GetBaseData.UserWhs.Rows.Add("W01");
+            Assert.Empty(_out.ReturnList("").Rows);
+            TestDb.Exec("insert into SYS_USER_WHS (USER_ID, ORG_ID, WHS_CODE, DEL_FLAG) values (7, 1, 'W01', '0')");
+            Assert.Equal(2, _out.ReturnList("").Rows.Count);
+            BaseOp.Userid = 8;
+            Assert.Empty(_out.InformList("").Rows);
+        }
+
+        [Fact]
+        public void O5_fee_lists_of_today_of_all_bills_and_of_storage_fees()
+        {
+            long v_first = Id(SavedBill("R1"));
+            long v_second = Id(SavedBill("R2"));
+            TestDb.Exec("update store set APPROVE='2', begging=1, CS_NO='C01'");
+            TestDb.Exec("insert into fee_d (PAY_RULE_ID, STORE_ID, FeeCode, DEL_FLAG, MODIFY_TIME) values (1, " + v_first + ", 'CN017', '0', datetime('now','localtime'))");
+            TestDb.Exec("insert into fee_d (PAY_RULE_ID, STORE_ID, FeeCode, DEL_FLAG, MODIFY_TIME) values (2, " + v_second + ", 'CN001', '0', '2020-01-01')");
+            DataTable v_today = _out.StoreFeeList("");
+            Assert.Single(v_today.Rows);
+            Assert.Equal(v_first, Convert.ToInt64(v_today.Rows[0]["STORE_ID"]));
+            Assert.Equal(2, _out.StorageFeeList(" where 1=1").Rows.Count);
+            DataTable v_his = _out.HisStorageFeeList(" where store.ORG_ID=1");
+            Assert.Single(v_his.Rows);
+            Assert.Equal(v_first, Convert.ToInt64(v_his.Rows[0]["store_id"]));
+        }
+
+        [Fact]
+        public void O5_HisStorageFeeList_of_a_customer_and_its_show_list_come_from_the_server()
         {
             TestDb.Exec("insert into StandIn_HisDayWhsPd (csid, bgdate, countday, show, store_no, fee_amt) values (5, '2026-11-01', '30', 0, 'A1', 10)");
             TestDb.Exec("insert into StandIn_HisDayWhsPd (csid, bgdate, countday, show, store_no, fee_amt) values (5, '2026-11-01', '30', 0, 'A2', 20)");
