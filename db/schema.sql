@@ -197,7 +197,7 @@ CREATE TABLE P_COMMODITY_CATEGORY (PC_ID bigint NOT NULL PRIMARY KEY, p_id bigin
 CREATE TABLE bas_warehouse (whs_id bigint NOT NULL PRIMARY KEY, whs_code varchar(20), cs_id bigint)
 CREATE TABLE bas_whs_cell_rl (whs_cell_id bigint NOT NULL PRIMARY KEY, whs_id bigint, org_id bigint, used_flag varchar(1), cell_no varchar(20),
     room_no varchar(20), layer_no varchar(20), p_width decimal(18,4), p_height decimal(18,4), p_long decimal(18,4))
-CREATE TABLE s_storedetail (pre_id bigint NOT NULL PRIMARY KEY, store_id bigint, ORG_ID bigint, track_id bigint, qty decimal(18,4), ACCOUNTS_ID bigint,
+CREATE TABLE s_storedetail (pre_id bigint NOT NULL PRIMARY KEY, store_id bigint, store_b varchar(50), ORG_ID bigint, track_id bigint, qty decimal(18,4), ACCOUNTS_ID bigint,
     YS_GOODSNO varchar(50), PACK_KIND decimal(18,4), COMMODITY_DESCP varchar(200), CONSIGNOR varchar(100), TRUCK_NO varchar(50),
     STORE_DESCP varchar(50), IN_UNIT_RATE decimal(18,4), IN_VOLUME_RATE decimal(18,4), MARK_NO varchar(100))
 CREATE TABLE STOREACCOUNTS (ACCOUNTS_ID bigint NOT NULL PRIMARY KEY, ORG_ID bigint, ORDER_DATE datetime, order_no varchar(50))

@@ -129,6 +129,107 @@ namespace StoreLogic.Tests
             Assert.Equal("L10", TestDb.Value("select LINK_NO from store"));
         }
 
+
+        [Fact]
+        public void O8_SelectPd_lists_free_locations_of_the_owners_warehouse()
+        {
+            TestDb.Exec("insert into bas_warehouse (whs_id, whs_code, cs_id) values (1, 'W01', 5)");
+            TestDb.Exec("insert into bas_whs_cell_rl (whs_cell_id, whs_id, org_id, used_flag, cell_no, room_no, layer_no, p_width, p_height, p_long) values (1, 1, 1, '0', 'C1', 'R1', 'L1', 1, 2, 3)");
+            TestDb.Exec("insert into bas_whs_cell_rl (whs_cell_id, whs_id, org_id, used_flag, cell_no, room_no, layer_no, p_width, p_height, p_long) values (2, 1, 1, '0', 'C2', 'R1', 'L1', 1, 2, 3)");
+            TestDb.Exec("insert into bas_whs_cell_rl (whs_cell_id, whs_id, org_id, used_flag, cell_no, room_no, layer_no) values (3, 1, 1, '1', 'C3', 'R1', 'L1')");
+            DataTable v_free = _out.SelectPd("W01", "", "", 5);
+            Assert.Equal(2, v_free.Rows.Count);
+            Assert.Equal("C1-R1-L1-1-2-3", v_free.Rows[0]["places"]);
+            Assert.True(v_free.Columns.Contains("STORE_ID"));
+            Assert.Equal("C2", _out.SelectPd("W01", "3", "C2", 5).Rows[0]["cell_no"]);
+            Assert.Empty(_out.SelectPd("W01", "2", "R9", 5).Rows);
+        }
+
+        [Fact]
+        public void O10_lines_from_stock_one_bill_one_row_per_track()
+        {
+            DataSet v_stock = SavedBill("R1");
+            DataTable v_stocklines = _out.RetrieveRow(Id(v_stock)).Tables[1];
+            v_stocklines.Rows[0]["MARK_NO"] = "M1";
+            v_stocklines.Rows[0]["IN_UNIT_RATE"] = 2.5m;
+            DataSet v_set = _out.AddRow("2");
+            DataTable v_lines = v_set.Tables[1];
+            DataRow v_current = v_lines.NewRow();
+            v_current["STORE_ID"] = v_set.Tables[0].Rows[0]["STORE_ID"];
+            v_current["PRE_ID"] = BaseOp.GetTableId("storedetail");
+            v_lines.Rows.Add(v_current);
+            Assert.Equal(2, _out.AddOutPd(v_lines, v_current, 1, v_stocklines.Select()));
+            Assert.Equal(2, v_lines.Rows.Count);
+            Assert.Equal("M1", v_current["MARK_NO"]);
+            Assert.Equal(2.5m, Convert.ToDecimal(v_current["IN_UNIT_RATE"]));
+            Assert.Equal(DBNull.Value, v_current["IN_QTY"]);
+            v_current["TRACK_ID"] = v_stocklines.Rows[0]["TRACK_ID"];
+            Assert.Equal(0, _out.AddOutPd(v_lines, v_current, 1, new[] { v_stocklines.Rows[0] }));
+            Assert.Equal("", v_current["TRACK_ID"]);
+
+            _out.AddOutPd(v_lines, 99, v_stocklines.Select());
+            Assert.Equal(4, v_lines.Rows.Count);
+            Assert.Equal("99", v_lines.Rows[3]["STORE_ID"].ToString());
+        }
+
+        [Fact]
+        public void O11_SelectPdList_finds_each_kind_of_count_difference()
+        {
+            long v_id = Id(SavedBill("R1"));
+            TestDb.Exec("update store set STORE_B='B1'");
+            TestDb.Exec("insert into s_storedetail (pre_id, store_id, track_id, qty) values (1, " + v_id + ", 501, 3)");
+            TestDb.Exec("insert into s_storedetail (pre_id, store_id, track_id, qty) values (2, " + v_id + ", -1, 2)");
+            TestDb.Exec("insert into s_storedetail (pre_id, store_id, track_id, qty) values (3, " + v_id + ", 502, 0)");
+            TestDb.Exec("insert into r_battrack_storage (track_id, pre_type, whs_name, c_cell_no, c_lot_no) values (501, 2, 'W01', 'C1', 'L1')");
+            TestDb.Exec("update s_storedetail set store_b='B1'");
+            DataTable v_more = _out.SelectPdList(" and 1=1", "多1单库存");
+            Assert.Equal(2, v_more.Rows.Count);
+            DataRow v_first = v_more.Select("pre_id=1")[0];
+            Assert.Equal("B1盘库实物", v_first["track_name"]);
+            Assert.Equal("B1", v_first["snofrom"]);
+            Assert.Equal("W01-C1", v_first["places"]);
+            Assert.Equal(2L, Convert.ToInt64(_out.SelectPdList("", "1单多库存").Rows[0]["pre_id"]));
+            Assert.Single(_out.SelectPdList("", "盘点差异").Rows);
+        }
+
+        [Fact]
+        public void O12_print_data_by_procedures_and_the_report_table()
+        {
+            long v_id = Id(SavedBill("R1"));
+            TestDb.Exec("insert into sd_pallet (pallet_id, store_id, pallet_no) values (1, " + v_id + ", 'P1')");
+            DataSet v_bill = _out.BillPrint(v_id);
+            Assert.Equal("R1", v_bill.Tables[0].Rows[0]["REMARK"]);
+            Assert.Equal(2, v_bill.Tables[1].Rows.Count);
+            _out.BillPrint(v_id.ToString(), "OutBill");
+            DataSet v_printed = new DataSet();
+            v_printed.ReadXml(System.IO.Path.Combine(TestDb.Dir, "OutBill.xml"));
+            Assert.Equal(2, v_printed.Tables[1].Rows.Count);
+            _out.SplitPrint(v_id.ToString(), "Split");
+            v_printed = new DataSet();
+            v_printed.ReadXml(System.IO.Path.Combine(TestDb.Dir, "Split.xml"));
+            Assert.Equal("P1", v_printed.Tables[1].Rows[0]["pallet_no"]);
+
+            BaseOp.BillReport.Columns.Add("BILLREPORT_ID", typeof(int));
+            BaseOp.BillReport.Columns.Add("BILLREPORT_TYPE");
+            BaseOp.BillReport.Columns.Add("BILLREPORT_SQL");
+            BaseOp.BillReport.Rows.Add(4, "r_sto", "select REMARK from store where STORE_ID=@sv_id");
+            Assert.Equal("R1", _out.BillPrint(v_id, 4).Tables[0].Rows[0]["REMARK"]);
+            Assert.Null(_out.BillPrint(v_id, 5));
+            Assert.Equal(2, _out.WorksheetPrint(v_id).Tables[0].Rows.Count);
+            Assert.Equal("501", _out.WhsWorkPrint(v_id).Tables[0].Rows[0]["TRACK_ID"].ToString());
+        }
+
+        [Fact]
+        public void O14_FeeRefered_marks_the_bill_or_clears_the_storage_source()
+        {
+            long v_id = Id(SavedBill("R1"));
+            TestDb.Exec("insert into storage (store_id, source_sn) values (" + v_id + ", 'S1')");
+            Assert.Equal(1, _out.FeeRefered(v_id, "是"));
+            Assert.Equal("1", TestDb.Value("select FEE_REFERED from store"));
+            Assert.Equal(1, _out.FeeRefered(v_id, "否"));
+            Assert.Equal("", TestDb.Value("select source_sn from storage"));
+        }
+
         [Fact]
         public void O13_SendReport_is_recorded_and_StatFee_answers_from_the_server()
         {
@@ -210,6 +311,23 @@ namespace StoreLogic.Tests
             Assert.Equal(7.5, _out.StorageQty(501L));
             Assert.Equal(3.5, _out.AffirmQty("3"));
             Assert.Equal(0, _out.AffirmQty("4"));
+
+            TestDb.Exec("insert into STOREACCOUNTS (ACCOUNTS_ID, ORG_ID, ORDER_DATE, order_no) values (1, 1, '2026-12-01', 'O1')");
+            TestDb.Exec("insert into store (STORE_ID, ORG_ID, CS, STORE_B, SH_QTY) values (1, 1, 'ACME', 'B1', 10)");
+            TestDb.Exec("insert into s_storedetail (pre_id, store_id, ORG_ID, ACCOUNTS_ID, YS_GOODSNO, PACK_KIND, STORE_DESCP, IN_UNIT_RATE, MARK_NO) values (1, 1, 1, 1, 'Y1', 4, '出仓', 2, 'M1')");
+            DataTable v_lines = new DataTable();
+            foreach (string v_name in new[] { "YS_GOODSNO", "MARK_NO", "IN_QTY", "IN_UNIT_RATE", "IN_VOLUME_RATE", "OUT_QTY", "OUT_BRANCHING_QTY" })
+            {
+                v_lines.Columns.Add(v_name);
+            }
+            DataRow v_row = v_lines.Rows.Add("Y1");
+            _out.StorageQty(v_row);
+            Assert.Equal("M1", v_row["MARK_NO"]);
+            Assert.Equal("10.0000", v_row["IN_QTY"]);
+            Assert.Equal("4.00", v_row["OUT_BRANCHING_QTY"]);
+            v_row["YS_GOODSNO"] = "Y2";
+            _out.StorageQty(v_row);
+            Assert.Equal("0", v_row["IN_QTY"]);
         }
 
         [Fact]
