@@ -154,7 +154,7 @@ CREATE TABLE store (
     tran_indirect varchar(50), burden_plase varchar(100), factory_no varchar(50), mark_no varchar(100), begging int, FEE_REFERED varchar(1),
     fee_uname varchar(50), beg_type varchar(20), ys_carryno varchar(50), ys_cs varchar(100), in_traffic_no varchar(50), shiptime varchar(20))
 CREATE TABLE storedetail (
-    STORE_ID bigint, ORDER_NO varchar(100), ORDERS_NO varchar(100), PRE_ID bigint NOT NULL PRIMARY KEY, YS_GOODSNO varchar(100),
+    STORE_ID bigint, ORDER_NO varchar(100), ORDERS_NO varchar(100), PRE_ID bigint, YS_GOODSNO varchar(100),
     GOODSNO varchar(100), CARGO_DESCRIPTION varchar(100), CUR_CODE varchar(100), PACK_KIND varchar(100), IN_QTY decimal(18,4),
     IN_NET_WEIGHT decimal(18,4), IN_GROSS_WEIGHT decimal(18,4), IN_VOLUME decimal(18,4), IN_LONG decimal(18,4),
     IN_WIDTH decimal(18,4), IN_HIGH decimal(18,4), IN_UNIT_RATE decimal(18,4), IN_VOLUME_RATE decimal(18,4),
@@ -165,7 +165,7 @@ CREATE TABLE storedetail (
     LOT_NO varchar(100), WORK_REQ varchar(100), P_BOX varchar(100), UNIT varchar(100), PRODUCT_RECORD varchar(100),
     MODIFY_TIME varchar(100), ISCREATEQR varchar(100), ISPRINTLABLE varchar(100), CM_CODE varchar(100), INVOICENOS varchar(100),
     JY_REQ varchar(100), TRACK_ID varchar(100), GOODSNO_DESCP varchar(100), JY_REQ_DESCP varchar(100), UNBINDQTY decimal(18,4),
-    PRO_CODE varchar(100), SUP_NO varchar(100), STORAGE_CONTRACT_DETAIL_ID bigint, STORE_DETAIL_ID bigint, pre_type varchar(10), PAY_RULE_ID varchar(20), commodity_descp varchar(200), spec varchar(100),
+    PRO_CODE varchar(100), SUP_NO varchar(100), STORAGE_CONTRACT_DETAIL_ID bigint, STORE_DETAIL_ID bigint, ORG_ID bigint, pre_type varchar(10), PAY_RULE_ID varchar(20), commodity_descp varchar(200), spec varchar(100),
     WHS_LONG decimal(18,4), WHS_WIDTH decimal(18,4), WHS_HIGH decimal(18,4), remark7 varchar(100), remark2 varchar(100), pallet_no varchar(50),
     PALLET_ID bigint, ALL_QTY decimal(18,4), ALL_WEIGHT decimal(18,4), ALL_VOLUME decimal(18,4), CHECK_QTY decimal(18,4), REMARK varchar(200),
     S_NO varchar(50), YS_DECLARE_NO varchar(50), PASS_NO varchar(50), ENTRUST_CODE varchar(50))

@@ -330,6 +330,102 @@ namespace StoreLogic.Tests
             Assert.Equal("0", v_row["IN_QTY"]);
         }
 
+
+        [Fact]
+        public void O16_Export_fills_the_template_and_ReturnDataSet_reads_either_layout()
+        {
+            long v_id = Id(SavedBill("R1"));
+            TestDb.Exec("update store set CS_NO='C01', WHS_CODE='W01', beg_type='B', ys_carryno='P01'");
+            TestDb.Exec("update storedetail set commodity_descp='Tea', p_box=2, pack_kind=500, remark2='1', GOODSNO='G1', YS_GOODSNO='G1'");
+            TestDb.Exec("insert into BASECOLLECT (c_no, c_name) values ('B', 'Truck')");
+            TestDb.Exec("insert into partner (cs_id, cs_no, cs) values (1, 'P01', 'Loaders')");
+            TestDb.Exec("insert into r_commodity_info (ORG_ID, COMMODITY_NO, PC_ID, c_name) values (1, 'G1', 102, 'Green tea')");
+            TestDb.Exec("insert into P_COMMODITY_CATEGORY (PC_ID, p_id, NAME) values (101, 0, 'Food')");
+            TestDb.Exec("insert into P_COMMODITY_CATEGORY (PC_ID, p_id, NAME) values (102, 101, 'Drinks')");
+            TestDb.Exec("insert into P_COMMODITY_CATEGORY (PC_ID, p_id, NAME) values (103, 0, 'Other')");
+            DataSet v_gift = _out.ReturnDataSet(v_id, "礼多", "礼多");
+            Assert.Equal("Truck", v_gift.Tables[0].Rows[0]["方式"]);
+            Assert.Equal("Loaders", v_gift.Tables[0].Rows[0]["装卸组"]);
+            Assert.Equal(2, v_gift.Tables[1].Rows.Count);
+            Assert.Equal("是", v_gift.Tables[1].Rows[0]["危险品属性"]);
+            Assert.Equal("Drinks", v_gift.Tables[1].Rows[0]["商品类型"]);
+            DataSet v_plain = _out.ReturnDataSet(v_id, "", "");
+            Assert.Equal("Gr", v_plain.Tables[1].Rows[0]["PACN_CODE"]);
+            Assert.Equal(1000m, Convert.ToDecimal(v_plain.Tables[1].Rows[0]["货量"]));
+
+            string v_store = System.IO.Path.Combine(TestDb.Dir, "files", "Export", "1ExportTemplate");
+            System.IO.Directory.CreateDirectory(v_store);
+            using (System.IO.FileStream v_stream = System.IO.File.Create(System.IO.Path.Combine(v_store, "9.xls")))
+            {
+                new NPOI.HSSF.UserModel.HSSFWorkbook().Write(v_stream);
+            }
+            MessageAnswer.Next(System.Windows.Forms.DialogResult.No);
+            _out.Export(v_id, 9, ";", "out");
+            Assert.True(MessageAnswer.Answered);
+            using (System.IO.FileStream v_stream = System.IO.File.OpenRead(TestDb.Dir + "\\Export\\out.zip"))
+            {
+                NPOI.HSSF.UserModel.HSSFWorkbook v_book = new NPOI.HSSF.UserModel.HSSFWorkbook(v_stream);
+                Assert.Equal("装柜地点", v_book.GetSheetAt(0).GetRow(0).GetCell(0).StringCellValue);
+                Assert.Equal("W01", v_book.GetSheetAt(0).GetRow(1).GetCell(0).StringCellValue);
+                Assert.Equal(2, v_book.GetSheetAt(1).LastRowNum);
+            }
+        }
+
+        [Fact]
+        public void O17_split_bill_is_created_saved_and_read_back_with_its_pallets()
+        {
+            DataSet v_set = _out.AddSplitRow("3");
+            DataRow v_head = v_set.Tables[0].Rows[0];
+            Assert.Equal("wang", v_head["CREATE_ID"]);
+            v_head["REMARK"] = "split";
+            long v_id = Convert.ToInt64(v_head["STORE_ID"]);
+            for (int i = 1; i <= 2; i++)
+            {
+                DataRow v_line = v_set.Tables[1].NewRow();
+                v_line["STORE_ID"] = v_id;
+                v_line["YS_GOODSNO"] = "G" + i;
+                v_set.Tables[1].Rows.Add(v_line);
+            }
+            DataRow v_pallet = v_set.Tables[4].NewRow();
+            v_pallet["pallet_id"] = 1;
+            v_pallet["store_id"] = v_id;
+            v_set.Tables[4].Rows.Add(v_pallet);
+            Assert.Equal(4, _out.SaveSplitData(v_set));
+            Assert.Equal("1", TestDb.Value("select count(*) from StandIn_Request where service='UpdateStorage'"));
+            DataSet v_row = _out.RetrieveSplitRow(v_id);
+            Assert.Equal(5, v_row.Tables.Count);
+            Assert.Equal("split", v_row.Tables[0].Rows[0]["REMARK"]);
+            Assert.Equal(2, v_row.Tables[1].Rows.Count);
+            Assert.Single(v_row.Tables[4].Rows);
+        }
+
+        [Fact]
+        public void O18_deposit_rent_is_created_saved_and_read_back()
+        {
+            DataSet v_set = _out.AddWhsDayhFee();
+            Assert.Equal(3, v_set.Tables.Count);
+            DataRow v_head = v_set.Tables[0].NewRow();
+            v_head["STORE_ID"] = 40;
+            v_head["ORG_ID"] = 1;
+            v_head["CO_CUSTOMID"] = 2;
+            v_set.Tables[0].Rows.Add(v_head);
+            DataRow v_fee = v_set.Tables[1].NewRow();
+            v_fee["PAY_RULE_ID"] = 1;
+            v_fee["STORE_ID"] = 40;
+            v_fee["ORG_ID"] = 1;
+            v_set.Tables[1].Rows.Add(v_fee);
+            DataRow v_stock = v_set.Tables[2].NewRow();
+            v_stock["STORE_ID"] = 40;
+            v_set.Tables[2].Rows.Add(v_stock);
+            Assert.Equal(3, _out.SaveWhsDayhFee(v_set));
+            TestDb.Exec("update fee_stockage set org_id=1, T_ID=9");
+            TestDb.Exec("insert into partner (cs_id, cs_no, cs) values (2, 'P02', 'Customs Co')");
+            DataSet v_row = _out.RetrieveWhsDayhFee("T_ID=9");
+            Assert.Single(v_row.Tables[0].Rows);
+            Assert.Equal("Customs Co", v_row.Tables[1].Rows[0]["CO_CUSTOM"]);
+            Assert.Empty(_out.RetrieveWhsDayhFee("T_ID=8").Tables[1].Rows);
+        }
+
         [Fact]
         public void O19_billing_plan_change_updates_quantities_and_finds_the_first_day()
         {
