@@ -9,7 +9,7 @@ CREATE TABLE Sys_Para (para_name varchar(50) NOT NULL PRIMARY KEY, para_value va
 -- 组织、部门、用户
 CREATE TABLE tb_Comp (comp_id bigint NOT NULL PRIMARY KEY, comp_code varchar(20), comp_name varchar(100))
 CREATE TABLE tb_dept (dept_id varchar(50) NOT NULL PRIMARY KEY, dept_code varchar(20), dept_name varchar(100))
-CREATE TABLE Tb_Muserinfo (u_code varchar(50) NOT NULL PRIMARY KEY, u_name varchar(50))
+CREATE TABLE Tb_Muserinfo (u_code varchar(50) NOT NULL PRIMARY KEY, u_name varchar(50), tid bigint)
 
 -- 移库单
 CREATE TABLE Tb_Whs_StoMove_M (
@@ -42,7 +42,44 @@ CREATE TABLE View_OutPlan (
     owncode varchar(50), ownname varchar(100), dept varchar(50), dept_name varchar(100), bagep5 varchar(50), peiba varchar(50))
 
 -- 库存
-CREATE TABLE StorageData (stotid bigint NOT NULL PRIMARY KEY, trackid bigint, lockreason int)
+CREATE TABLE StorageData (stotid bigint NOT NULL PRIMARY KEY, trackid bigint, gwbatcode varchar(50), stockvol decimal(18,4), stocknetweight decimal(18,4), matid bigint,
+    lockcause varchar(50), lockreason int, batch varchar(50), batbak varchar(50), bdate datetime, MatStatus varchar(20), whsid bigint, size varchar(50),
+    realqty decimal(18,4), channelid bigint, swhsid bigint, locationid bigint, shelflife int, expireday datetime, ownid bigint, currencyid varchar(20),
+    dept varchar(50), deptid bigint, scompid bigint, tcompid bigint, stockdate datetime, contractid bigint, ttype bigint, tid bigint, tbillid bigint,
+    tbillno varchar(50), tbilltable varchar(50), worknotn varchar(50), storagetime datetime, commt varchar(200), createid bigint, moditime datetime,
+    userid bigint, ts varchar(50), ss varchar(50), codeid bigint, GoodsMoreStorageSw int, Stock_type_tid bigint)
+-- 历史库存（导出时的库存）
+CREATE TABLE History_Storage (stotid bigint NOT NULL PRIMARY KEY, trackid bigint, gwbatcode varchar(50), stockvol decimal(18,4), stocknetweight decimal(18,4), matid bigint,
+    lockcause varchar(50), lockreason int, batch varchar(50), batbak varchar(50), bdate datetime, MatStatus varchar(20), whsid bigint, size varchar(50),
+    realqty decimal(18,4), channelid bigint, swhsid bigint, locationid bigint, shelflife int, expireday datetime, ownid bigint, currencyid varchar(20),
+    dept varchar(50), deptid bigint, scompid bigint, tcompid bigint, stockdate datetime, contractid bigint, ttype bigint, tid bigint, tbillid bigint,
+    tbillno varchar(50), tbilltable varchar(50), worknotn varchar(50), storagetime datetime, commt varchar(200), createid bigint, moditime datetime,
+    userid bigint, ts varchar(50), ss varchar(50), codeid bigint, GoodsMoreStorageSw int, Stock_type_tid bigint, storetime datetime, exporttime datetime)
+-- 库存单据
+CREATE TABLE Tb_Whs_Storage (Tid bigint NOT NULL PRIMARY KEY, StockVol decimal(18,4), StockNetWeight decimal(18,4), RealQty decimal(18,4), MatStatus varchar(20),
+    Whsid bigint, Channelid bigint, locationid bigint, ownid bigint, currencyid varchar(20), Dept varchar(50), Deptid bigint, scompid bigint,
+    contractid bigint, CreateID bigint, TType bigint, TBillTable varchar(50), GoodsMoreStorageSw int, Stock_type_tid bigint)
+-- 代码表
+CREATE TABLE Tb_CodeSinge (tid varchar(20) NOT NULL PRIMARY KEY, Code varchar(50), Name varchar(100), whs_class varchar(50), assemblycode varchar(20),
+    cust_code varchar(50), cust_name varchar(100))
+CREATE TABLE Tb_SysDict (TypeCode varchar(20), Name varchar(100), MnemonCode varchar(20))
+CREATE TABLE Tb_Whs_Info (tid bigint NOT NULL PRIMARY KEY, whs_Code varchar(20), whs_Name varchar(100))
+CREATE TABLE Tb_CodeBoth (tid bigint NOT NULL PRIMARY KEY, bothtable bigint, both_Code_Name varchar(50), both_Text_Name varchar(100), Code varchar(50), Name varchar(100))
+CREATE TABLE Tb_Whs_Cargo_Allo (tid bigint NOT NULL PRIMARY KEY, whs_caname varchar(50))
+CREATE TABLE Tb_Ddl_Type (Tid bigint NOT NULL PRIMARY KEY, TypeCode varchar(20), TypeName varchar(50))
+-- 库存权限、合计列设置
+CREATE TABLE Tb_Whs_CS (WHS_Tid bigint, whs_csType varchar(1), whs_csUserOrRole varchar(1), whs_csUserOrRoleID varchar(20))
+CREATE TABLE Tb_stocktype_CS (Stock_type_tid bigint, Stock_type_csUserOrRole varchar(1), Stock_type_csUserOrRoleID varchar(20))
+CREATE TABLE _tb_HZ (HZ_Type1 int, HZ_Type2 bigint, HZ_ColCode varchar(100), Sortid int)
+-- 费用（OparateFee）
+CREATE TABLE cs_feelist (feeid varchar(20), feename varchar(50), orgid bigint, csid bigint, feetype varchar(10), mdy_by varchar(50), mdy_dt datetime,
+    addrate_id varchar(20), othshow varchar(20))
+CREATE TABLE store_fee (sfeeid bigint NOT NULL PRIMARY KEY, feeid varchar(20), deleteflag int, feetype varchar(10), start_dt decimal(18,0), end_dt varchar(20),
+    lst_dt decimal(18,0), fee_amt decimal(18,2), fee_no_paid_amt decimal(18,2), fee_actual_amt decimal(18,2), opby varchar(20), opdate varchar(50),
+    mdy_by varchar(50), mdy_dt datetime, storeid bigint, min_amt varchar(20), lst_amt decimal(18,2), lst_unit varchar(20), paid_amt decimal(18,2),
+    status varchar(10), shouldpaydate varchar(20), shouldpaydate2 varchar(20), pay_period varchar(20), billseq int, orgid bigint, ZkZkkece varchar(20),
+    ZkMoney decimal(18,2), by_check_value varchar(10), by_check_value2 varchar(10), is_export varchar(10), syncronizedate varchar(20))
+CREATE TABLE W_storeCurrent (StoreID bigint NOT NULL PRIMARY KEY, pro_storestatus varchar(10))
 
 -- 入库单表头（OparateInStore）
 CREATE TABLE WMS_St_StoreDetail (

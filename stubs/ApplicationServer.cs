@@ -17,7 +17,8 @@ namespace BaseClient
         /// </summary>
         internal const string StandInTables =
             "create table if not exists StandIn_Request (service varchar(50), arg varchar(200));" +
-            "create table if not exists StandIn_FeeAmt (csid bigint, storeid bigint, feetype varchar(20), feeid varchar(20), fee_amt decimal(18,2));" +
+            "create table if not exists StandIn_FeeAmt (csid bigint, storeid bigint, feetype varchar(20), feeid varchar(20), fee_amt decimal(18,2), fee_actual_amt decimal(18,2)," +
+            " start_dt decimal(18,0), end_dt varchar(20), lst_dt decimal(18,0), lst_amt decimal(18,2), min_amt varchar(20), pay_period varchar(20), shouldpaydate varchar(20), shouldpaydate2 varchar(20), lst_unit varchar(20));" +
             "create table if not exists StandIn_HisDayWhsPd (csid int, bgdate varchar(20), countday varchar(20), show int, store_no varchar(50), fee_amt decimal(18,2));" +
             "create table if not exists StandIn_StatFee (csno varchar(50), fee_name varchar(50), fee_amt decimal(18,2));";
 
@@ -39,7 +40,7 @@ namespace BaseClient
 
         public DataSet GetFeeAmt(long arg_csid, long arg_storeid, string arg_feetype, string arg_feeid)
         {
-            return BaseOp.ReturnDataSet("select fee_amt from StandIn_FeeAmt where csid=" + arg_csid + " and storeid=" + arg_storeid
+            return BaseOp.ReturnDataSet("select fee_amt, fee_actual_amt, start_dt, end_dt, lst_dt, lst_amt, min_amt, pay_period, shouldpaydate, shouldpaydate2, lst_unit from StandIn_FeeAmt where csid=" + arg_csid + " and storeid=" + arg_storeid
                 + " and feetype='" + arg_feetype.Replace("'", "''") + "' and feeid='" + arg_feeid.Replace("'", "''") + "'");
         }
 

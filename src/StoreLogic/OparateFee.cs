@@ -68,9 +68,9 @@ namespace StoreLogic
                                 newrow["deleteflag"] = 0;
                                 newrow["feetype"] = feetype;
 
-                                newrow["billseq"] = CheckSeq.Rows[0]["billseq"];
+                                newrow["billseq"] = CheckSeq.Rows[0]["ProSEQ"];
                                 newrow["orgid"] = BaseClient.BaseOp.Orgid;
-                                newrow["fee_actual_amt"] = CheckSeq.Rows[0]["fee_actual_amt"];
+                                newrow["fee_actual_amt"] = fee0.Rows[0]["fee_actual_amt"];
 
                                 newrow["status"] = "0";
                                 newrow["ZkMoney"] = "0";

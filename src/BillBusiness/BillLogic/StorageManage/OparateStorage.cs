@@ -17,23 +17,23 @@ namespace StoreLogic
             switch (BaseOp.Datarang)
             {
                 case "自己":
-                    arg_Bill.Append(" and StoBill.CreateID=" + BaseOp.Userid.ToString());
+                    arg_Bill.Append(" and CreateID=" + BaseOp.Userid.ToString());
                     break;
                 case "本部门":
-                    arg_Bill.Append(" and StoBill.Dept=" + BaseOp.Orgid.ToString());
+                    arg_Bill.Append(" and Dept=" + BaseOp.Orgid.ToString());
                     break;
                 case "下属部门":
-                    arg_Bill.Append(" and StoBill.Dept=" + BaseOp.Orgid.ToString());
+                    arg_Bill.Append(" and Dept=" + BaseOp.Orgid.ToString());
                     break;
                 case "整个企业":
-                    arg_Bill.Append(" and StoBill.Deptid=" + BaseOp.Deptid);
+                    arg_Bill.Append(" and Deptid=" + BaseOp.Deptid);
                     break;
                 default:
                     break;
             }
             if (GetBaseData.UserCs.Rows.Count > 0)
             {
-                arg_Bill.Append(" and (StoBill.whsid in(");
+                arg_Bill.Append(" and (whsid in(");
                 arg_Bill.Append("Select CS.WHS_Tid");
                 arg_Bill.Append(" From dbo.Tb_Whs_CS CS ");
                 arg_Bill.Append(" Where CS.whs_csType='C'");
@@ -45,7 +45,7 @@ namespace StoreLogic
 
             if (GetBaseData.UserWhs.Rows.Count > 0)
             {
-                arg_Bill.Append(" and (StoBill.whsid in(");
+                arg_Bill.Append(" and (whsid in(");
                 arg_Bill.Append("Select CS.WHS_Tid");
                 arg_Bill.Append(" From dbo.Tb_Whs_CS CS ");
                 arg_Bill.Append(" Where CS.whs_csType='R'");
@@ -58,7 +58,7 @@ namespace StoreLogic
             if (GetBaseData.UserStoretype.Rows.Count > 0)
             {
                 arg_Bill.Append(" and Stock_type_tid in(");
-                arg_Bill.Append("select Storetid from ( ");
+                arg_Bill.Append("select Stock_type_tid from ( ");
                 arg_Bill.Append(" Select CS.Stock_type_tid");
                 arg_Bill.Append(" From Tb_stocktype_CS CS ");
                 arg_Bill.Append(" Where CS.Stock_type_csUserOrRole='Y'");
@@ -80,7 +80,7 @@ namespace StoreLogic
             string StorageAmt = BaseOp.ReadIniData("BUSINESS", "StockAmt", "");
             System.Text.StringBuilder b = new System.Text.StringBuilder(
                 @"SELECT sto.stotid, stockcode.code AS stockcodecode, stockcode.name AS stockcodename
-          , stockbarcode.code AS stockbarcodecode, stockbarcode.name AS stockbarcodename, sto.gwbatcode
+          , stockcode.code AS stockbarcodecode, stockcode.name AS stockbarcodename, sto.gwbatcode
           , sto.stockvol, sto.stocknetweight, sto.matid,sto.lockcause,sto.lockreason
           , sto2.Code AS matidcode, sto2.Name AS matidname, sto.batch, sto.batbak, sto.bdate
           , sto3.Name AS matStatus, sto.whsid, wms.whs_Code AS whsidcode, wms.whs_Name AS whsidname
@@ -119,7 +119,7 @@ WHERE (sto.tbilltable <> '（年初库存）') AND 1=1  AND sto.storagetime IS N
                 b.Append(" AND sto.GoodsMoreStorageSw=1  ");
             }
             b.Append(CreateWhere(Arg_where));
-            b.Append(" order by stockcode.tid desc,stockbarcode.tid desc,sto2.tid desc,sto.batch desc,sto.bdate desc,sto.codeid,sto.stotid ");
+            b.Append(" order by stockcode.tid desc,stockcode.tid desc,sto2.tid desc,sto.batch desc,sto.bdate desc,sto.codeid,sto.stotid ");
             return BaseOp.ReturnDataTable(b.ToString());
         }
 
@@ -136,7 +136,7 @@ WHERE (sto.tbilltable <> '（年初库存）') AND 1=1  AND sto.storagetime IS N
             System.Text.StringBuilder b = new System.Text.StringBuilder();
             b.Append(
                 @"SELECT sto.stotid, stockcode.code AS stockcodecode, stockcode.name AS stockcodename
-          , stockbarcode.code AS stockbarcodecode, stockbarcode.name AS stockbarcodename, sto.gwbatcode
+          , stockcode.code AS stockbarcodecode, stockcode.name AS stockbarcodename, sto.gwbatcode
           , sto.stockvol, sto.stocknetweight, sto.matid,sto.lockcause,sto.lockreason
           , sto2.Code AS matidcode, sto2.Name AS matidname, sto.batch, sto.batbak, sto.bdate
           , sto3.Name AS matStatus, sto.whsid, wms.whs_Code AS whsidcode, wms.whs_Name AS whsidname
@@ -168,7 +168,7 @@ INNER JOIN dbo.Tb_CodeBoth AS sto11 ON sto.contractid = sto11.tid
 INNER JOIN dbo.Tb_Ddl_Type AS sto13 ON sto.ttype = sto13.Tid 
 LEFT OUTER JOIN dbo.Tb_CodeBoth AS sto5 ON sto.swhsid = sto5.tid AND sto.TType = sto5.bothtable
 LEFT OUTER JOIN dbo.Tb_Comp AS sto10 ON sto.tcompid = sto10.comp_id   
-WHERE (sto.tbilltable <> '（年初库存）') AND 1=1  ");
+WHERE (sto.tbilltable <> '（年初库存）') AND (1=1)  ");
 
             b.Append(CreateWhere(Arg_where));
 
@@ -181,7 +181,7 @@ WHERE (sto.tbilltable <> '（年初库存）') AND 1=1  ");
 
             if (arg_bgdate.Trim() != "")
             {
-                b = b.Replace("AND (1=1)", "AND (convert(varchar(10),sto.exporttime,20) >= '" + arg_bgdate.Replace("'", "''") + "')");
+                b = b.Replace("AND (1=1)", "AND (convert(varchar(10),sto.exporttime,20) >= '" + arg_bgdate.Replace("'", "''") + "') AND (1=1)");
             }
             if (arg_eddate.Trim() != "")
             {
@@ -216,7 +216,7 @@ WHERE (sto.tbilltable <> '（年初库存）') AND 1=1  ");
             string StorageAmt = BaseOp.ReadIniData("BUSINESS", "StockAmt", "");
 
             System.Text.StringBuilder Bill = new System.Text.StringBuilder(
-              @"(SELECT StockVol,StockNetWeight,RealQty
+              @"SELECT SUM(b.StockVol) AS StockVol,SUM(b.StockNetWeight) AS StockNetWeight,SUM(b.RealQty) AS RealQty{1} FROM (SELECT 1 AS a) a LEFT JOIN (SELECT StockVol,StockNetWeight,RealQty
         FROM Tb_Whs_Storage StoBill
 INNER JOIN Tb_CodeSinge matStatus ON StoBill.MatStatus=matStatus.Tid 
 INNER JOIN Tb_Whs_Info whs ON StoBill.Whsid=whs.Tid
