@@ -62,7 +62,7 @@ CREATE TABLE Tb_Whs_Storage (Tid bigint NOT NULL PRIMARY KEY, StockVol decimal(1
 -- 代码表
 CREATE TABLE Tb_CodeSinge (tid varchar(20) NOT NULL PRIMARY KEY, Code varchar(50), Name varchar(100), whs_class varchar(50), assemblycode varchar(20),
     cust_code varchar(50), cust_name varchar(100))
-CREATE TABLE Tb_SysDict (TypeCode varchar(20), Name varchar(100), MnemonCode varchar(20))
+CREATE TABLE Tb_SysDict (TypeCode varchar(20), Code varchar(20), Name varchar(100), MnemonCode varchar(20))
 CREATE TABLE Tb_Whs_Info (tid bigint NOT NULL PRIMARY KEY, whs_Code varchar(20), whs_Name varchar(100))
 CREATE TABLE Tb_CodeBoth (tid bigint NOT NULL PRIMARY KEY, bothtable bigint, both_Code_Name varchar(50), both_Text_Name varchar(100), Code varchar(50), Name varchar(100))
 CREATE TABLE Tb_Whs_Cargo_Allo (tid bigint NOT NULL PRIMARY KEY, whs_caname varchar(50))
