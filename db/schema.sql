@@ -249,6 +249,24 @@ CREATE TABLE partnercescension (dept_id bigint, PARA_NAME1 varchar(100))
 CREATE TABLE BASECOLLECT (c_no varchar(20), c_name varchar(50))
 CREATE TABLE ldep_sheetrl (store_id bigint, sheet_no varchar(20), sheet_content varchar(100))
 CREATE TABLE P_PALLET (PALLET_ID bigint NOT NULL PRIMARY KEY, PALLET_SHOW_NO varchar(50))
+-- 冻结、解冻单（OparateStorageFreeze）：解冻行的 freezedid 指向它解冻的冻结行
+CREATE TABLE Whsfreeze_M (Whsfreeze_MID bigint NOT NULL PRIMARY KEY, billno varchar(50), stype varchar(10), state varchar(1), orgid bigint, dept varchar(50),
+    deptid bigint, receiver varchar(50), creater varchar(50), createid bigint, remark varchar(200), credate datetime, wh_Code varchar(20))
+CREATE TABLE Whsfreeze_D (Whsfreeze_Did bigint NOT NULL PRIMARY KEY, Whsfreeze_MID bigint, storageid bigint, stockid bigint, freezedid bigint, state varchar(1),
+    materialid bigint, batchno varchar(50), warehouseid bigint, location bigint, ownerid bigint, stockqty decimal(18,4), trackno bigint,
+    matstate varchar(20), batchdate datetime, shelflifedays int, freezeqty decimal(18,4))
+-- 库存盘点单（OparateStorageCheck）
+CREATE TABLE WHSCHECK_M (WhsCheck_MID bigint NOT NULL PRIMARY KEY, Bill_No varchar(50), Status varchar(10), Approved_Date datetime, Org_ID bigint,
+    Dept_ID varchar(50), DeptId bigint, Posted_By varchar(50), Posted_Name varchar(50), Posted_ID bigint, Check_Mode varchar(20), Posted_Date datetime, WH_ID bigint)
+CREATE TABLE WHSCHECK_D (WhsCheck_DID bigint NOT NULL PRIMARY KEY, WhsCheck_MID bigint, STOCK_ID bigint, Material_ID bigint, Original_ID bigint,
+    Batch_Number varchar(50), Storage bigint, STOCK_BillType varchar(20), STOCK_regiment decimal(18,4), STOCK_Defective decimal(18,4), Status varchar(10),
+    STOCK_Default decimal(18,4), STOCK_Waste decimal(18,4), Location_ID bigint, LOT_NUMBER varchar(50), STOCK_Num decimal(18,4), QC_ID bigint, IO_Flag varchar(10))
+CREATE TABLE STOREMATE_STOCK (STOCK_ID bigint NOT NULL PRIMARY KEY, STOCK_Material bigint, BATCH_NUMBER varchar(50), OPER_CENTER bigint,
+    STOCK_BillType varchar(20), STOCK_regiment decimal(18,4), STOCK_Defective decimal(18,4), STOCK_Default decimal(18,4), STOCK_Waste decimal(18,4),
+    Location_ID bigint, LOT_NUMBER varchar(50), STOCK_Num decimal(18,4), QC_ID bigint, IO_Flag varchar(10), STOCK_IAOqty decimal(18,4),
+    STOCK_IAOReg decimal(18,4), STOCK_IOqty decimal(18,4), STOCK_IOReg decimal(18,4), Line_number int, Work_ID bigint, WorkIO_ID bigint, Bill_ID bigint)
+CREATE TABLE Mmd_Materiel (ID bigint NOT NULL PRIMARY KEY, Name varchar(100), Specs varchar(100))
+CREATE TABLE STD_GEO (Geo_ID bigint NOT NULL PRIMARY KEY, Geo_HopeCode varchar(50))
 GO
 CREATE VIEW WMS_St_StoreDetail_View AS
 SELECT a.*, c.f_csname, w.f_whsname FROM WMS_St_StoreDetail a LEFT JOIN BS_Company c ON a.f_csid = c.f_csid LEFT JOIN WM_Whs w ON a.f_whsid = w.f_whsid

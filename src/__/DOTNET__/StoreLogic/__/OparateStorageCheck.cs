@@ -45,7 +45,7 @@ namespace StoreLogic
 		{
 			long id = 0;
 			StringBuilder sb = new StringBuilder();
-			sb.Append("SELECT TOP 0 * FROM WHSCHECK_M UNION ALL ");
+			sb.Append("SELECT TOP 0 * FROM WHSCHECK_M ");
 			sb.Append("SELECT TOP 0 * FROM WHSCHECK_D");
 			DataSet ResultSet = BaseClient.BaseOp.ReturnDataSet(sb.ToString());
 			DataRow dr = ResultSet.Tables[0].NewRow();
@@ -206,7 +206,7 @@ namespace StoreLogic
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataSet BillPrint(long arg_StoreID)
 		{
-			return BaseClient.BaseOp.ReturnDataSet("Select" + arg_StoreID.ToString() );
+			return BaseClient.BaseOp.ReturnDataSet("Select * from WHSCHECK_M where WhsCheck_MID=" + arg_StoreID.ToString() );
 		}
 		//盘点后将原仓库数量设0
 		[MethodImpl(MethodImplOptions.NoInlining)]
