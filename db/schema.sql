@@ -264,9 +264,22 @@ CREATE TABLE WHSCHECK_D (WhsCheck_DID bigint NOT NULL PRIMARY KEY, WhsCheck_MID 
 CREATE TABLE STOREMATE_STOCK (STOCK_ID bigint NOT NULL PRIMARY KEY, STOCK_Material bigint, BATCH_NUMBER varchar(50), OPER_CENTER bigint,
     STOCK_BillType varchar(20), STOCK_regiment decimal(18,4), STOCK_Defective decimal(18,4), STOCK_Default decimal(18,4), STOCK_Waste decimal(18,4),
     Location_ID bigint, LOT_NUMBER varchar(50), STOCK_Num decimal(18,4), QC_ID bigint, IO_Flag varchar(10), STOCK_IAOqty decimal(18,4),
-    STOCK_IAOReg decimal(18,4), STOCK_IOqty decimal(18,4), STOCK_IOReg decimal(18,4), Line_number int, Work_ID bigint, WorkIO_ID bigint, Bill_ID bigint)
-CREATE TABLE Mmd_Materiel (ID bigint NOT NULL PRIMARY KEY, Name varchar(100), Specs varchar(100))
+    STOCK_IAOReg decimal(18,4), STOCK_IOqty decimal(18,4), STOCK_IOReg decimal(18,4), Line_number int, Work_ID bigint, WorkIO_ID bigint, Bill_ID bigint,
+    stock_csid bigint, STOCK_BATCH bigint, STOCK_Time datetime)
+CREATE TABLE Mmd_Materiel (ID bigint NOT NULL PRIMARY KEY, Name varchar(100), Specs varchar(100), measure_unit varchar(20), safecount decimal(18,4))
 CREATE TABLE STD_GEO (Geo_ID bigint NOT NULL PRIMARY KEY, Geo_HopeCode varchar(50))
+-- 统计（OparateStoreStat）：箱型、批次、客户、批次作业、期初结存、用户权限
+CREATE TABLE BOX (box_id varchar(20) NOT NULL PRIMARY KEY, specs varchar(50), storage_mode varchar(50))
+CREATE TABLE STOREMATE_BATCH (BATCH_ID bigint NOT NULL PRIMARY KEY, batch_number varchar(50))
+CREATE TABLE std_cs (csid bigint NOT NULL PRIMARY KEY, CS_Id bigint, csno varchar(50), cs varchar(100), CsName varchar(100))
+CREATE TABLE StoreMate_Batch_Work_Item (Material_ID bigint, Batch_Number varchar(50), Status int, Num decimal(18,4))
+CREATE TABLE STD_BALANCE (SB_MID bigint NOT NULL PRIMARY KEY, Cs_Id bigint, Material_ID bigint, StdBalance_Method varchar(20))
+CREATE TABLE StdBalance_Detail (SB_DID bigint NOT NULL PRIMARY KEY, SB_MID bigint, Box_Type varchar(20), BATCH_NUMBER varchar(50), IQOHQty decimal(18,4), BoxNum decimal(18,4))
+CREATE TABLE USER_CS (User_ID bigint, Ref_OID bigint, Status int)
+CREATE TABLE USER_WH (User_ID bigint, Ref_OID bigint, Status int)
+CREATE TABLE USER_BILLTYPE (User_ID bigint, Ref_OID varchar(20), Status int)
+-- 每日库存费用：按客户和期间记下的库存数量
+CREATE TABLE Day_StorageFee (CsNo varchar(50), BgDate varchar(20), EdDate varchar(20), Org_ID bigint, Posted_Name varchar(50), Posted_ID bigint, Num decimal(18,4))
 GO
 CREATE VIEW WMS_St_StoreDetail_View AS
 SELECT a.*, c.f_csname, w.f_whsname FROM WMS_St_StoreDetail a LEFT JOIN BS_Company c ON a.f_csid = c.f_csid LEFT JOIN WM_Whs w ON a.f_whsid = w.f_whsid
@@ -312,4 +325,13 @@ GO
 -- 内部操作单
 CREATE PROCEDURE InstorePrint_cmd @arg_id bigint AS
 SELECT s.STORE_ID, s.WHS_CODE, d.PRE_ID, d.TRACK_ID, d.IN_QTY FROM store s JOIN storedetail d ON d.STORE_ID = s.STORE_ID WHERE s.STORE_ID = @arg_id ORDER BY d.PRE_ID
+GO
+-- 系统参数值
+CREATE FUNCTION GetSysparaValue(@name varchar(50)) RETURNS varchar(200) AS
+BEGIN RETURN (SELECT para_value FROM Sys_Para WHERE para_name = @name) END
+GO
+-- 计算每日库存费用：客户在期间内的库存数量记入 Day_StorageFee
+CREATE PROCEDURE spComputeDayStorageFee @csno varchar(50), @bgdate varchar(20), @eddate varchar(20), @orgid bigint, @username varchar(50), @userid bigint AS
+INSERT INTO Day_StorageFee (CsNo, BgDate, EdDate, Org_ID, Posted_Name, Posted_ID, Num)
+SELECT @csno, @bgdate, @eddate, @orgid, @username, @userid, ISNULL(SUM(s.stock_num), 0) FROM storemate_stock s INNER JOIN std_cs cs ON s.stock_csid = cs.csid WHERE cs.csno = @csno
 GO

@@ -34,9 +34,23 @@ namespace SqlServerStandIn
             v_sql = Rewrite(v_sql);
             v_sql = IfExists(v_sql);
             StringBuilder v_out = new StringBuilder();
+            Dictionary<string, string> v_variables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             foreach (string v_statement in Split(v_sql))
             {
-                v_out.Append(Statement(v_statement, arg_conn, v_literals)).Append(";\n");
+                // DECLARE @v type / SET @v = expr: later statements take (expr) for @v
+                Match v_set = Regex.Match(v_statement, @"^\s*set\s+(@\w+)\s*=(.*)$", CI);
+                if (v_set.Success)
+                {
+                    v_variables[v_set.Groups[1].Value] = "(" + v_set.Groups[2].Value + ")";
+                    continue;
+                }
+                if (Regex.IsMatch(v_statement, @"^\s*declare\b", CI)) continue;
+                string v_text = v_statement;
+                foreach (KeyValuePair<string, string> v_variable in v_variables)
+                {
+                    v_text = Regex.Replace(v_text, Regex.Escape(v_variable.Key) + @"\b", v_variable.Value.Replace("$", "$$"), RegexOptions.IgnoreCase);
+                }
+                v_out.Append(Statement(v_text, arg_conn, v_literals)).Append(";\n");
             }
             return Unmask(v_out.ToString(), v_literals);
         }
