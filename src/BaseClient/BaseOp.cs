@@ -173,8 +173,6 @@ namespace BaseClient
         #endregion
 
         #region 保存
-        private static readonly Dictionary<string, DataTable> _tablecolumns = new Dictionary<string, DataTable>(StringComparer.OrdinalIgnoreCase);
-
         private static string SqlText(string arg_text)
         {
             return arg_text.Replace("'", "''");
@@ -208,12 +206,7 @@ namespace BaseClient
         {
             string[] v_keys = arg_keys.Split(',');
             string v_key = v_keys[0].Trim();
-            DataTable v_dbtable;
-            if (!_tablecolumns.TryGetValue(arg_tablename, out v_dbtable))
-            {
-                v_dbtable = ReturnDataTable("select * from " + arg_tablename + " where 1>1");
-                _tablecolumns[arg_tablename] = v_dbtable;
-            }
+            DataTable v_dbtable = ReturnDataTable("select * from " + arg_tablename + " where 1>1");
             List<DataColumn> v_columns = new List<DataColumn>();
             foreach (DataColumn v_column in arg_table.Columns)
             {
