@@ -109,7 +109,7 @@ CREATE TABLE WMS_St_StoreDetailv2 (
     f_onlinefrom datetime, f_onlineto datetime, F_PDStatus varchar(20), F_ZDYNAME varchar(50), F_ZDYDEF10 varchar(50))
 -- 作业费用
 CREATE TABLE Fee_Operation (
-    F_LotID bigint NOT NULL PRIMARY KEY, F_StoreID bigint, F_BillType varchar(10), F_OPID int, F_level int, f_orgid int, F_Csid int,
+    F_LotID bigint IDENTITY(1,1) NOT NULL PRIMARY KEY, F_StoreID bigint, F_BillType varchar(10), F_OPID int, F_level int, f_orgid int, F_Csid int,
     F_DetailID bigint, F_Qty int, F_Amount varchar(20))
 -- 盘点单（理货单）
 CREATE TABLE WM_PD (
@@ -192,14 +192,14 @@ CREATE TABLE store (
     fee_uname varchar(50), beg_type varchar(20), ys_carryno varchar(50), ys_cs varchar(100), in_traffic_no varchar(50), shiptime varchar(20))
 CREATE TABLE storedetail (
     STORE_ID bigint, ORDER_NO varchar(100), ORDERS_NO varchar(100), PRE_ID bigint, YS_GOODSNO varchar(100),
-    GOODSNO varchar(100), CARGO_DESCRIPTION varchar(100), CUR_CODE varchar(100), PACK_KIND varchar(100), IN_QTY decimal(18,4),
+    GOODSNO varchar(100), CARGO_DESCRIPTION varchar(100), CUR_CODE varchar(100), PACK_KIND decimal(18,4), IN_QTY decimal(18,4),
     IN_NET_WEIGHT decimal(18,4), IN_GROSS_WEIGHT decimal(18,4), IN_VOLUME decimal(18,4), IN_LONG decimal(18,4),
     IN_WIDTH decimal(18,4), IN_HIGH decimal(18,4), IN_UNIT_RATE decimal(18,4), IN_VOLUME_RATE decimal(18,4),
     IN_UNIT_WEIGHT decimal(18,4), VERIFY_QTY decimal(18,4), ACTUAL_QTY decimal(18,4), VERIFY_NET_WEIGHT decimal(18,4),
     VERIFY_GROSS_WEIGHT decimal(18,4), VERIFY_VOLUME decimal(18,4), WHS_PLACE varchar(100), WHS_PLACE_ID bigint,
     WHS_LAYER varchar(100), WHS_LAYER_ID bigint, WHS_ROOM varchar(100), WHS_ROOM_ID bigint, WHS_CELL varchar(100),
     WHS_CELL_ID bigint, ITEM_SEQNO bigint, GOODS_CATEGORY bigint, COM_REMARK varchar(100), MARK_NO varchar(100),
-    LOT_NO varchar(100), WORK_REQ varchar(100), P_BOX varchar(100), UNIT varchar(100), PRODUCT_RECORD varchar(100),
+    LOT_NO varchar(100), WORK_REQ varchar(100), P_BOX decimal(18,4), UNIT varchar(100), PRODUCT_RECORD varchar(100),
     MODIFY_TIME varchar(100), ISCREATEQR varchar(100), ISPRINTLABLE varchar(100), CM_CODE varchar(100), INVOICENOS varchar(100),
     JY_REQ varchar(100), TRACK_ID varchar(100), GOODSNO_DESCP varchar(100), JY_REQ_DESCP varchar(100), UNBINDQTY decimal(18,4),
     PRO_CODE varchar(100), SUP_NO varchar(100), STORAGE_CONTRACT_DETAIL_ID bigint, STORE_DETAIL_ID bigint, ORG_ID bigint, pre_type varchar(10), PAY_RULE_ID varchar(20), commodity_descp varchar(200), spec varchar(100),
@@ -333,5 +333,5 @@ GO
 -- 计算每日库存费用：客户在期间内的库存数量记入 Day_StorageFee
 CREATE PROCEDURE spComputeDayStorageFee @csno varchar(50), @bgdate varchar(20), @eddate varchar(20), @orgid bigint, @username varchar(50), @userid bigint AS
 INSERT INTO Day_StorageFee (CsNo, BgDate, EdDate, Org_ID, Posted_Name, Posted_ID, Num)
-SELECT @csno, @bgdate, @eddate, @orgid, @username, @userid, ISNULL(SUM(s.stock_num), 0) FROM storemate_stock s INNER JOIN std_cs cs ON s.stock_csid = cs.csid WHERE cs.csno = @csno
+SELECT @csno, @bgdate, @eddate, @orgid, @username, @userid, ISNULL(SUM(s.stock_num), 0) FROM storemate_stock s INNER JOIN std_cs cs ON s.stock_csid = cs.csid WHERE cs.csno = @csno AND CONVERT(varchar(10), s.STOCK_Time, 120) <= @eddate
 GO

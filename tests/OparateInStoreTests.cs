@@ -75,7 +75,12 @@ namespace StoreLogic.Tests
             Assert.Equal("2", TestDb.Value("select count(*) from WMS_St_StoreDetailv2 where F_StoreID=" + Id(v_set)));
             Assert.Equal("1", TestDb.Value("select count(*) from StandIn_Request where service='UpdateStorage' and arg='" + Id(v_set) + "'"));
             v_set.Tables[0].Rows[0]["f_F2"] = "C9";
-            Assert.Equal(1, _in.SaveData(v_set));
+            DataRow v_fee = v_set.Tables[2].NewRow();
+            v_fee["F_StoreID"] = Id(v_set);
+            v_fee["F_BillType"] = "A";
+            v_set.Tables[2].Rows.Add(v_fee);
+            Assert.Equal(2, _in.SaveData(v_set));
+            Assert.Equal("1", TestDb.Value("select count(*) from Fee_Operation where F_LotID=1 and F_StoreID=" + Id(v_set)));
             Assert.Equal("1", TestDb.Value("select count(*) from StandIn_Request"));
             v_set.Tables[0].Rows[0]["f_F2"] = "C10";
             Assert.Equal(1, _in.SaveSendData(v_set));
@@ -300,6 +305,7 @@ namespace StoreLogic.Tests
         [Fact]
         public void I15_GetLastCcountday_is_the_latest_confirmed_sheet_or_two_years_on()
         {
+            TestDb.Exec("update WM_PD set F_CSID=21, F_OPERATORID=5 where F_PDID=101");
             Assert.Equal(DateTime.Today.AddDays(730), _in.GetLastCcountday("21"));
             TestDb.Exec("update WM_PD set F_CSID=21, F_OPERATORID=5, F_CONFIRMDATE='2026-10-01' where F_PDID=101");
             TestDb.Exec("update WM_PD set F_CSID=21, F_OPERATORID=5, F_CONFIRMDATE='2026-11-15' where F_PDID=102");

@@ -84,6 +84,9 @@ namespace StoreLogic.Tests
             Assert.Equal("2", _out.isApprove(v_id));
             Assert.Equal("wang", TestDb.Value("select PRV_ID from store"));
             Assert.Equal(DateTime.Today, Convert.ToDateTime(TestDb.Value("select PRV_TIME from store")).Date);
+            _out.Approve(v_id, "");
+            TestDb.Exec("update store set STORE_B='B1'");
+            Assert.Single(_out.AffirmList("").Rows);
             TestDb.Exec("update storedetail set pre_type='1' where TRACK_ID=501");
             Assert.Equal(1, _out.isAffirm(v_id));
             TestDb.Exec("insert into operateoutstore (store_ID, status) values (" + v_id + ", 2)");
@@ -325,6 +328,10 @@ namespace StoreLogic.Tests
             Assert.Equal("M1", v_row["MARK_NO"]);
             Assert.Equal("10.0000", v_row["IN_QTY"]);
             Assert.Equal("4.00", v_row["OUT_BRANCHING_QTY"]);
+            TestDb.Exec("insert into s_storedetail (pre_id, store_id, ORG_ID, YS_GOODSNO, STORE_DESCP, MARK_NO) values (2, 1, 1, 'Y3', '出仓', 'M3')");
+            v_row["YS_GOODSNO"] = "Y3";
+            _out.StorageQty(v_row);
+            Assert.Equal("10.0000", v_row["IN_QTY"]);
             v_row["YS_GOODSNO"] = "Y2";
             _out.StorageQty(v_row);
             Assert.Equal("0", v_row["IN_QTY"]);
@@ -336,7 +343,7 @@ namespace StoreLogic.Tests
         {
             long v_id = Id(SavedBill("R1"));
             TestDb.Exec("update store set CS_NO='C01', WHS_CODE='W01', beg_type='B', ys_carryno='P01'");
-            TestDb.Exec("update storedetail set commodity_descp='Tea', p_box=2, pack_kind=500, remark2='1', GOODSNO='G1', YS_GOODSNO='G1'");
+            TestDb.Exec("update storedetail set commodity_descp='Tea', p_box=6, pack_kind=1200, WHS_LONG=60, WHS_WIDTH=40, WHS_HIGH=30, remark2='1', GOODSNO='G1', YS_GOODSNO='G1'");
             TestDb.Exec("insert into BASECOLLECT (c_no, c_name) values ('B', 'Truck')");
             TestDb.Exec("insert into partner (cs_id, cs_no, cs) values (1, 'P01', 'Loaders')");
             TestDb.Exec("insert into r_commodity_info (ORG_ID, COMMODITY_NO, PC_ID, c_name) values (1, 'G1', 102, 'Green tea')");
@@ -349,9 +356,11 @@ namespace StoreLogic.Tests
             Assert.Equal(2, v_gift.Tables[1].Rows.Count);
             Assert.Equal("是", v_gift.Tables[1].Rows[0]["危险品属性"]);
             Assert.Equal("Drinks", v_gift.Tables[1].Rows[0]["商品类型"]);
+            Assert.Equal(0.072m, Convert.ToDecimal(v_gift.Tables[1].Rows[0]["每件体积"]));
+            Assert.Equal(7.2m, Convert.ToDecimal(v_gift.Tables[1].Rows[0]["件重"]));
             DataSet v_plain = _out.ReturnDataSet(v_id, "", "");
             Assert.Equal("Gr", v_plain.Tables[1].Rows[0]["PACN_CODE"]);
-            Assert.Equal(1000m, Convert.ToDecimal(v_plain.Tables[1].Rows[0]["货量"]));
+            Assert.Equal(7200m, Convert.ToDecimal(v_plain.Tables[1].Rows[0]["货量"]));
 
             string v_store = System.IO.Path.Combine(TestDb.Dir, "files", "Export", "1ExportTemplate");
             System.IO.Directory.CreateDirectory(v_store);

@@ -63,6 +63,10 @@ namespace StoreLogic.Tests
         {
             long v_id = SavedBill("YK001");
             Assert.Equal("2", TestDb.Value("select count(*) from Tb_Whs_StoMove_D where whsmove_M_ID=" + v_id));
+            DataSet v_open = _move.RetrieveRow(v_id);
+            v_open.Tables[0].Rows[0]["Remark"] = "edited";
+            Assert.Equal(1, _move.SaveData(v_open));
+            Assert.Equal("wang", TestDb.Value("select receiver from Tb_Whs_StoMove_M where whsmove_M_ID=" + v_id));
 
             DataSet v_again = _move.InsertRow();
             v_again.Tables[0].Rows[0]["whsmove_M_ID"] = v_id;
@@ -161,7 +165,7 @@ namespace StoreLogic.Tests
         {
             long v_id = SavedBill("YK001");
             TestDb.Exec("update Tb_Whs_StoMove_D set trackid=tid where whsmove_M_ID=" + v_id);
-            TestDb.Exec("insert into StorageData (stotid, trackid, lockreason) values (1, 11, NULL)");
+            TestDb.Exec("insert into StorageData (stotid, trackid, lockreason) values (1, 11, 0)");
             TestDb.Exec("insert into StorageData (stotid, trackid, lockreason) values (2, 12, 3)");
             TestDb.Exec("insert into StorageData (stotid, trackid, lockreason) values (3, 99, NULL)");
             Assert.Equal(2, _move.UpDataWhs(v_id));

@@ -170,6 +170,7 @@ namespace StoreLogic.Tests
         [Fact]
         public void T9_ComputeDaystorageFee_records_the_customers_stock_for_the_period()
         {
+            TestDb.Exec("insert into STOREMATE_STOCK (STOCK_ID, STOCK_Num, stock_csid, STOCK_Time) values (4, 12, 21, '2027-01-20')");
             _stat.ComputeDaystorageFee("C21", "2026-12-01", "2026-12-31");
             DataTable v_fee = BaseOp.ReturnDataTable("select * from Day_StorageFee");
             Assert.Single(v_fee.Rows);

@@ -200,7 +200,7 @@ namespace BaseClient
         }
 
         /// <summary>
-        /// 按行状态生成增、改、删语句；以 arg_keys 的第一个字段为主键，列出多个字段时只写这些字段，且只写数据库表中有的字段
+        /// 按行状态生成增、改、删语句；以 arg_keys 的第一个字段为主键，列出多个字段时只写这些字段，且只写数据库表中有的字段；改过的行只写改动的字段
         /// </summary>
         public static string ReturnSaveSql(DataTable arg_table, string arg_tablename, string arg_keys)
         {
@@ -239,9 +239,13 @@ namespace BaseClient
                         StringBuilder v_sets = new StringBuilder();
                         foreach (DataColumn v_column in v_columns)
                         {
-                            v_sets.Append(v_sets.Length > 0 ? "," : "").Append(v_column.ColumnName + "=" + SqlValue(v_row[v_column]));
+                            // 只写与原值不同的字段
+                            if (!v_row[v_column].Equals(v_row[v_column, DataRowVersion.Original]))
+                            {
+                                v_sets.Append(v_sets.Length > 0 ? "," : "").Append(v_column.ColumnName + "=" + SqlValue(v_row[v_column]));
+                            }
                         }
-                        v_sql.Append("update " + arg_tablename + " set " + v_sets + " where " + v_key + "=" + SqlValue(v_row[v_key, DataRowVersion.Original]) + "\r\n");
+                        if (v_sets.Length > 0) v_sql.Append("update " + arg_tablename + " set " + v_sets + " where " + v_key + "=" + SqlValue(v_row[v_key, DataRowVersion.Original]) + "\r\n");
                         break;
                     case DataRowState.Deleted:
                         v_sql.Append("delete from " + arg_tablename + " where " + v_key + "=" + SqlValue(v_row[v_key, DataRowVersion.Original]) + "\r\n");

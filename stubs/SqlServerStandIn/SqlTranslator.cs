@@ -5,8 +5,11 @@
 // a procedure runs by substituting the call's arguments into the stored body, a function call is
 // replaced by its RETURN expression with the arguments substituted.
 // Oracle forms the outbound bills use: nvl, sysdate, trunc, decode, rownum<=n, the jiekou. and
-// carinfo. schemas, and start with .. connect by prior (a recursive CTE). Approximated: an outer
-// join written with (+) is taken as an inner join, so rows without a match are left out.
+// carinfo. schemas, start with .. connect by prior (a recursive CTE), and outer joins written with
+// (+) (LEFT JOIN .. ON for the table marked (+)).
+// CREATE TABLE: decimal/numeric columns get REAL storage, an IDENTITY primary key SQLite's own
+// auto-numbered INTEGER PRIMARY KEY. As on the server, '' is 0 in ifnull(x,'')='' and in an UPDATE
+// of a number column, and a whole number joined to text reads 1, not 1.0.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -32,6 +35,9 @@ namespace SqlServerStandIn
             }
             v_sql = Functions(v_sql, arg_conn, v_literals);
             v_sql = Rewrite(v_sql);
+            // ifnull(x,'')='': SQL Server turns '' into 0 where x is a number
+            v_sql = Regex.Replace(v_sql, "(ifnull\\s*\\([^()]*,\\s*\u0001(\\d+)\u0001\\s*\\))\\s*=\\s*\u0001(\\d+)\u0001", m => v_literals[int.Parse(m.Groups[2].Value)] == "''" && v_literals[int.Parse(m.Groups[3].Value)] == "''"
+                ? m.Groups[1].Value + " in (\u0001" + m.Groups[3].Value + "\u0001,0)" : m.Value);
             v_sql = IfExists(v_sql);
             StringBuilder v_out = new StringBuilder();
             Dictionary<string, string> v_variables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -120,7 +126,7 @@ namespace SqlServerStandIn
         {
             string v_sql = Regex.Replace(arg_sql, @"\bwith\s*\(\s*(nolock|readpast|rowlock)\s*\)|\(\s*(nolock|readpast)\s*\)", " ", CI);
             v_sql = Regex.Replace(v_sql, @"\b(dbo|jiekou|carinfo|whbpro)\.", "", CI);
-            v_sql = Regex.Replace(v_sql, @"\(\s*\+\s*\)", "");
+            v_sql = OuterJoins(v_sql);
             v_sql = Regex.Replace(v_sql, @"\btrunc\s*\(", "date(", CI);
             v_sql = Regex.Replace(v_sql, @"\(\s*select\s+\*\s+from\s+(\w+)\s+start\s+with\s+(.+?)\s+connect\s+by\s+prior\s+(\w+)\s*=\s*(\w+)\s*\)",
                 "(with recursive standin_tree as (select * from $1 where $2 union all select $1.* from $1 join standin_tree on $1.$4 = standin_tree.$3) select * from standin_tree)", CI);
@@ -128,6 +134,9 @@ namespace SqlServerStandIn
             v_sql = Regex.Replace(v_sql, @"\b(isnull|nvl)\s*\(", "ifnull(", CI);
             v_sql = Regex.Replace(v_sql, @"\bgetdate\s*\(\s*\)|\bsysdate\b", "datetime('now','localtime')", CI);
             v_sql = Regex.Replace(v_sql, "\\s*\\+\\s*(?=\u0001)|(?<=\u0001)\\s*\\+\\s*", "||");
+            // a whole number joined to text reads 1 as on the server, not SQLite's 1.0
+            v_sql = Regex.Replace(v_sql, @"(?<=\|\|\s*)(\w+\.)?\w+\b(?!\s*[(.])|(?<![\w.])(\w+\.)?\w+(?=\s*\|\|)", m => Regex.IsMatch(m.Value, @"^(\d+|case|end|then|else)$", CI) ? m.Value
+                : "(case when typeof(" + m.Value + ")='real' and " + m.Value + "=cast(" + m.Value + " as integer) then cast(" + m.Value + " as integer) else " + m.Value + " end)");
             v_sql = Calls(v_sql, "convert", Convert);
             v_sql = Calls(v_sql, "decode", Decode);
             v_sql = Calls(v_sql, "left", delegate(List<string> a) { return "substr(" + a[0] + ",1," + a[1] + ")"; });
@@ -179,6 +188,65 @@ namespace SqlServerStandIn
             }
             if (arg_args.Count % 2 == 0) v_case.Append(" else " + arg_args[arg_args.Count - 1]);
             return v_case.Append(" end").ToString();
+        }
+
+        /// <summary>
+        /// Oracle 外连接：FROM a, t WHERE a.x = t.y(+) → FROM a LEFT JOIN t ON a.x = t.y，标 (+) 的表放到 FROM 的最后
+        /// </summary>
+        private static string OuterJoins(string arg_sql)
+        {
+            Regex v_plus = new Regex(@"\(\s*\+\s*\)");
+            Match p;
+            while ((p = v_plus.Match(arg_sql)).Success)
+            {
+                Match v_where = null;
+                for (Match w = Regex.Match(arg_sql, @"\bwhere\b", CI); w.Success && w.Index < p.Index; w = w.NextMatch())
+                {
+                    if (Depth(arg_sql, w.Index, p.Index) == 0) v_where = w;
+                }
+                int v_start = v_where.Index;
+                for (int v_depth = 0; v_start > 0; v_start--)
+                {
+                    if (arg_sql[v_start - 1] == ')') v_depth++;
+                    else if (arg_sql[v_start - 1] == '(' && --v_depth < 0) break;
+                }
+                Match v_from = null;
+                for (Match f = FindTop(arg_sql, @"\bfrom\b", v_start, v_where.Index); f != null; f = FindTop(arg_sql, @"\bfrom\b", f.Index + 4, v_where.Index))
+                {
+                    v_from = f;
+                }
+                int v_end = ScopeEnd(arg_sql, v_where.Index);
+                Match v_tail = FindTop(arg_sql, @"\b(group\s+by|order\s+by|having|union)\b", v_where.Index, v_end);
+                if (v_tail != null) v_end = v_tail.Index;
+                List<string> v_conds = new List<string>();
+                int v_cond = v_where.Index + v_where.Length;
+                for (Match a = FindTop(arg_sql, @"\band\b", v_cond, v_end); a != null; a = FindTop(arg_sql, @"\band\b", v_cond, v_end))
+                {
+                    v_conds.Add(arg_sql.Substring(v_cond, a.Index - v_cond));
+                    v_cond = a.Index + a.Length;
+                }
+                v_conds.Add(arg_sql.Substring(v_cond, v_end - v_cond));
+                List<string> v_tables = SplitTop(arg_sql.Substring(v_from.Index + v_from.Length, v_where.Index - v_from.Index - v_from.Length), ',');
+                List<string> v_joins = new List<string>();
+                for (int i = v_tables.Count - 1; i >= 0; i--)
+                {
+                    Match t = Regex.Match(v_tables[i], @"^\s*(\w+)(?:\s+(?:as\s+)?(\w+))?\s*$", CI);
+                    string v_alias = t.Groups[2].Success ? t.Groups[2].Value : t.Groups[1].Value;
+                    List<string> v_on = v_conds.FindAll(c => Regex.IsMatch(c, @"\b" + v_alias + @"\.\w+\s*\(\s*\+\s*\)", CI));
+                    if (!t.Success || v_on.Count == 0) continue;
+                    v_conds.RemoveAll(c => v_on.Contains(c));
+                    v_joins.Insert(0, " left join " + v_tables[i].Trim() + " on " + v_plus.Replace(string.Join(" and ", v_on.ToArray()), ""));
+                    v_tables.RemoveAt(i);
+                }
+                if (v_joins.Count == 0)
+                {
+                    arg_sql = arg_sql.Remove(p.Index, p.Length);
+                    continue;
+                }
+                arg_sql = arg_sql.Substring(0, v_from.Index + v_from.Length) + string.Join(",", v_tables.ToArray()) + string.Join("", v_joins.ToArray())
+                    + " where " + (v_conds.Count > 0 ? string.Join(" and ", v_conds.ToArray()) : "1=1 ") + arg_sql.Substring(v_end);
+            }
+            return arg_sql;
         }
 
         /// <summary>
@@ -278,8 +346,15 @@ namespace SqlServerStandIn
         {
             string v_sql = arg_sql;
             v_sql = Regex.Replace(v_sql, @"^\s*delete\s+(?!from\b)", "delete from ", CI);
+            if (Regex.IsMatch(v_sql, @"^\s*create\s+table\b", CI))
+            {
+                // decimal/numeric 列用 REAL 存储，如服务器按小数相除；IDENTITY 主键用 SQLite 的自动编号
+                v_sql = Regex.Replace(v_sql, @"\b(decimal|numeric)\s*(\(\s*\d+\s*(,\s*\d+\s*)?\))?", "float", CI);
+                v_sql = Regex.Replace(v_sql, @"\b\w+\s+identity\s*\(\s*\d+\s*,\s*\d+\s*\)(\s+not\s+null)?\s+primary\s+key\b", "integer primary key", CI);
+            }
             v_sql = TopToLimit(v_sql);
             v_sql = UpdateFrom(v_sql);
+            v_sql = EmptyNumbers(v_sql, arg_conn, arg_literals);
             v_sql = OrderByNames(v_sql);
             Match v_exec = Regex.Match(v_sql, "^\\s*(?:exec(?:ute)?\\s+)?([A-Za-z_#][\\w.#]*|\u0001\\d+\u0001)\\s*(.*)$", CI);
             if (v_exec.Success)
@@ -345,6 +420,28 @@ namespace SqlServerStandIn
             return "update " + v_targettable + v_targetalias + " set " + string.Join(",", v_sets.ToArray())
                 + (v_tables.Count > 0 ? " from " + string.Join(", ", v_tables.ToArray()) : "")
                 + (v_conds.Count > 0 ? " where " + string.Join(" and ", v_conds.ToArray()) : "");
+        }
+
+        /// <summary>
+        /// UPDATE t .. 数字列='' → 0：SQL Server 把 '' 转成数字 0 写入或比较
+        /// </summary>
+        private static string EmptyNumbers(string arg_sql, SqliteConnection arg_conn, List<string> arg_literals)
+        {
+            Match m = Regex.Match(arg_sql, @"^\s*update\s+(\w+)\s", CI);
+            if (!m.Success) return arg_sql;
+            List<string> v_numbers = new List<string>();
+            using (SqliteCommand v_cmd = arg_conn.CreateCommand())
+            {
+                v_cmd.CommandText = "pragma table_info(" + m.Groups[1].Value + ")";
+                using (SqliteDataReader v_reader = v_cmd.ExecuteReader())
+                {
+                    while (v_reader.Read())
+                    {
+                        if (Regex.IsMatch(v_reader.GetString(2), "int|dec|num|float|real|bit|money", CI)) v_numbers.Add(v_reader.GetString(1).ToLowerInvariant());
+                    }
+                }
+            }
+            return Regex.Replace(arg_sql, "\\b(\\w+)\\s*=\\s*\u0001(\\d+)\u0001", a => v_numbers.Contains(a.Groups[1].Value.ToLowerInvariant()) && arg_literals[int.Parse(a.Groups[2].Value)] == "''" ? a.Groups[1].Value + "=0" : a.Value);
         }
 
         /// <summary>

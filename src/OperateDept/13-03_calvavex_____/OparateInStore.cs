@@ -993,7 +993,7 @@ namespace StoreLogic
         public DateTime GetLastCcountday(string arg_csid)
         {
             string _strsql = System.DateTime.Now.AddDays(730).ToString("yyyy-MM-dd");
-            string _sqlcc = @"SELECT ISNULL(B.F_CONFIRMDATE,'') FROM WM_PD A JOIN 
+            string _sqlcc = @"SELECT B.F_CONFIRMDATE FROM WM_PD A JOIN 
                             (SELECT F_OPERATORID,F_CONFIRMDATE,[F_CCOUNTDAY]=ROW_NUMBER() over(order by F_CONFIRMDATE desc) 
                             FROM WM_PD WHERE F_CSID ={0}) B ON B.F_OPERATORID=A.F_OPERATORID AND B.F_CCOUNTDAY<2 WHERE F_CSID={0} ORDER BY B.F_CONFIRMDATE DESC";
             _sqlcc = string.Format(_sqlcc, arg_csid);
