@@ -94,9 +94,7 @@ CREATE TABLE WMS_St_StoreDetail (
     f_userid bigint, f_DeptID bigint, f_creator varchar(50), f_dept varchar(50), F_No4992 varchar(50), F_No4998 varchar(50),
     F_No4954 varchar(50), F_No5040 varchar(50), F_No5048 varchar(20), F_StatusID varchar(20), F_lock int, f_define10 varchar(50),
     f_defineid10 varchar(50), F_FollowNo varchar(50), F_STYPE varchar(20), F_REMARK varchar(200), F_No5034 varchar(50),
-    F_NO2436 varchar(50), F_NO3164 varchar(50), F_NO3050 varchar(20), F_GOODSID bigint, F_PALLETTYPE varchar(20), F_LOTNO varchar(50),
-    F_MANUID bigint, F_PCOUNTER int, F_PALLETTYPEQTY int, F_QTY decimal(18,4), F_NET decimal(18,4), F_TARE decimal(18,4),
-    F_GROSS decimal(18,4), F_WEIGHT decimal(18,4), F_VOLUME decimal(18,4), F_TMP varchar(50), F_DetailID bigint, F_CT int, F_No5066 int)
+    F_NO2436 varchar(50), F_NO3164 varchar(50), F_NO3050 varchar(20))
 -- 入库单明细
 CREATE TABLE WMS_St_StoreDetailv2 (
     F_DetailID bigint NOT NULL PRIMARY KEY, F_StoreID bigint, f_lotid int, f_goodsid varchar(50), f_manuid varchar(50), f_Pallettype varchar(20),
@@ -106,7 +104,8 @@ CREATE TABLE WMS_St_StoreDetailv2 (
     F_No5030 varchar(50), F_No5032 varchar(50), F_No5066 int, f_type varchar(10), F_OrderID bigint, F_PDID bigint, F_TrackNO bigint,
     F_TrackID bigint, F_TrackN0 decimal(18,4), F_ChargeAbleWeight decimal(18,4), F_Feeqty decimal(18,4), f_customerid varchar(50),
     f_operator_1 varchar(50), f_userid varchar(50), f_approve_1 varchar(20), F_No5068 varchar(50), F_No5080 varchar(50), f_Whsid varchar(50),
-    f_onlinefrom datetime, f_onlineto datetime, F_PDStatus varchar(20), F_ZDYNAME varchar(50), F_ZDYDEF10 varchar(50))
+    f_onlinefrom datetime, f_onlineto datetime, F_PDStatus varchar(20), F_ZDYNAME varchar(50), F_ZDYDEF10 varchar(50),
+    F_LOTNO varchar(50), F_PCOUNTER int, F_TMP varchar(50), F_No4998 varchar(50))
 -- 作业费用
 CREATE TABLE Fee_Operation (
     F_LotID bigint IDENTITY(1,1) NOT NULL PRIMARY KEY, F_StoreID bigint, F_BillType varchar(10), F_OPID int, F_level int, f_orgid int, F_Csid int,

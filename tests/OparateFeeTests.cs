@@ -68,8 +68,8 @@ namespace StoreLogic.Tests
             _fee.ComputeFee(5, 30, "0", "0");
             Assert.Single(_fee.IsExistSFeeName("30", "5", "F1", "0").Rows);
             Assert.Empty(_fee.IsExistSFeeName("30", "5", "F1", "1").Rows);
-            Assert.Single(_fee.IsExistSFeeName("30", "F2", "5", "F2", "0").Rows);
-            Assert.Empty(_fee.IsExistSFeeName("31", "F2", "5", "F2", "0").Rows);
+            Assert.Single(_fee.IsExistSFeeName("30", "1", "5", "F2", "0").Rows);
+            Assert.Empty(_fee.IsExistSFeeName("31", "1", "5", "F2", "0").Rows);
         }
 
         [Fact]

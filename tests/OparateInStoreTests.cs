@@ -91,14 +91,15 @@ namespace StoreLogic.Tests
         public void I3_numbers_in_use_are_counted()
         {
             DataSet v_set = SavedBill();
-            TestDb.Exec("update WMS_St_StoreDetail set f_userid=1, f_F2='7002', f_F3='8003'");
+            TestDb.Exec("update WMS_St_StoreDetail set f_F2='7002', f_F3='8003'");
             TestDb.Exec("insert into WM_Bin (F_WHSID, f_binno) values (31, 'B-01')");
             TestDb.Exec("insert into Fee_Operation (F_LotID, F_OPID, F_level, f_orgid) values (1, 44, 250, 1)");
-            Assert.Equal(1, _in.IsExistbillno("1"));
             Assert.Equal(1, _in.IsExistsealno("5001"));
             Assert.Equal(0, _in.IsExistsealno("5002"));
             Assert.Equal(1, _in.IsExistCarriageno("7002"));
             Assert.Equal(1, _in.IsExistinstoreno("8003"));
+            TestDb.Exec("update WMS_St_StoreDetail set f_userid=1");
+            Assert.Equal(1, _in.IsExistbillno("1"));
             Assert.Equal(1, _in.IsExistsBinno(31, "B-01"));
             Assert.Equal(1, _in.IsExistStoredetail(Id(v_set)));
             Assert.Equal(1, _in.IsExistLotno("44"));
@@ -171,6 +172,8 @@ namespace StoreLogic.Tests
             Assert.Equal("Declarer", v_row.Tables[0].Rows[0]["DECNAME"]);
             Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), v_row.Tables[0].Rows[0]["LOADDATE"]);
             Assert.Equal(2, v_row.Tables[1].Rows.Count);
+            Assert.Equal(10m, Convert.ToDecimal(v_row.Tables[1].Rows[0]["F_QTY"]));
+            Assert.Equal(v_set.Tables[1].Rows[0]["F_DetailID"].ToString(), v_row.Tables[1].Rows[0]["F_DetailID"].ToString());
             Assert.Single(v_row.Tables[2].Rows);
             Assert.Empty(v_row.Tables[3].Rows);
 

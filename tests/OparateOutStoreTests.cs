@@ -166,7 +166,6 @@ namespace StoreLogic.Tests
             Assert.Equal("M1", v_current["MARK_NO"]);
             Assert.Equal(2.5m, Convert.ToDecimal(v_current["IN_UNIT_RATE"]));
             Assert.Equal(DBNull.Value, v_current["IN_QTY"]);
-            v_current["TRACK_ID"] = v_stocklines.Rows[0]["TRACK_ID"];
             Assert.Equal(0, _out.AddOutPd(v_lines, v_current, 1, new[] { v_stocklines.Rows[0] }));
             Assert.Equal("", v_current["TRACK_ID"]);
 
@@ -383,7 +382,9 @@ namespace StoreLogic.Tests
         [Fact]
         public void O17_split_bill_is_created_saved_and_read_back_with_its_pallets()
         {
+            SavedBill("other");
             DataSet v_set = _out.AddSplitRow("3");
+            Assert.Empty(v_set.Tables[1].Rows);
             DataRow v_head = v_set.Tables[0].Rows[0];
             Assert.Equal("wang", v_head["CREATE_ID"]);
             v_head["REMARK"] = "split";
@@ -400,7 +401,7 @@ namespace StoreLogic.Tests
             v_pallet["store_id"] = v_id;
             v_set.Tables[4].Rows.Add(v_pallet);
             Assert.Equal(4, _out.SaveSplitData(v_set));
-            Assert.Equal("1", TestDb.Value("select count(*) from StandIn_Request where service='UpdateStorage'"));
+            Assert.Equal("1", TestDb.Value("select count(*) from StandIn_Request where service='UpdateStorage' and arg='" + v_id + "'"));
             DataSet v_row = _out.RetrieveSplitRow(v_id);
             Assert.Equal(5, v_row.Tables.Count);
             Assert.Equal("split", v_row.Tables[0].Rows[0]["REMARK"]);
@@ -411,8 +412,10 @@ namespace StoreLogic.Tests
         [Fact]
         public void O18_deposit_rent_is_created_saved_and_read_back()
         {
+            TestDb.Exec("insert into fee_d (PAY_RULE_ID, STORE_ID) values (831, 101)");
             DataSet v_set = _out.AddWhsDayhFee();
             Assert.Equal(3, v_set.Tables.Count);
+            Assert.Empty(v_set.Tables[1].Rows);
             DataRow v_head = v_set.Tables[0].NewRow();
             v_head["STORE_ID"] = 40;
             v_head["ORG_ID"] = 1;
@@ -443,8 +446,8 @@ namespace StoreLogic.Tests
             TestDb.Exec("insert into battrack_whscell_rl (track_id, org_id, c_qty) values (502, 1, 9)");
             _out.UpateChangeQty("501;502");
             Assert.Equal("16", TestDb.Value("select sum(IN_QTY) from storedetail"));
-            TestDb.Exec("update store set BEG_STORE_DATE='2026-03-04'");
-            Assert.Equal(new DateTime(2026, 3, 4), _out.GetMinIndate("ACME"));
+            TestDb.Exec("update store set BEG_STORE_DATE='2026-03-04', CS='O''Neil Foods'");
+            Assert.Equal(new DateTime(2026, 3, 4), _out.GetMinIndate("O'Neil Foods"));
             Assert.Equal(DateTime.Today, _out.GetMinIndate("NOBODY").Date);
         }
 

@@ -119,7 +119,6 @@ namespace StoreLogic.Tests
             Assert.Equal("B1", v_lines.Rows[0]["Batch_Number"]);
             Assert.Equal(31L, Convert.ToInt64(v_lines.Rows[0]["Storage"]));
             Assert.Equal("1", v_lines.Rows[0]["Status"]);
-            v_lines.Rows[1]["STOCK_ID"] = 2;
             _check.AddOutPd("1", v_lines, v_stock.Select("STOCK_ID>=2"));
             Assert.Equal(3, v_lines.Rows.Count);
         }

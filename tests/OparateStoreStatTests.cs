@@ -119,10 +119,10 @@ namespace StoreLogic.Tests
         }
 
         [Fact]
-        public void T6_SplitDetail_groups_split_stock_by_bill_type()
+        public void T6_SplitDetail_lists_each_split_stock_line()
         {
             DataTable v_split = _stat.SplitDetail(Bills.Replace(" b on b.ID", " m on m.ID").Replace("join std_cs", "join (select 2 as BILL_NUM) b on 1=1 join std_cs"));
-            Assert.Single(v_split.Rows);
+            Assert.Equal(3, v_split.Rows.Count);
             Assert.Equal("ACME Ltd", v_split.Rows[0]["cs_Name"]);
             Assert.Equal("I", v_split.Rows[0]["InoutFlag"]);
             Assert.Equal("Org One", v_split.Rows[0]["org_Name"]);

@@ -239,7 +239,7 @@ namespace StoreLogic
         /// </summary>
         public System.Data.DataTable IsExistSFeeName(string storeid, string storedetailid, string csid, string feename, string feetype)
         {
-            string v_sql = @" select B.* from store_fee       as B  where   b.storeid = {0}  and b.feeid='{1}' and B.feetype='{3}' ";
+            string v_sql = @" select B.* from store_fee       as B  where   b.storeid = {0}  and b.feeid='{2}' and B.feetype='{3}' ";
             v_sql = string.Format(v_sql, SqlNumber(storeid), SqlText(storedetailid), feename, SqlText(feetype));
             return BaseClient.BaseOp.ReturnDataTable(v_sql);
         }

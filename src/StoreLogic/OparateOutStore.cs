@@ -811,6 +811,7 @@ namespace StoreLogic
             v_num = Arg_FromRow["IN_UNIT_RATE"] == System.DBNull.Value ? 0 : Convert.ToDecimal(Arg_FromRow["IN_UNIT_RATE"]); 
             v_num1 = Arg_FromRow["IN_VOLUME_RATE"] == System.DBNull.Value ? 0 : Convert.ToDecimal(Arg_FromRow["IN_VOLUME_RATE"]);
             v_weight = Arg_FromRow["IN_UNIT_WEIGHT"] == System.DBNull.Value ? 0 : Convert.ToDecimal(Arg_FromRow["IN_UNIT_WEIGHT"]);
+            Arg_ToRow["TRACK_ID"] = Arg_FromRow["TRACK_ID"];
             Arg_ToRow["MARK_NO"] = Arg_FromRow["MARK_NO"];
             Arg_ToRow["COM_REMARK"] = Arg_FromRow["COM_REMARK"];
             Arg_ToRow["LOT_NO"] = Arg_FromRow["LOT_NO"];
@@ -1288,12 +1289,12 @@ namespace StoreLogic
                          " '' as CO_CUSTOM_TYPE,'' as CO_CUSTOM_ADDRESS,'' as CO_CUSTOM_CONTACT,'' as CO_CUSTOM_TEL,'' as VERIFY_STORE_DATE,'' as VERIFY_ORDER_NO,'' as VERIFY_QTY," +
                          " '' as ACTUAL_QTY,'' as ABNORMAL_QTY,'' as END_STORE_DATE,'' as VERIFY_NO,'' as VERIFY_REQUEST,'' as VERIFY_USER,'' as VERIFY_USER_TEL,'' as VERIFY_DATE,'' as REMARK," +
                          " '' as REMARK1,'' as REMARK2,'' as REMARK3,'' as REMARK4,'' as REMARK5,'' as REMARK6,'' as REMARK7,'' as REMARK8,'' as REMARK9,'' as REMARK10,'' as COMPLETE,'' as BURDEN_PLASE," +
-                         " '' as IN_VOLUME,'' as IN_WEIGHT,'' as IN_WEIGHTC,'' as ORDER_TYPE,'' as ORDER_ID,'' as CO_CUSTOMID,1 as IS_CHARGE,'' as COORDER_NO,2 as COORDER_APR,'' as COORDER_USER,'' as COORDER_DATE,'' as COORDER_REMARK,''as COORDER_IS ,'' as CUST_NO ,'' as CZ_ADDRESS ,'' as CZ_CONTACT ,'' as CZ_ISGZ,a.CREATE_TIME,a.CREATE_ID,a.CREATE_DEPT,a.CREATE_DEPTID,a.CREATE_USERID,a.APPROVE,a.DEL_FLAG,a.WHS_CODE  from store a where rownum<=1");
+                         " '' as IN_VOLUME,'' as IN_WEIGHT,'' as IN_WEIGHTC,'' as ORDER_TYPE,'' as ORDER_ID,'' as CO_CUSTOMID,1 as IS_CHARGE,'' as COORDER_NO,2 as COORDER_APR,'' as COORDER_USER,'' as COORDER_DATE,'' as COORDER_REMARK,''as COORDER_IS ,'' as CUST_NO ,'' as CZ_ADDRESS ,'' as CZ_CONTACT ,'' as CZ_ISGZ,a.CREATE_TIME,a.CREATE_ID,a.CREATE_DEPT,a.CREATE_DEPTID,a.CREATE_USERID,a.APPROVE,a.DEL_FLAG,a.WHS_CODE  from store a where rownum<=0");
             v_sql.Append(";select a.ORG_ID as ORG_ID,'' as STORE_ID,'' as PALLET_NO,a.YS_GOODSNO as SHEET_NO,a.YS_GOODSNO,a.CM_CODE,a.ALL_QTY,a.ALL_WEIGHT,a.ALL_VOLUME,a.MARK_NO,a.COM_REMARK,a.STORE_DETAIL_ID,a.UNIT as UNIT,a.IN_QTY,a.CHECK_QTY,a.PACK_KIND as P_WEIGHT,a.P_BOX " +
-                         ",a.IN_UNIT_RATE as IN_NUM,a.REMARK as PRT_POS,a.S_NO,a.LOT_NO,a.YS_DECLARE_NO,a.PASS_NO,a.ENTRUST_CODE,'' as COMMODITY_DESCP,'' as GOODSNO,'' as PACK_CODE from storedetail a where rownum<=1");
-            v_sql.Append(";select FeeDSheetID as ORG_ID,'' as STORE_ID,FeeCode from fee_d where rownum<=1");
-            v_sql.Append(";select FeeDSheetID as ORG_ID,'' as STORE_ID,FeeCode from fee_d where rownum<=1");
-            v_sql.Append(";select * from sd_pallet where rownum<=1");
+                         ",a.IN_UNIT_RATE as IN_NUM,a.REMARK as PRT_POS,a.S_NO,a.LOT_NO,a.YS_DECLARE_NO,a.PASS_NO,a.ENTRUST_CODE,'' as COMMODITY_DESCP,'' as GOODSNO,'' as PACK_CODE from storedetail a where rownum<=0");
+            v_sql.Append(";select FeeDSheetID as ORG_ID,'' as STORE_ID,FeeCode from fee_d where rownum<=0");
+            v_sql.Append(";select FeeDSheetID as ORG_ID,'' as STORE_ID,FeeCode from fee_d where rownum<=0");
+            v_sql.Append(";select * from sd_pallet where rownum<=0");
             DataSet v_set = BaseOp.ReturnDataSet(v_sql.ToString());
             DataRow v_row = v_set.Tables[0].NewRow();
             v_id = BaseOp.GetTableId("store"); 
@@ -1399,9 +1400,9 @@ namespace StoreLogic
                         " '' as CO_CUSTOM_TYPE,'' as CO_CUSTOM_ADDRESS,'' as CO_CUSTOM_CONTACT,'' as CO_CUSTOM_TEL,'' as VERIFY_STORE_DATE,'' as VERIFY_ORDER_NO,'' as VERIFY_QTY," +
                         " '' as ACTUAL_QTY,'' as ABNORMAL_QTY,'' as END_STORE_DATE,'' as VERIFY_NO,'' as VERIFY_REQUEST,'' as VERIFY_USER,'' as VERIFY_USER_TEL,'' as VERIFY_DATE,'' as REMARK," +
                         " '' as REMARK1,'' as REMARK2,'' as REMARK3,'' as REMARK4,'' as REMARK5,'' as REMARK6,'' as REMARK7,'' as REMARK8,'' as REMARK9,'' as REMARK10,'' as COMPLETE,'' as BURDEN_PLASE," +
-                        " '' as IN_VOLUME,'' as IN_WEIGHT,'' as IN_WEIGHTC,'' as ORDER_TYPE,'' as ORDER_ID,'' as CO_CUSTOMID,1 as IS_CHARGE,'' as COORDER_NO,2 as COORDER_APR,'' as COORDER_USER,'' as COORDER_DATE,'' as COORDER_REMARK,''as COORDER_IS ,'' as CUST_NO ,'' as CZ_ADDRESS ,'' as CZ_CONTACT ,'' as CZ_ISGZ  from store a where rownum<=1");
-           v_sql.Append(";select * from fee_d where rownum<=1");
-           v_sql.Append(";select FeeDSheetID as ORG_ID,STORE_ID,'' as VOLUME,'' as WEIGHT from fee_stockage where rownum<=1");
+                        " '' as IN_VOLUME,'' as IN_WEIGHT,'' as IN_WEIGHTC,'' as ORDER_TYPE,'' as ORDER_ID,'' as CO_CUSTOMID,1 as IS_CHARGE,'' as COORDER_NO,2 as COORDER_APR,'' as COORDER_USER,'' as COORDER_DATE,'' as COORDER_REMARK,''as COORDER_IS ,'' as CUST_NO ,'' as CZ_ADDRESS ,'' as CZ_CONTACT ,'' as CZ_ISGZ  from store a where rownum<=0");
+           v_sql.Append(";select * from fee_d where rownum<=0");
+           v_sql.Append(";select FeeDSheetID as ORG_ID,STORE_ID,'' as VOLUME,'' as WEIGHT from fee_stockage where rownum<=0");
            return BaseOp.ReturnDataSet(v_sql.ToString());
         }
         /// <summary>
@@ -1472,7 +1473,7 @@ namespace StoreLogic
             DateTime ret = DateTime.Now;
 
             string sql = StoreSql.GetMinindate;
-            sql = string.Format(sql, arg_csname, BaseOp.Orgid);
+            sql = string.Format(sql, arg_csname.Replace("'", "''"), BaseOp.Orgid);
             DataTable Dt = BaseOp.ReturnDataTable(sql);
             if (Dt.Rows.Count > 0)
             {

@@ -30,7 +30,7 @@ namespace StoreLogic
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT COUNT(1) CNT FROM  WMS_St_StoreDetail  (NOLOCK)  WHERE  F_F1=");
             _sqlbuilder.Append(Arg_sealno);
-            _sqlbuilder.Append("AND F_USERID=");
+            _sqlbuilder.Append("AND F_ORGID=");
             _sqlbuilder.Append(BaseOp.Orgid);
             _sqlbuilder.Append("");
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString()));
@@ -41,7 +41,7 @@ namespace StoreLogic
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT COUNT(1) CNT FROM  WMS_St_StoreDetail  (NOLOCK)  WHERE  F_F2=");
             _sqlbuilder.Append(Arg_orderno);
-            _sqlbuilder.Append("AND F_USERID=");
+            _sqlbuilder.Append("AND F_ORGID=");
             _sqlbuilder.Append(BaseOp.Orgid);
             _sqlbuilder.Append("");
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString()));
@@ -52,7 +52,7 @@ namespace StoreLogic
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT COUNT(1) CNT FROM  WMS_St_StoreDetail  (NOLOCK)  WHERE  F_F3=");
             _sqlbuilder.Append(Arg_instoreno);
-            _sqlbuilder.Append("AND F_USERID=");
+            _sqlbuilder.Append("AND F_ORGID=");
             _sqlbuilder.Append(BaseOp.Orgid);
             _sqlbuilder.Append("");
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString()));
@@ -598,7 +598,7 @@ namespace StoreLogic
                 + "P.F_VastID,P.f_onlinefrom,P.f_onlineto,PStatus=(SELECT COUNT(Distinct F_VastID) FROM WMS_St_StoreDetail M WITH (NOLOCK) INNER JOIN dbo.WMS_St_StoreDetailV2 N WITH (NOLOCK) ON N.F_StoreID = M.F_StoreID WHERE F_Followno=A.F_FollowNo AND F_PDStatus<>'已打包'),D.F_No4998"
                 + " FROM WMS_St_StoreDetailV2 P WITH (NOLOCK)"
                 + " INNER JOIN WMS_St_StoreDetail A WITH (NOLOCK) ON A.F_StoreID = P.F_StoreID"
-                + " INNER JOIN WMS_St_StoreDetail D WITH (NOLOCK) ON D.F_StoreID = P.F_StoreID"
+                + " INNER JOIN WMS_St_StoreDetailv2 D WITH (NOLOCK) ON D.F_DetailID = P.F_DetailID"
                 + " LEFT JOIN DEF_Company C WITH (NOLOCK) ON C.F_CsID = A.F_CsID"
                 + " LEFT JOIN DEF_Goods_Info DGI WITH (NOLOCK) ON DGI.F_GoodsID = D.F_GoodsID"
                 + " LEFT JOIN GOODS_TYPE T WITH (NOLOCK) ON T.F_TYPEID = DGI.F_TYPEID"

@@ -153,6 +153,7 @@ namespace StoreLogic
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetOutPdItem(DataRow Arg_FromRow,DataRow Arg_ToRow)
 		{
+			Arg_ToRow["STOCK_ID"] = Arg_FromRow["STOCK_ID"];
 			Arg_ToRow["Material_ID"] = Arg_FromRow["STOCK_Material"];
 			Arg_ToRow["Original_ID"] = Arg_FromRow["STOCK_Material"];
 			Arg_ToRow["Batch_Number"] = Arg_FromRow["BATCH_NUMBER"];

@@ -150,7 +150,6 @@ namespace StoreLogic {
 			sb.Append(@"SELECT ms1.STOCK_ID, ms1.Oper_Center cs_Id, cs.CsNo cs_No, cs.CsName cs_Name, d.OPERCODE,d.Code, de.Caption CODE_Name, m.ID,m.Name,m.Specs, ms1.STOCK_Num SplitNum, '未完成' Status,b.BILL_NUM bill_num,org.ORGNAME org_Name, dept.DEPTNAME dept_Name,de.InoutFlag");
 			sb.Append(" From ");
 			sb.Append(CreateWhere(Arg_where));
-			sb.Append("	Group By Code, Caption");
 			return BaseClient.BaseOp.ReturnDataTable(sb.ToString());
 		}
 
