@@ -231,9 +231,10 @@ namespace SqlServerStandIn
                 for (int i = v_tables.Count - 1; i >= 0; i--)
                 {
                     Match t = Regex.Match(v_tables[i], @"^\s*(\w+)(?:\s+(?:as\s+)?(\w+))?\s*$", CI);
+                    if (!t.Success) continue;
                     string v_alias = t.Groups[2].Success ? t.Groups[2].Value : t.Groups[1].Value;
                     List<string> v_on = v_conds.FindAll(c => Regex.IsMatch(c, @"\b" + v_alias + @"\.\w+\s*\(\s*\+\s*\)", CI));
-                    if (!t.Success || v_on.Count == 0) continue;
+                    if (v_on.Count == 0) continue;
                     v_conds.RemoveAll(c => v_on.Contains(c));
                     v_joins.Insert(0, " left join " + v_tables[i].Trim() + " on " + v_plus.Replace(string.Join(" and ", v_on.ToArray()), ""));
                     v_tables.RemoveAt(i);
