@@ -44,6 +44,7 @@ namespace StoreLogic.Tests
             Assert.Equal(2, v_saved.Rows.Count);
             Assert.Equal(100m, Convert.ToDecimal(v_saved.Rows[0]["fee_no_paid_amt"]));
             Assert.Equal(1, Convert.ToInt32(v_saved.Rows[0]["billseq"]));
+            Assert.Equal(2, Convert.ToInt32(v_saved.Rows[1]["billseq"]));
             Assert.Equal("1", v_saved.Rows[0]["by_check_value"]);
             Assert.Equal("A1", v_saved.Rows[0]["opby"]);
 
@@ -70,6 +71,8 @@ namespace StoreLogic.Tests
             Assert.Empty(_fee.IsExistSFeeName("30", "5", "F1", "1").Rows);
             Assert.Single(_fee.IsExistSFeeName("30", "1", "5", "F2", "0").Rows);
             Assert.Empty(_fee.IsExistSFeeName("31", "1", "5", "F2", "0").Rows);
+            TestDb.Exec("insert into store_fee (sfeeid, storeid, feeid, feetype) values (99, 30, 'Day''s rent', '0')");
+            Assert.Single(_fee.IsExistSFeeName("30", "1", "5", "Day's rent", "0").Rows);
         }
 
         [Fact]

@@ -17,8 +17,8 @@ namespace StoreLogic.Tests
             TestDb.Create();
             TestDb.Exec("insert into BS_Company (f_csid, f_csname) values (21, 'ACME')");
             TestDb.Exec("insert into WM_Whs (f_whsid, f_whsname, F_whsname1) values (31, 'North', 'N1')");
-            TestDb.Exec("insert into WM_PD (F_PDID, f_orgid, f_userid, F_FollowNo, f_qty, f_net, f_weight, f_tare, f_volume, F_TrackID, F_TrackN0, F_VASTID, F_No5029) values (101, 1, 1, 'PD01', 10, 9, 11, 2, 1.5, 501, 501, 2, 'x')");
-            TestDb.Exec("insert into WM_PD (F_PDID, f_orgid, f_userid, F_FollowNo, f_qty, f_net, f_weight, f_tare, f_volume, F_TrackID, F_TrackN0, F_VASTID) values (102, 1, 1, 'PD01', 20, 18, 22, 4, 3, 502, 502, 1)");
+            TestDb.Exec("insert into WM_PD (F_PDID, f_orgid, f_userid, F_FollowNo, f_qty, f_net, f_weight, f_tare, f_volume, F_TrackID, F_TrackN0, F_VASTID, F_No5029) values (101, 1, 7, 'PD01', 10, 9, 11, 2, 1.5, 501, 501, 2, 'x')");
+            TestDb.Exec("insert into WM_PD (F_PDID, f_orgid, f_userid, F_FollowNo, f_qty, f_net, f_weight, f_tare, f_volume, F_TrackID, F_TrackN0, F_VASTID) values (102, 1, 7, 'PD01', 20, 18, 22, 4, 3, 502, 502, 1)");
         }
 
         /// <summary>
@@ -91,15 +91,15 @@ namespace StoreLogic.Tests
         public void I3_numbers_in_use_are_counted()
         {
             DataSet v_set = SavedBill();
-            TestDb.Exec("update WMS_St_StoreDetail set f_F2='7002', f_F3='8003'");
+            TestDb.Exec("update WMS_St_StoreDetail set f_F1='S5001', f_F2='C7002', f_F3='R8003', F_FollowNo='RK01'");
             TestDb.Exec("insert into WM_Bin (F_WHSID, f_binno) values (31, 'B-01')");
             TestDb.Exec("insert into Fee_Operation (F_LotID, F_OPID, F_level, f_orgid) values (1, 44, 250, 1)");
-            Assert.Equal(1, _in.IsExistsealno("5001"));
-            Assert.Equal(0, _in.IsExistsealno("5002"));
-            Assert.Equal(1, _in.IsExistCarriageno("7002"));
-            Assert.Equal(1, _in.IsExistinstoreno("8003"));
-            TestDb.Exec("update WMS_St_StoreDetail set f_userid=1");
-            Assert.Equal(1, _in.IsExistbillno("1"));
+            Assert.Equal(1, _in.IsExistsealno("S5001"));
+            Assert.Equal(0, _in.IsExistsealno("S5002"));
+            Assert.Equal(1, _in.IsExistCarriageno("C7002"));
+            Assert.Equal(1, _in.IsExistinstoreno("R8003"));
+            Assert.Equal(1, _in.IsExistbillno("RK01"));
+            Assert.Equal(0, _in.IsExistbillno("1"));
             Assert.Equal(1, _in.IsExistsBinno(31, "B-01"));
             Assert.Equal(1, _in.IsExistStoredetail(Id(v_set)));
             Assert.Equal(1, _in.IsExistLotno("44"));

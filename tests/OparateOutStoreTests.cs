@@ -169,9 +169,9 @@ namespace StoreLogic.Tests
             Assert.Equal(0, _out.AddOutPd(v_lines, v_current, 1, new[] { v_stocklines.Rows[0] }));
             Assert.Equal("", v_current["TRACK_ID"]);
 
-            _out.AddOutPd(v_lines, 99, v_stocklines.Select());
-            Assert.Equal(4, v_lines.Rows.Count);
-            Assert.Equal("99", v_lines.Rows[3]["STORE_ID"].ToString());
+            Assert.Equal(1, _out.AddOutPd(v_lines, 99, v_stocklines.Select()));
+            Assert.Equal(3, v_lines.Rows.Count);
+            Assert.Equal("99", v_lines.Rows[2]["STORE_ID"].ToString());
         }
 
         [Fact]
@@ -327,6 +327,7 @@ namespace StoreLogic.Tests
             Assert.Equal("M1", v_row["MARK_NO"]);
             Assert.Equal("10.0000", v_row["IN_QTY"]);
             Assert.Equal("4.00", v_row["OUT_BRANCHING_QTY"]);
+            Assert.Equal("4.00", v_row["OUT_QTY"]);
             TestDb.Exec("insert into s_storedetail (pre_id, store_id, ORG_ID, YS_GOODSNO, STORE_DESCP, MARK_NO) values (2, 1, 1, 'Y3', '出仓', 'M3')");
             v_row["YS_GOODSNO"] = "Y3";
             _out.StorageQty(v_row);

@@ -29,7 +29,7 @@ namespace StoreLogic.Tests
                 for (int i = 1; i <= 3; i++)
                 {
                     TestDb.Exec("insert into " + v_table + " (stotid, trackid, matid, MatStatus, whsid, channelid, ttype, tid, locationid, ownid, currencyid, dept, deptid, scompid, contractid,"
-                        + " createid, tbilltable, storagetime, realqty, stockvol, stocknetweight, GoodsMoreStorageSw, batch) values (" + i + ", " + (500 + i) + ", 11, 'A', 31, 41, 1, 1, 51, 21, 'CNY', 'D01', 3, 1, 41,"
+                        + " createid, tbilltable, storagetime, realqty, stockvol, stocknetweight, GoodsMoreStorageSw, batch) values (" + i + ", " + (500 + i) + ", 11, 'A', 31, 41, 1, " + (10 + i) + ", 51, 21, 'CNY', 'D01', 3, 1, 41,"
                         + (i == 3 ? 8 : 7) + ", 'IN', '2026-11-0" + i + "', " + (10 * i) + ", 1, 2, " + (i == 1 ? 1 : 0) + ", 'B" + i + "')");
                 }
             }
@@ -43,6 +43,7 @@ namespace StoreLogic.Tests
             Assert.Equal(3, v_list.Rows.Count);
             Assert.Equal("Drinks", v_list.Rows[0]["stockcodename"]);
             Assert.Equal("ACME", v_list.Rows[0]["ownname"]);
+            Assert.Equal("Inbound", v_list.Rows[0]["ttypename"]);
             Assert.Equal(3L, Convert.ToInt64(v_list.Rows[0]["stotid"]));
 
             BaseOp.Datarang = "自己";

@@ -74,15 +74,30 @@ namespace BaseClient
         }
 
         /// <summary>
-        /// 执行查询，批处理的每个结果集一张表
+        /// 给命令加参数：arg_params 依次为 @p0、@p1 ...
         /// </summary>
-        public static DataSet ReturnDataSet(string arg_sql)
+        private static void AddParameters(DbCommand arg_cmd, object[] arg_params)
+        {
+            for (int i = 0; i < arg_params.Length; i++)
+            {
+                DbParameter v_param = arg_cmd.CreateParameter();
+                v_param.ParameterName = "@p" + i;
+                v_param.Value = arg_params[i] ?? DBNull.Value;
+                arg_cmd.Parameters.Add(v_param);
+            }
+        }
+
+        /// <summary>
+        /// 执行查询，批处理的每个结果集一张表；arg_params 为 @p0、@p1 ... 的值
+        /// </summary>
+        public static DataSet ReturnDataSet(string arg_sql, params object[] arg_params)
         {
             DataSet v_set = new DataSet();
             using (DbConnection v_conn = OpenConnection())
             {
                 DbCommand v_cmd = v_conn.CreateCommand();
                 v_cmd.CommandText = arg_sql;
+                AddParameters(v_cmd, arg_params);
                 DbDataAdapter v_adapter = DbProviderFactories.GetFactory(v_conn).CreateDataAdapter();
                 v_adapter.SelectCommand = v_cmd;
                 v_adapter.Fill(v_set);
@@ -90,18 +105,18 @@ namespace BaseClient
             return v_set;
         }
 
-        public static DataTable ReturnDataTable(string arg_sql)
+        public static DataTable ReturnDataTable(string arg_sql, params object[] arg_params)
         {
-            DataSet v_set = ReturnDataSet(arg_sql);
+            DataSet v_set = ReturnDataSet(arg_sql, arg_params);
             return v_set.Tables.Count > 0 ? v_set.Tables[0] : new DataTable();
         }
 
         /// <summary>
         /// 第一行第一列的文本；无数据或为空时返回 "0"
         /// </summary>
-        public static string ReturnValu(string arg_sql)
+        public static string ReturnValu(string arg_sql, params object[] arg_params)
         {
-            DataTable v_table = ReturnDataTable(arg_sql);
+            DataTable v_table = ReturnDataTable(arg_sql, arg_params);
             if (v_table.Rows.Count == 0 || v_table.Columns.Count == 0 || v_table.Rows[0][0] == DBNull.Value)
             {
                 return "0";
@@ -129,27 +144,37 @@ namespace BaseClient
         /// <summary>
         /// 执行单条语句，返回影响行数
         /// </summary>
-        public static int ExcStr(string arg_sql)
+        public static int ExcStr(string arg_sql, params object[] arg_params)
         {
             using (DbConnection v_conn = OpenConnection())
             {
                 DbCommand v_cmd = v_conn.CreateCommand();
                 v_cmd.CommandText = arg_sql;
+                AddParameters(v_cmd, arg_params);
                 return v_cmd.ExecuteNonQuery();
             }
         }
 
         /// <summary>
-        /// 取表的下一个编号
+        /// 取表的下一个编号：加一与读回在同一事务中，并发时各得不同编号
         /// </summary>
         public static long GetTableId(string arg_table)
         {
             string v_name = SqlText(arg_table.StartsWith("dbo.", StringComparison.OrdinalIgnoreCase) ? arg_table.Substring(4) : arg_table);
             StringBuilder v_sql = new StringBuilder();
             v_sql.Append("insert into Sys_TableId (table_name, max_id) select '" + v_name + "', 0 where not exists (select 1 from Sys_TableId where table_name='" + v_name + "')\r\n");
-            v_sql.Append("update Sys_TableId set max_id=max_id+1 where table_name='" + v_name + "'");
-            ExcSql(v_sql.ToString());
-            return long.Parse(ReturnValu("select max_id from Sys_TableId where table_name='" + v_name + "'"));
+            v_sql.Append("update Sys_TableId set max_id=max_id+1 where table_name='" + v_name + "'\r\n");
+            v_sql.Append("select max_id from Sys_TableId where table_name='" + v_name + "'");
+            using (DbConnection v_conn = OpenConnection())
+            using (DbTransaction v_tran = v_conn.BeginTransaction())
+            {
+                DbCommand v_cmd = v_conn.CreateCommand();
+                v_cmd.Transaction = v_tran;
+                v_cmd.CommandText = v_sql.ToString();
+                long v_id = Convert.ToInt64(v_cmd.ExecuteScalar(), CultureInfo.InvariantCulture);
+                v_tran.Commit();
+                return v_id;
+            }
         }
 
         public static DateTime GetServerDateTime()

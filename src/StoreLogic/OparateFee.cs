@@ -68,7 +68,8 @@ namespace StoreLogic
                                 newrow["deleteflag"] = 0;
                                 newrow["feetype"] = feetype;
 
-                                newrow["billseq"] = CheckSeq.Rows[0]["ProSEQ"];
+                                // 新行在循环后才保存，同一票前面未保存的新行也要计入序号
+                                newrow["billseq"] = Convert.ToInt32(CheckSeq.Rows[0]["ProSEQ"]) + feetable.Select("", "", System.Data.DataViewRowState.Added).Length - 1;
                                 newrow["orgid"] = BaseClient.BaseOp.Orgid;
                                 newrow["fee_actual_amt"] = fee0.Rows[0]["fee_actual_amt"];
 
@@ -239,9 +240,9 @@ namespace StoreLogic
         /// </summary>
         public System.Data.DataTable IsExistSFeeName(string storeid, string storedetailid, string csid, string feename, string feetype)
         {
-            string v_sql = @" select B.* from store_fee       as B  where   b.storeid = {0}  and b.feeid='{2}' and B.feetype='{3}' ";
+            string v_sql = @" select B.* from store_fee       as B  where   b.storeid = {0}  and b.feeid=@p0 and B.feetype='{3}' ";
             v_sql = string.Format(v_sql, SqlNumber(storeid), SqlText(storedetailid), feename, SqlText(feetype));
-            return BaseClient.BaseOp.ReturnDataTable(v_sql);
+            return BaseClient.BaseOp.ReturnDataTable(v_sql, feename);
         }
 
         private static string SqlText(string value)

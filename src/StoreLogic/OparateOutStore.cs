@@ -907,6 +907,10 @@ namespace StoreLogic
             foreach (DataRow v_sourcerow in Arg_SelectRow)
             {
                 rows = Arg_Table.Select("TRACK_ID='" + v_sourcerow["TRACK_ID"].ToString() + "'");
+                if (rows.Length > 0)//库存已存在
+                {
+                    continue;
+                }
 
                 v_id = BaseOp.GetTableId("storedetail");
                 v_row = Arg_Table.NewRow();
@@ -914,6 +918,7 @@ namespace StoreLogic
                 v_row["PRE_ID"] = v_id;
                 SetItem(v_sourcerow, v_row);
                 Arg_Table.Rows.Add(v_row);
+                I_rowcount = I_rowcount + 1;
             }
 
             return I_rowcount;
@@ -1146,7 +1151,7 @@ namespace StoreLogic
                              and STORE_DESCP!='预约单' and YS_GOODSNO='" + v_precode.Replace("'", "''") + "'";
             v_table = BaseOp.ReturnDataTable(v_sql);
             v_table.Columns.Add("IN_QTY", Type.GetType("System.Decimal"), "入仓数量");
-            v_table.Columns.Add("OUT_QTY", Type.GetType("System.Decimal"), "入仓数量");
+            v_table.Columns.Add("OUT_QTY", Type.GetType("System.Decimal"), "出仓数量");
             v_table.Columns.Add("OUT_BRANCHING_QTY", Type.GetType("System.Decimal"), "出仓数量");
             if (v_table.Rows.Count > 0)
             {
@@ -1257,7 +1262,7 @@ namespace StoreLogic
             }
             else
             {
-                d_mysql = "select storedetail.commodity_descp as 货名,storedetail.pack_kind*storedetail.p_box as 货量,store.whs_code as 装柜地点,store.cs as 货主名称,store.ys_carryno as ISO,store.in_volume as 体积,store.ys_cs as 船公司,store.burden_plase as 工作品名,store.ship as 船名,store.in_traffic_no as 航次,store.shiptime as 船期,store.cust_no as Booking_no,left(ci.c_name,2) as PACN_CODE from storedetail join store on store.store_id=storedetail.store_id left join battrack_storage bs on bs.track_id=storedetail.track_id left join (r_commodity_info ci join (select * from p_commodity_category start with pc_id=101 connect by prior pc_id =p_id) cm on cm.pc_id=ci.pc_id) on storedetail.ys_goodsno=ci.commodity_no and store.org_id=ci.org_id where storedetail.store_id=" + Arg_StoreID + "";
+                d_mysql = ";select storedetail.commodity_descp as 货名,storedetail.pack_kind*storedetail.p_box as 货量,store.whs_code as 装柜地点,store.cs as 货主名称,store.ys_carryno as ISO,store.in_volume as 体积,store.ys_cs as 船公司,store.burden_plase as 工作品名,store.ship as 船名,store.in_traffic_no as 航次,store.shiptime as 船期,store.cust_no as Booking_no,left(ci.c_name,2) as PACN_CODE from storedetail join store on store.store_id=storedetail.store_id left join battrack_storage bs on bs.track_id=storedetail.track_id left join (r_commodity_info ci join (select * from p_commodity_category start with pc_id=101 connect by prior pc_id =p_id) cm on cm.pc_id=ci.pc_id) on storedetail.ys_goodsno=ci.commodity_no and store.org_id=ci.org_id where storedetail.store_id=" + Arg_StoreID + "";
             }
             System.Data.DataSet v_set = new DataSet();
             v_set = BaseOp.ReturnDataSet(m_mysql + d_mysql);

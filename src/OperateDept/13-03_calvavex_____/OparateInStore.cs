@@ -17,45 +17,45 @@ namespace StoreLogic
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsExistbillno(string Arg_billno)
         {
-            StringBuilder _sqlbuilder = new StringBuilder("SELECT COUNT(1) CNT FROM  WMS_St_StoreDetail  (NOLOCK)  WHERE   F_ORGID =");
-            _sqlbuilder.Append(Arg_billno);
-            _sqlbuilder.Append("AND F_USERID=");
+            StringBuilder _sqlbuilder = new StringBuilder("SELECT COUNT(1) CNT FROM  WMS_St_StoreDetail  (NOLOCK)  WHERE   F_FOLLOWNO =");
+            _sqlbuilder.Append("@p0 ");
+            _sqlbuilder.Append("AND F_ORGID=");
             _sqlbuilder.Append(BaseOp.Orgid);
             _sqlbuilder.Append("");
-            return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString()));
+            return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString(), Arg_billno));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsExistsealno(string Arg_sealno)
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT COUNT(1) CNT FROM  WMS_St_StoreDetail  (NOLOCK)  WHERE  F_F1=");
-            _sqlbuilder.Append(Arg_sealno);
+            _sqlbuilder.Append("@p0 ");
             _sqlbuilder.Append("AND F_ORGID=");
             _sqlbuilder.Append(BaseOp.Orgid);
             _sqlbuilder.Append("");
-            return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString()));
+            return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString(), Arg_sealno));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsExistCarriageno(string Arg_orderno)
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT COUNT(1) CNT FROM  WMS_St_StoreDetail  (NOLOCK)  WHERE  F_F2=");
-            _sqlbuilder.Append(Arg_orderno);
+            _sqlbuilder.Append("@p0 ");
             _sqlbuilder.Append("AND F_ORGID=");
             _sqlbuilder.Append(BaseOp.Orgid);
             _sqlbuilder.Append("");
-            return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString()));
+            return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString(), Arg_orderno));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsExistinstoreno(string Arg_instoreno)
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT COUNT(1) CNT FROM  WMS_St_StoreDetail  (NOLOCK)  WHERE  F_F3=");
-            _sqlbuilder.Append(Arg_instoreno);
+            _sqlbuilder.Append("@p0 ");
             _sqlbuilder.Append("AND F_ORGID=");
             _sqlbuilder.Append(BaseOp.Orgid);
             _sqlbuilder.Append("");
-            return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString()));
+            return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString(), Arg_instoreno));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -692,7 +692,7 @@ namespace StoreLogic
             StringBuilder _sbsql = new StringBuilder();
             _sbsql.Append("SELECT * FROM dbo.WM_PD WITH(NOLOCK)  WHERE F_followno='");
             _sbsql.Append(EscapeSql(Arg_pdno));
-            _sbsql.Append("' AND f_userid=");
+            _sbsql.Append("' AND f_orgid=");
             _sbsql.Append(BaseOp.Orgid);
             _sbsql.Append("");
             return BaseClient.BaseOp.ReturnDataTable(_sbsql.ToString());

@@ -109,7 +109,7 @@ INNER JOIN dbo.Tb_SysDict AS sto7 ON sto.currencyid = sto7.TypeCode AND sto7.Mne
 INNER JOIN dbo.Tb_dept AS sto8 ON sto.dept = sto8.dept_id
 INNER JOIN dbo.Tb_Comp AS sto9 ON sto.scompid = sto9.comp_id
 INNER JOIN dbo.Tb_CodeBoth AS sto11 ON sto.contractid = sto11.tid 
-INNER JOIN dbo.Tb_Ddl_Type AS sto13 ON sto.tid = sto13.Tid
+INNER JOIN dbo.Tb_Ddl_Type AS sto13 ON sto.ttype = sto13.Tid
 LEFT OUTER JOIN dbo.Tb_CodeBoth AS sto5 ON sto.swhsid = sto5.tid AND sto.TType = sto5.bothtable
 LEFT OUTER JOIN dbo.Tb_Comp AS sto10 ON sto.tcompid = sto10.comp_id 
 WHERE (sto.tbilltable <> '（年初库存）') AND 1=1  AND sto.storagetime IS NOT NULL
@@ -277,10 +277,10 @@ and MatStatus='A'  ");
         {
             System.Text.StringBuilder Bill = new System.Text.StringBuilder("");
             Bill.Append("update History_Storage set OwnID=");
-            Bill.Append(arg_Owname);
+            Bill.Append("@p0");
             Bill.Append(" where stotid=");
             Bill.Append(arg_ID);
-            return BaseOp.ExcStr(Bill.ToString());
+            return BaseOp.ExcStr(Bill.ToString(), arg_Owname);
         }
     }
 }

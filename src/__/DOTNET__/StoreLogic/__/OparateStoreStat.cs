@@ -102,7 +102,7 @@ namespace StoreLogic {
 		public DataTable InOutStorageRelate(string Arg_where) {
 			StringBuilder sb = new StringBuilder();
 			sb.Append(@"SELECT ms1.STOCK_Material Material_ID, b.ID Material_No, Max(b.Name) Material_Name, b.Specs Meterial_Spec,Max(d.Code) DOC_CODE,
-			Max(ms1.BATCH_NUMBER) BATCH_NUMBER,Max(ms1.STOCK_BillType) Box_Type,s2.Storage_Mode Box_Spec, 
+			Max(ms1.BATCH_NUMBER) BATCH_NUMBER,Max(ms1.STOCK_BillType) Box_Type,Max(s2.Storage_Mode) Box_Spec, 
 			Sum(ms1.stock_Num) StockNum,sum(ms1.stock_regiment) BoxNum, 
 						Sum(ms1.STOCK_IAOqty)-Sum(ms1.STOCK_IAOReg) PlanIOQty,Sum(ms1.STOCK_IAOReg) PlanIORegQty, 
 						Sum(ms1.STOCK_IOqty)-Sum(ms1.STOCK_IOReg) RealIOQty,Sum(ms1.STOCK_IOReg) RealIORegQty, 
