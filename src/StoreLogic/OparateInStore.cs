@@ -14,7 +14,6 @@ namespace StoreLogic
             return arg_value == null ? null : arg_value.Replace("'", "''");
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsExistbillno(string Arg_billno)
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT COUNT(1) CNT FROM  WMS_St_StoreDetail  (NOLOCK)  WHERE   F_FOLLOWNO =");
@@ -25,7 +24,6 @@ namespace StoreLogic
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString(), Arg_billno));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsExistsealno(string Arg_sealno)
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT COUNT(1) CNT FROM  WMS_St_StoreDetail  (NOLOCK)  WHERE  F_F1=");
@@ -36,7 +34,6 @@ namespace StoreLogic
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString(), Arg_sealno));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsExistCarriageno(string Arg_orderno)
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT COUNT(1) CNT FROM  WMS_St_StoreDetail  (NOLOCK)  WHERE  F_F2=");
@@ -47,7 +44,6 @@ namespace StoreLogic
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString(), Arg_orderno));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsExistinstoreno(string Arg_instoreno)
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT COUNT(1) CNT FROM  WMS_St_StoreDetail  (NOLOCK)  WHERE  F_F3=");
@@ -58,7 +54,6 @@ namespace StoreLogic
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString(), Arg_instoreno));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsExistsBinno(int arg_whsid, string arg_binno)
         {
             StringBuilder _sbsql = new StringBuilder("SELECT COUNT(1) CNT FROM dbo.WM_Bin WITH (NOLOCK) WHERE F_WHSID=");
@@ -69,7 +64,6 @@ namespace StoreLogic
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sbsql.ToString()));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsExistStoredetail(long arg_storeid)
         {
             StringBuilder _sbsql = new StringBuilder("SELECT COUNT(1) CNT FROM WMS_St_StoreDetail WITH (NOLOCK) WHERE F_StoreID = ");
@@ -78,7 +72,6 @@ namespace StoreLogic
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sbsql.ToString()));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsExistLotno(string Arg_lotno)
         {
             StringBuilder _sqlbuilder = new StringBuilder("IF EXISTS (SELECT F_level FROM dbo.Fee_Operation WITH (NOLOCK) WHERE F_OPID = "); 
@@ -89,7 +82,6 @@ namespace StoreLogic
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString()));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string isApprove(long arg_ID)
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT F_APPROVE_1 FROM WMS_St_StoreDetail WITH (NOLOCK) WHERE F_StoreID=");
@@ -97,7 +89,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString());
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string isSaccount(long arg_ID)
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT Isnull(F_saccount,0) FROM WMS_St_StoreDetail WITH (NOLOCK) WHERE F_StoreID=");
@@ -105,7 +96,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString());
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int Approve(long arg_ID, string arg_approve)
         {
             string _name = BaseOp.Username;
@@ -123,7 +113,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ExcStr(_sqlbuilder.ToString());
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int isAffirm(long arg_ID)
         {
             StringBuilder _sbsql = new StringBuilder("SELECT ISNULL(f_Affirm,-1) FROM WMS_St_StoreDetail WITH (NOLOCK) WHERE F_StoreID=");
@@ -132,7 +121,6 @@ namespace StoreLogic
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sbsql.ToString()));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsOutWhs(string arg_trackid)
         {
             StringBuilder _sbsql = new StringBuilder("select count(*) from wm_intransit (nolock) where f_totalqty<0 and f_trackid=");
@@ -140,7 +128,6 @@ namespace StoreLogic
             return (int.Parse(BaseClient.BaseOp.ReturnValu(_sbsql.ToString())));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int IsBillOutWhs(string arg_StoreID)
         {
             StringBuilder _sbsql = new StringBuilder("SELECT COUNT(*) FROM dbo.WM_InTransit WITH (NOLOCK) WHERE F_StoreID=");
@@ -148,7 +135,6 @@ namespace StoreLogic
             return (int.Parse(BaseOp.ReturnValu(_sbsql.ToString())));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void IniStore(DataTable arg_table)
         {
             arg_table.Columns.Add("f_orgid", System.Type.GetType("System.Int32"));
@@ -217,7 +203,6 @@ namespace StoreLogic
             arg_table.Columns.Add("F_No5048", System.Type.GetType("System.String"));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int UpdateStoreToPd(string arg_orgid, DataRow arg_row)
         {
             string _followno = arg_row["F_FollowNo"] == DBNull.Value ? "" : arg_row["F_FollowNo"].ToString();
@@ -270,7 +255,6 @@ namespace StoreLogic
             return 0;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void IniStoredetail(DataTable arg_table)
         {
             arg_table.Columns.Add("F_DetailID", System.Type.GetType("System.Int64"));
@@ -352,7 +336,6 @@ namespace StoreLogic
             arg_table.Columns.Add("f_Whsid", System.Type.GetType("System.String"));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void IniFee_D(DataTable arg_table)
         {
             arg_table.Columns.Add("F_ClientID", System.Type.GetType("System.Int32"));
@@ -400,7 +383,6 @@ namespace StoreLogic
             #endregion
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataSet AddRow(string arg_intype)
         {
             long _tableid = 0;
@@ -446,7 +428,6 @@ namespace StoreLogic
             return _set;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataRow AddHead(DataTable arg_table)
         {
             long _tableid = 0;
@@ -478,7 +459,6 @@ namespace StoreLogic
             return _rowAhead;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private string CreateWhere(string arg_where)
         {
             StringBuilder _sbwhere = new StringBuilder("");
@@ -516,7 +496,6 @@ namespace StoreLogic
             return _sbwhere.Insert(0, arg_where).ToString();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable InformList(string Arg_where)
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT  a.f_loaddate,a.f_orgid,f_Affirm,F_No4954,Row_number() OVER (order by a.f_loaddate desc) F_Index,");
@@ -530,7 +509,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnDataTable(_sqlbuilder.ToString());
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable AffirmList(string Arg_where)
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT  a.f_loaddate,a.f_orgid,f_Affirm,F_No4954,Row_number() OVER (order by a.f_loaddate desc) F_Index,");
@@ -542,7 +520,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnDataTable(_sqlbuilder.ToString());
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable ReturnList(string Arg_where)
         {
             StringBuilder _sqlbuilder = new StringBuilder("SELECT  a.f_loaddate,a.f_orgid,f_Affirm,F_No4954,Row_number() OVER (order by a.f_loaddate desc) F_Index,  ");
@@ -558,7 +535,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnDataTable(_sqlbuilder.ToString());
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable IniWhsList(string Arg_where)
         {
             StringBuilder _sqlbuilder = new StringBuilder();
@@ -572,7 +548,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnDataTable(_sqlbuilder.ToString());
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataSet RetrieveRow(long Arg_StoreID)
         {
             StringBuilder _sqlbuilder = new StringBuilder();
@@ -623,7 +598,6 @@ namespace StoreLogic
             return _set;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataSet RetrieveStillqty(long Arg_StoreID, string arg_stype)
         {
             StringBuilder _sqlbuilder = new StringBuilder();
@@ -651,7 +625,6 @@ namespace StoreLogic
             return _set;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string IsCanDele(long arg_StoreID)
         {
             StringBuilder _sqlbuilder = new StringBuilder();
@@ -666,7 +639,6 @@ namespace StoreLogic
             return "";
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int DelBill(long arg_StoreID)
         {
             StringBuilder _sqlbuilder = new StringBuilder();
@@ -686,7 +658,6 @@ namespace StoreLogic
             return _result;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable SelectPd(string Arg_pdno)
         {
             StringBuilder _sbsql = new StringBuilder();
@@ -698,7 +669,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnDataTable(_sbsql.ToString());
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int SaveData(DataSet Arg_Set)
         {
             int _count = 0;
@@ -726,7 +696,6 @@ namespace StoreLogic
             return _count;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int SaveSendData(DataSet Arg_Set)
         {
             int _count = 0;
@@ -747,7 +716,6 @@ namespace StoreLogic
             return _count;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void SetItem(DataRow Arg_FromRow, DataRow Arg_ToRow)
         {
             Arg_ToRow["F_PDID"] = Arg_FromRow["F_PDID"];
@@ -784,7 +752,6 @@ namespace StoreLogic
             Arg_ToRow["F_TrackN0"] = Arg_ToRow["F_TrackN0"];
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int AddInPd(DataTable Arg_Table, DataRow Arg_Currentrow, int Arg_index, DataRow[] Arg_SelectRow)
         {
             int _count = 0;
@@ -814,21 +781,18 @@ namespace StoreLogic
             return _count;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable SelectPdList(string arg_where)
         {
             string _strsql = " SELECT * FROM WM_PD a(nolock) Where a.F_orgid =" + BaseOp.Orgid.ToString() + arg_where + " order by  a.f_VASTID";
             return BaseClient.BaseOp.ReturnDataTable(_strsql);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable SelectCsPdList(string arg_where)
         {
             string _strsql = " SELECT d.*,a.f_PDID FROM dbo.WM_PD A WITH (NOLOCK) left join WM_PD_D d WITH (NOLOCK) ON a.F_PDID=d.F_PDID Where a.F_PDID=" + arg_where + " Order by d.KeyID";
             return BaseClient.BaseOp.ReturnDataTable(_strsql);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string GetInstatus(long arg_storID)
         {
             StringBuilder _sqlbuilder = new StringBuilder();
@@ -838,7 +802,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString());
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void BillPrint(string _storeid, string arg_reportname)
         {
             StringBuilder _sqlbuilder = new StringBuilder("select * from f_wmstock WITH (NOLOCK) where f_storeid=");
@@ -848,7 +811,6 @@ namespace StoreLogic
             BaseClient.BaseOp.Print(_set, arg_reportname, "", "");
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataSet BillPrint(long arg_StoreID, int arg_billreportid)
         {
             DataSet _outdataset = null;
@@ -862,19 +824,16 @@ namespace StoreLogic
             return _outdataset;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataSet WorksheetPrint(long arg_StoreID)
         {
             return BaseClient.BaseOp.ReturnDataSet("exec [WS_InStoreWorksheet]1," + arg_StoreID.ToString());
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataSet WhsWorkPrint(long arg_StoreID)
         {
             return BaseClient.BaseOp.ReturnDataSet("exec WS_OutWMStockWorksheet " + arg_StoreID.ToString());
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable CsChanged(string Arg_Csno)
         {
             DataTable _dt = null;
@@ -882,7 +841,6 @@ namespace StoreLogic
             return _dt;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public double StorageQty(long arg_Trackid)
         {
             string _ReturnValu = "0";
@@ -895,7 +853,6 @@ namespace StoreLogic
             return (_out);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Export(long arg_storeid, int arg_exportid, string arg_type, string arg_filename)
         {
             string _maintype = arg_type.Split(';')[0];
@@ -930,7 +887,6 @@ namespace StoreLogic
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataSet ReturnDataSet(long Arg_StoreID, string arg_mtype, string arg_dtype)
         {
             string _mmsql = "";
@@ -960,7 +916,6 @@ namespace StoreLogic
         /// 更新已出盘点单
         /// </summary>
         /// <param name="arg_trackid"></param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void UpdateAlOutPd(string arg_trackid)
         {
             string _sql = @"Update dbo.Wm_Pd set f_outstore='是' 
@@ -976,7 +931,6 @@ namespace StoreLogic
         /// </summary>
         /// <param name="arg_storeid"></param>
         /// <param name="arg_indate"></param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void UpdateIndate(string arg_storeid, string arg_indate)
         {
             string _sql = @"UPDATE WMS_St_StoreDetail SET F_NO3050='{0}' WHERE F_STOREID={1} AND ISNULL(F_NO3050,'')=''";
@@ -989,7 +943,6 @@ namespace StoreLogic
         /// </summary>
         /// <param name="arg_csid"></param>
         /// <returns>盘点日期</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DateTime GetLastCcountday(string arg_csid)
         {
             string _strsql = System.DateTime.Now.AddDays(730).ToString("yyyy-MM-dd");
@@ -1005,7 +958,6 @@ namespace StoreLogic
             return System.DateTime.Parse(_strsql);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public double GetCsStorage(string csid, double outqty)
         {
             string qty = BaseClient.BaseOp.ReturnValu("select F_Storage from DEF_ReferenceRela_4(readpast) where F_csid=" + csid + " and F_OrgID=" + BaseOp.Orgid.ToString());

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Text;
-using System.Runtime.CompilerServices;
 
 namespace StoreLogic	
 {
@@ -12,7 +11,6 @@ namespace StoreLogic
 			return value == null ? null : value.Replace("'", "''");
 		}
 		//检查单号是否已被使用。
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int IfExist(string Arg_billno)
 		{
 			StringBuilder sb = new StringBuilder();
@@ -22,7 +20,6 @@ namespace StoreLogic
 			return int.Parse(BaseClient.BaseOp.ReturnValu(sb.ToString())); 
 		}
 		//是否已审核
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string isApprove(long arg_ID)
 		{
 			StringBuilder sb = new StringBuilder("Select Status From WHSCHECK_M where WhsCheck_MID =");
@@ -30,7 +27,6 @@ namespace StoreLogic
 			return BaseClient.BaseOp.ReturnValu(sb.ToString());
 		}
 		//审核单据
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int Approve(long arg_ID,string arg_approve)
 		{
 			StringBuilder sb = new StringBuilder("Update WHSCHECK_M Set Status = '");
@@ -40,7 +36,6 @@ namespace StoreLogic
 			return BaseClient.BaseOp.ExcStr(sb.ToString());
 		}
 		//生成库存盘点单
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataSet InsertRow()
 		{
 			long id = 0;
@@ -66,7 +61,6 @@ namespace StoreLogic
 			return ResultSet; 
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string CreateWhere(string arg_where) {
 			StringBuilder sb = new StringBuilder("");
 			switch(BaseClient.BaseOp.Datarang) {
@@ -87,7 +81,6 @@ namespace StoreLogic
 			return sb.Insert(0,arg_where).ToString();
 		}
 		//取得库存盘点单列表
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable RetrieveList(string Arg_where)
 		{
 			StringBuilder sb = new StringBuilder();
@@ -97,7 +90,6 @@ namespace StoreLogic
 			return BaseClient.BaseOp.ReturnDataTable(sb.ToString());
 		}
 		//检索库存盘点单
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataSet RetrieveRow(long Arg_WhsCheck_MID)
 		{
 			StringBuilder sb = new StringBuilder();
@@ -111,7 +103,6 @@ namespace StoreLogic
 			return ResultSet;
 		}
 		//删除单据
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int DelBill(long arg_WhsCheck_Mid)
 		{
 			int ResultValue;
@@ -124,7 +115,6 @@ namespace StoreLogic
 			return ResultValue;
 		}
 		//保存库存盘点单
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int SaveData(DataSet Arg_Set)
 		{
 			StringBuilder sb = new StringBuilder();
@@ -150,7 +140,6 @@ namespace StoreLogic
 			return ResultValue;
 		}
 		//生成盘点单子表记录
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetOutPdItem(DataRow Arg_FromRow,DataRow Arg_ToRow)
 		{
 			Arg_ToRow["STOCK_ID"] = Arg_FromRow["STOCK_ID"];
@@ -173,7 +162,6 @@ namespace StoreLogic
 		/// <summary>
 		/// 生成盘点单子表记录
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int AddOutPd(string arg_WhsCheck_Mid,DataTable Arg_Table,DataRow[] Arg_SelectRow)
 		{
 			int ResultValue = 0;
@@ -196,7 +184,6 @@ namespace StoreLogic
 			return ResultValue;
 		}
 		//-- 选择盘点库存 查询
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable SelectPdList(string arg_where)
 		{
 			string sql = @"SELECT '' BATCH_NUMBER,'' STOCK_BillType,'' STOCK_regiment,'' STOCK_Defective,'' STOCK_Default,'' STOCK_Waste, s.STOCK_Material Original_ID,
@@ -204,13 +191,11 @@ namespace StoreLogic
 									0 WhsCheck_DID, 0 WhsCheck_MID, t.ID Material_ID, 0 STOCK_ID,0 STOCK_Num,0 For_YN,'' LOT_NUMBER,s.QC_ID FROM Mmd_Materiel t , STOREMATE_STOCK s left join STD_GEO g on s.Location_ID = g.Geo_ID " + arg_where + @" and s.STOCK_Material = t.ID";
 			return BaseClient.BaseOp.ReturnDataTable(sql);
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataSet BillPrint(long arg_StoreID)
 		{
 			return BaseClient.BaseOp.ReturnDataSet("Select * from WHSCHECK_M where WhsCheck_MID=" + arg_StoreID.ToString() );
 		}
 		//盘点后将原仓库数量设0
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int UpDataWhs(long arg_WhsCheck_Mid)
 		{
 			StringBuilder sb = new StringBuilder();

@@ -1,7 +1,6 @@
 using System; 
 using System.Text; 
 using System.Data;
-using System.Runtime.CompilerServices; 
 namespace StoreLogic 
 { 
     public class OparateStorageFreeze 
@@ -11,13 +10,11 @@ namespace StoreLogic
             return value == null ? null : value.Replace("'", "''");
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int IfExist(string Arg_billno) 
         { 
             return Int32.Parse(BaseClient.BaseOp.ReturnValu(ResourceText.Lookup.D75ygOBQH(26330) + EscapeSql(Arg_billno) + ResourceText.Lookup.D75ygOBQH(14544))); 
         } 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string isApprove(long arg_ID) 
         { 
             StringBuilder sbsql = new StringBuilder(ResourceText.Lookup.D75ygOBQH(26454)); 
@@ -25,7 +22,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnValu(sbsql.ToString()); 
         } 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int Approve(long arg_ID, string arg_approve) 
         { 
             StringBuilder sbsql = new StringBuilder(ResourceText.Lookup.D75ygOBQH(26566)); 
@@ -35,7 +31,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ExcStr(sbsql.ToString()); 
         } 
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataSet InsertRow(string arg_stype) 
         { 			 
             long tmptableid = 0; 
@@ -65,7 +60,6 @@ namespace StoreLogic
             return tmpdata; 
         } 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private string CreateWhere(string arg_where) 
         { 
             StringBuilder sbwhere = new StringBuilder(""); 
@@ -89,7 +83,6 @@ namespace StoreLogic
             return sbwhere.Insert(0, arg_where).ToString(); 
         } 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable RetrieveList(string Arg_where, string arg_stype) 
         { 			
             StringBuilder sbsql = new StringBuilder(); 
@@ -101,7 +94,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnDataTable(sbsql.ToString()); 
         } 
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable WhsWhsCheckDetail(string Arg_where) 
         { 
             StringBuilder sbsql = new StringBuilder(); 
@@ -111,7 +103,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnDataTable(sbsql.ToString()); 
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable WhsWhsMoveDetail(string Arg_where) 
         { 
             StringBuilder sbsql = new StringBuilder(); 
@@ -121,7 +112,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnDataTable(sbsql.ToString()); 
         } 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable WhsFreezeDetail(string Arg_where) 
         { 
             StringBuilder sbsql = new StringBuilder(); 
@@ -131,7 +121,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnDataTable(sbsql.ToString()); 
         } 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable FreezeStorage(string Arg_where) 
         { 
             StringBuilder sbsql = new StringBuilder(); 
@@ -141,7 +130,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnDataTable(sbsql.ToString()); 
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable WhsThawDetail(string Arg_where) 
         { 
             StringBuilder sbsql = new StringBuilder(); 
@@ -151,7 +139,6 @@ namespace StoreLogic
             return BaseClient.BaseOp.ReturnDataTable(sbsql.ToString()); 
         } 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataSet RetrieveRow(long Arg_Whsfreeze_MID) 
         { 
             StringBuilder sbsql = new StringBuilder(); 
@@ -165,7 +152,6 @@ namespace StoreLogic
             return ds; 
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int DelBill(long arg_Whsfreeze_Mid) 
         { 
             int ir; 
@@ -183,7 +169,6 @@ namespace StoreLogic
             return ir; 
         } 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int SaveData(DataSet Arg_Set) 
         { 
             StringBuilder sbret = new StringBuilder(); 
@@ -212,7 +197,6 @@ namespace StoreLogic
             return ir; 
         } 
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetItem(DataRow Arg_FromRow, DataRow Arg_ToRow, string arg_type) 
         { 
             if(arg_type== ResourceText.Lookup.D75ygOBQH(52584))
@@ -240,7 +224,6 @@ namespace StoreLogic
             Arg_ToRow[ResourceText.Lookup.D75ygOBQH(16356)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(16356)]; 
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int AddOutPd(string arg_WhsFreeze_Mid, DataTable Arg_Table, DataRow[] Arg_SelectRow, string arg_type) 
         { 
             int ir = 0; 
@@ -263,21 +246,18 @@ namespace StoreLogic
             return ir; 
         } 
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataTable SelectPdList(string arg_where) 
         { 
             string tmpsql = ResourceText.Lookup.D75ygOBQH(16456)+arg_where+ResourceText.Lookup.D75ygOBQH(16558); 
             return BaseClient.BaseOp.ReturnDataTable(tmpsql); 
         } 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DataSet BillPrint(long arg_StoreID) 
         { 
             string strsql = ResourceText.Lookup.D75ygOBQH(52644)+arg_StoreID.ToString(); 
             return BaseClient.BaseOp.ReturnDataSet(strsql); 
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public double FreezeQty(long arg_storageid) 
         { 
             string ret = ResourceText.Lookup.D75ygOBQH(1016);
@@ -290,7 +270,6 @@ namespace StoreLogic
             return dreturn; 
         } 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public double StorageQty(long arg_storageid) 
         { 
             string ret = ResourceText.Lookup.D75ygOBQH(1016);
@@ -303,7 +282,6 @@ namespace StoreLogic
             return dreturn; 
         } 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int IsThaw(string arg_Whsfreeze_Did) 
         { 
             StringBuilder sbSql = new StringBuilder(ResourceText.Lookup.D75ygOBQH(53102)); 
@@ -311,7 +289,6 @@ namespace StoreLogic
             return int.Parse(BaseClient.BaseOp.ReturnValu(sbSql.ToString())); 
         } 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int IsBillThaw(string arg_Whsfreeze_Mid) 
         { 
             StringBuilder sbSql = new StringBuilder(ResourceText.Lookup.D75ygOBQH(53246)); 

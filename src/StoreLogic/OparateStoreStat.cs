@@ -1,14 +1,12 @@
 using System;
 using System.Data;
 using System.Text;
-using System.Runtime.CompilerServices;
 
 namespace StoreLogic {
 	public class OparateStoreStat {
 		private static string EscapeSql(string value) {
 			return value == null ? null : value.Replace("'", "''");
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string CreateWhere(string arg_where) {
 			StringBuilder sb = new StringBuilder("");
 			switch(BaseClient.BaseOp.Datarang) {
@@ -43,7 +41,6 @@ namespace StoreLogic {
 			}
 			return sb.Insert(0,arg_where).ToString();
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable StoreStat(string Arg_where) {
 			StringBuilder sb = new StringBuilder();
 			sb.Append( @"Select d.Oper_Center Cs_Id, cs.CsNo Cs_No, cs.CS Cs_Name, 
@@ -60,7 +57,6 @@ namespace StoreLogic {
 		}
 
 		//进出存统计
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable InStorageStat(string Arg_where) {
 			StringBuilder sb = new StringBuilder("Select 'in' Type, '已完成' Status, ");
 			sb.Append(CreateWhere(Arg_where));
@@ -75,7 +71,6 @@ namespace StoreLogic {
 		/// <param name="instatus">状态With 仅未完成 WithOut仅已完成 默认价格完成和未完成</param>
 		/// <param name="Arg_where">where</param>
 		// 将要出入库统计
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable WillInStorageStat(string stype,string instatus,string Arg_where) {
 			StringBuilder sb = new StringBuilder(
 @"Select 'in' Type, '未完成' Status, d.Code, p.BillType_Name CODE_Name,");
@@ -85,7 +80,6 @@ namespace StoreLogic {
 			sql = string.Format(sql,stype,instatus);
 			return BaseClient.BaseOp.ReturnDataTable(sql);
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable WillOutStorageStat(string stype,string instatus,string Arg_where) {
 			StringBuilder sb = new StringBuilder(
 					@"Select 'out' Type, '未完成' Status, d.Code, p.BillType_Name CODE_Name,");
@@ -98,7 +92,6 @@ namespace StoreLogic {
 		/// <summary>
 		/// 进出库流水账统计
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable InOutStorageRelate(string Arg_where) {
 			StringBuilder sb = new StringBuilder();
 			sb.Append(@"SELECT ms1.STOCK_Material Material_ID, b.ID Material_No, Max(b.Name) Material_Name, b.Specs Meterial_Spec,Max(d.Code) DOC_CODE,
@@ -119,7 +112,6 @@ namespace StoreLogic {
 			return BaseClient.BaseOp.ReturnDataTable(sb.ToString());
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable InOutBillRelate(string Arg_where) {
 			StringBuilder sb = new StringBuilder();
 			sb.Append(@"SELECT ms1.stock_id,ms1.batch_number,ms1.oper_center, ms1.STOCK_Material Material_ID,e.BillType_Name CODE_Name, f.STORAGE_MODE Box_Type,
@@ -135,7 +127,6 @@ namespace StoreLogic {
 			return BaseClient.BaseOp.ReturnDataTable(sb.ToString());
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable OutStorageStat(string Arg_where) {
 			StringBuilder sb = new StringBuilder();
 			sb.Append("Select 'out' Type, '已完成' Status, ");
@@ -144,7 +135,6 @@ namespace StoreLogic {
 			return BaseClient.BaseOp.ReturnDataTable(sb.ToString());
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable SplitDetail(string Arg_where) {
 			StringBuilder sb = new StringBuilder();
 			sb.Append(@"SELECT ms1.STOCK_ID, ms1.Oper_Center cs_Id, cs.CsNo cs_No, cs.CsName cs_Name, d.OPERCODE,d.Code, de.Caption CODE_Name, m.ID,m.Name,m.Specs, ms1.STOCK_Num SplitNum, '未完成' Status,b.BILL_NUM bill_num,org.ORGNAME org_Name, dept.DEPTNAME dept_Name,de.InoutFlag");
@@ -153,7 +143,6 @@ namespace StoreLogic {
 			return BaseClient.BaseOp.ReturnDataTable(sb.ToString());
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable StorageStat(string Arg_where) {
 			string stype = BaseClient.BaseOp.GetSysparaValue("DaystorageFee");
 			string sql;
@@ -197,7 +186,6 @@ namespace StoreLogic {
 		/// <summary>
 		/// 取得库存
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable DaystorageFee(string Arg_where) {
 			string stype = BaseClient.BaseOp.GetSysparaValue("DaystorageFee");
 			string sql;
@@ -238,7 +226,6 @@ namespace StoreLogic {
 		/// <summary>
 		/// 计算每日库存费用
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void ComputeDaystorageFee(string arc_csno,string arg_bgdate,string arg_eddate) {
 			string s = "exec spComputeDayStorageFee '" + EscapeSql(arc_csno) + "','" + EscapeSql(arg_bgdate) + "','" + EscapeSql(arg_eddate) + "'," + BaseClient.BaseOp.Orgid.ToString() + ",'" + EscapeSql(BaseClient.BaseOp.Username) + "'," + BaseClient.BaseOp.Userid.ToString();
 			BaseClient.BaseOp.ExcStr(s);
