@@ -95,7 +95,7 @@ namespace ResourceText
             { 53246, "select count(*) from Whsfreeze_D t inner join Whsfreeze_D f on t.freezedid=f.Whsfreeze_Did where t.state<>'I' and f.Whsfreeze_MID=" },
         };
 
-        internal static string D75ygOBQH(int arg_offset)
+        internal static string GetString(int arg_offset)
         {
             string v_text;
             if (!_strings.TryGetValue(arg_offset, out v_text))

@@ -12,21 +12,21 @@ namespace StoreLogic
 
         public int IfExist(string Arg_billno) 
         { 
-            return Int32.Parse(BaseClient.BaseOp.ReturnValu(ResourceText.Lookup.D75ygOBQH(26330) + EscapeSql(Arg_billno) + ResourceText.Lookup.D75ygOBQH(14544))); 
+            return Int32.Parse(BaseClient.BaseOp.ReturnValu(ResourceText.Lookup.GetString(26330) + EscapeSql(Arg_billno) + ResourceText.Lookup.GetString(14544))); 
         } 
 
         public string isApprove(long arg_ID) 
         { 
-            StringBuilder sbsql = new StringBuilder(ResourceText.Lookup.D75ygOBQH(26454)); 
+            StringBuilder sbsql = new StringBuilder(ResourceText.Lookup.GetString(26454)); 
             sbsql.Append(arg_ID); 
             return BaseClient.BaseOp.ReturnValu(sbsql.ToString()); 
         } 
 
         public int Approve(long arg_ID, string arg_approve) 
         { 
-            StringBuilder sbsql = new StringBuilder(ResourceText.Lookup.D75ygOBQH(26566)); 
+            StringBuilder sbsql = new StringBuilder(ResourceText.Lookup.GetString(26566)); 
             sbsql.Append(EscapeSql(arg_approve)); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(26638)); 
+            sbsql.Append(ResourceText.Lookup.GetString(26638)); 
             sbsql.Append(arg_ID); 
             return BaseClient.BaseOp.ExcStr(sbsql.ToString()); 
         } 
@@ -35,26 +35,26 @@ namespace StoreLogic
         { 			 
             long tmptableid = 0; 
             StringBuilder sbsql = new StringBuilder(); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(26686)); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(26802)); 
+            sbsql.Append(ResourceText.Lookup.GetString(26686)); 
+            sbsql.Append(ResourceText.Lookup.GetString(26802)); 
             DataSet tmpdata = BaseClient.BaseOp.ReturnDataSet(sbsql.ToString()); 
             DataRow newrow = tmpdata.Tables[0].NewRow(); 
-            tmptableid = BaseClient.BaseOp.GetTableId(ResourceText.Lookup.D75ygOBQH(26916)); 
-            newrow[ResourceText.Lookup.D75ygOBQH(26942)] = tmptableid; 
-            newrow[ResourceText.Lookup.D75ygOBQH(15056)] = ResourceText.Lookup.D75ygOBQH(1016); 
-            newrow[ResourceText.Lookup.D75ygOBQH(15070)] = BaseClient.BaseOp.Orgid; 
-            newrow[ResourceText.Lookup.D75ygOBQH(15084)] = BaseClient.BaseOp.Dept; 
-            newrow[ResourceText.Lookup.D75ygOBQH(15096)] = BaseClient.BaseOp.Deptid; 
-            newrow[ResourceText.Lookup.D75ygOBQH(15112)] = BaseClient.BaseOp.Username; 
-            newrow[ResourceText.Lookup.D75ygOBQH(15132)] = BaseClient.BaseOp.Username; 
-            newrow[ResourceText.Lookup.D75ygOBQH(15150)] = BaseClient.BaseOp.Userid; 
-            newrow[ResourceText.Lookup.D75ygOBQH(26972)] = arg_stype; 
-            newrow[ResourceText.Lookup.D75ygOBQH(15196)] = ResourceText.Lookup.D75ygOBQH(15216); 
-            newrow[ResourceText.Lookup.D75ygOBQH(26986)] = BaseClient.BaseOp.GetServerDate(); 
+            tmptableid = BaseClient.BaseOp.GetTableId(ResourceText.Lookup.GetString(26916)); 
+            newrow[ResourceText.Lookup.GetString(26942)] = tmptableid; 
+            newrow[ResourceText.Lookup.GetString(15056)] = ResourceText.Lookup.GetString(1016); 
+            newrow[ResourceText.Lookup.GetString(15070)] = BaseClient.BaseOp.Orgid; 
+            newrow[ResourceText.Lookup.GetString(15084)] = BaseClient.BaseOp.Dept; 
+            newrow[ResourceText.Lookup.GetString(15096)] = BaseClient.BaseOp.Deptid; 
+            newrow[ResourceText.Lookup.GetString(15112)] = BaseClient.BaseOp.Username; 
+            newrow[ResourceText.Lookup.GetString(15132)] = BaseClient.BaseOp.Username; 
+            newrow[ResourceText.Lookup.GetString(15150)] = BaseClient.BaseOp.Userid; 
+            newrow[ResourceText.Lookup.GetString(26972)] = arg_stype; 
+            newrow[ResourceText.Lookup.GetString(15196)] = ResourceText.Lookup.GetString(15216); 
+            newrow[ResourceText.Lookup.GetString(26986)] = BaseClient.BaseOp.GetServerDate(); 
 
             if (BaseClient.BaseOp.whs.Rows.Count == 1) 
             { 
-                newrow[ResourceText.Lookup.D75ygOBQH(15226)] = BaseClient.BaseOp.whs.Rows[0][ResourceText.Lookup.D75ygOBQH(15226)]; 
+                newrow[ResourceText.Lookup.GetString(15226)] = BaseClient.BaseOp.whs.Rows[0][ResourceText.Lookup.GetString(15226)]; 
             } 
             tmpdata.Tables[0].Rows.Add(newrow); 
             return tmpdata; 
@@ -64,21 +64,21 @@ namespace StoreLogic
         { 
             StringBuilder sbwhere = new StringBuilder(""); 
             string datarang = BaseClient.BaseOp.Datarang;
-            if (datarang == ResourceText.Lookup.D75ygOBQH(0))
+            if (datarang == ResourceText.Lookup.GetString(0))
             {
-                sbwhere.Append(ResourceText.Lookup.D75ygOBQH(52)+BaseClient.BaseOp.Userid.ToString()); 
+                sbwhere.Append(ResourceText.Lookup.GetString(52)+BaseClient.BaseOp.Userid.ToString()); 
             }
-            else if (datarang == ResourceText.Lookup.D75ygOBQH(12))
+            else if (datarang == ResourceText.Lookup.GetString(12))
             {
-                sbwhere.Append(ResourceText.Lookup.D75ygOBQH(84)+BaseClient.BaseOp.Orgid.ToString()); 
+                sbwhere.Append(ResourceText.Lookup.GetString(84)+BaseClient.BaseOp.Orgid.ToString()); 
             }
-            else if (datarang == ResourceText.Lookup.D75ygOBQH(26))
+            else if (datarang == ResourceText.Lookup.GetString(26))
             {
-                sbwhere.Append(ResourceText.Lookup.D75ygOBQH(84)+BaseClient.BaseOp.Orgid.ToString()); 
+                sbwhere.Append(ResourceText.Lookup.GetString(84)+BaseClient.BaseOp.Orgid.ToString()); 
             }
-            else if (datarang == ResourceText.Lookup.D75ygOBQH(38))
+            else if (datarang == ResourceText.Lookup.GetString(38))
             {
-                sbwhere.Append(ResourceText.Lookup.D75ygOBQH(116)+BaseClient.BaseOp.Deptid.ToString()); 
+                sbwhere.Append(ResourceText.Lookup.GetString(116)+BaseClient.BaseOp.Deptid.ToString()); 
             }
             return sbwhere.Insert(0, arg_where).ToString(); 
         } 
@@ -86,67 +86,67 @@ namespace StoreLogic
         public DataTable RetrieveList(string Arg_where, string arg_stype) 
         { 			
             StringBuilder sbsql = new StringBuilder(); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(27018)); 
+            sbsql.Append(ResourceText.Lookup.GetString(27018)); 
             sbsql.Append(CreateWhere(Arg_where)); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(27108));
+            sbsql.Append(ResourceText.Lookup.GetString(27108));
             sbsql.Append(EscapeSql(arg_stype)); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(27138)); 
+            sbsql.Append(ResourceText.Lookup.GetString(27138)); 
             return BaseClient.BaseOp.ReturnDataTable(sbsql.ToString()); 
         } 
         
         public DataTable WhsWhsCheckDetail(string Arg_where) 
         { 
             StringBuilder sbsql = new StringBuilder(); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(27254)); 
+            sbsql.Append(ResourceText.Lookup.GetString(27254)); 
             sbsql.Append(CreateWhere(Arg_where)); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(27360)); 
+            sbsql.Append(ResourceText.Lookup.GetString(27360)); 
             return BaseClient.BaseOp.ReturnDataTable(sbsql.ToString()); 
         }
         
         public DataTable WhsWhsMoveDetail(string Arg_where) 
         { 
             StringBuilder sbsql = new StringBuilder(); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(27428)); 
+            sbsql.Append(ResourceText.Lookup.GetString(27428)); 
             sbsql.Append(CreateWhere(Arg_where)); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(27360)); 
+            sbsql.Append(ResourceText.Lookup.GetString(27360)); 
             return BaseClient.BaseOp.ReturnDataTable(sbsql.ToString()); 
         } 
 
         public DataTable WhsFreezeDetail(string Arg_where) 
         { 
             StringBuilder sbsql = new StringBuilder(); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(27532)); 
+            sbsql.Append(ResourceText.Lookup.GetString(27532)); 
             sbsql.Append(CreateWhere(Arg_where)); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(27360)); 
+            sbsql.Append(ResourceText.Lookup.GetString(27360)); 
             return BaseClient.BaseOp.ReturnDataTable(sbsql.ToString()); 
         } 
 
         public DataTable FreezeStorage(string Arg_where) 
         { 
             StringBuilder sbsql = new StringBuilder(); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(27634)); 
+            sbsql.Append(ResourceText.Lookup.GetString(27634)); 
             sbsql.Append(CreateWhere(Arg_where)); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(27360)); 
+            sbsql.Append(ResourceText.Lookup.GetString(27360)); 
             return BaseClient.BaseOp.ReturnDataTable(sbsql.ToString()); 
         }
 
         public DataTable WhsThawDetail(string Arg_where) 
         { 
             StringBuilder sbsql = new StringBuilder(); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(42540)); 
+            sbsql.Append(ResourceText.Lookup.GetString(42540)); 
             sbsql.Append(CreateWhere(Arg_where)); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(27360)); 
+            sbsql.Append(ResourceText.Lookup.GetString(27360)); 
             return BaseClient.BaseOp.ReturnDataTable(sbsql.ToString()); 
         } 
 
         public DataSet RetrieveRow(long Arg_Whsfreeze_MID) 
         { 
             StringBuilder sbsql = new StringBuilder(); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(52074)); 
+            sbsql.Append(ResourceText.Lookup.GetString(52074)); 
             sbsql.Append(Arg_Whsfreeze_MID); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(52172)); 
+            sbsql.Append(ResourceText.Lookup.GetString(52172)); 
             sbsql.Append(Arg_Whsfreeze_MID); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(15626)); 
+            sbsql.Append(ResourceText.Lookup.GetString(15626)); 
             DataSet ds = new DataSet(); 
             ds = BaseClient.BaseOp.ReturnDataSet(sbsql.ToString()); 
             return ds; 
@@ -156,9 +156,9 @@ namespace StoreLogic
         { 
             int ir; 
             StringBuilder sbsql = new StringBuilder(); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(52274)); 
+            sbsql.Append(ResourceText.Lookup.GetString(52274)); 
             sbsql.Append(arg_Whsfreeze_Mid); 
-            sbsql.Append(ResourceText.Lookup.D75ygOBQH(52386)); 
+            sbsql.Append(ResourceText.Lookup.GetString(52386)); 
             sbsql.Append(arg_Whsfreeze_Mid); 
             ir = BaseClient.BaseOp.ExcSql(sbsql.ToString()); 
             if (ir > 0) 
@@ -173,8 +173,8 @@ namespace StoreLogic
         { 
             StringBuilder sbret = new StringBuilder(); 
             int ir = 0; 
-            sbret.Append(BaseClient.BaseOp.ReturnSaveSql(Arg_Set.Tables[0], ResourceText.Lookup.D75ygOBQH(26916), ResourceText.Lookup.D75ygOBQH(52498))); 
-            sbret.Append(BaseClient.BaseOp.ReturnSaveSql(Arg_Set.Tables[1], ResourceText.Lookup.D75ygOBQH(52528), ResourceText.Lookup.D75ygOBQH(52554))); 
+            sbret.Append(BaseClient.BaseOp.ReturnSaveSql(Arg_Set.Tables[0], ResourceText.Lookup.GetString(26916), ResourceText.Lookup.GetString(52498))); 
+            sbret.Append(BaseClient.BaseOp.ReturnSaveSql(Arg_Set.Tables[1], ResourceText.Lookup.GetString(52528), ResourceText.Lookup.GetString(52554))); 
             if (sbret.Length > 0) 
             { 
                 try 
@@ -184,7 +184,7 @@ namespace StoreLogic
                     { 
                         Arg_Set.AcceptChanges(); 
                         BaseClient.CallCommonService  tmpCallCommon= new BaseClient.CallCommonService (); 
-                        long m_Whsfreeze_Mid = Convert.ToInt64(Arg_Set.Tables[0].Rows[0][ResourceText.Lookup.D75ygOBQH(52498)]); 
+                        long m_Whsfreeze_Mid = Convert.ToInt64(Arg_Set.Tables[0].Rows[0][ResourceText.Lookup.GetString(52498)]); 
                         tmpCallCommon.UpdateFreezeStorage(m_Whsfreeze_Mid); 
                         BaseClient.BaseOp.OpenSaved(); 
                     } 
@@ -199,29 +199,29 @@ namespace StoreLogic
         
         public void SetItem(DataRow Arg_FromRow, DataRow Arg_ToRow, string arg_type) 
         { 
-            if(arg_type== ResourceText.Lookup.D75ygOBQH(52584))
+            if(arg_type== ResourceText.Lookup.GetString(52584))
             {
-                Arg_ToRow[ResourceText.Lookup.D75ygOBQH(52592)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(25664)]; 
-                Arg_ToRow[ResourceText.Lookup.D75ygOBQH(25648)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(52614)];
+                Arg_ToRow[ResourceText.Lookup.GetString(52592)] = Arg_FromRow[ResourceText.Lookup.GetString(25664)]; 
+                Arg_ToRow[ResourceText.Lookup.GetString(25648)] = Arg_FromRow[ResourceText.Lookup.GetString(52614)];
             }
             else
             {
-                Arg_ToRow[ResourceText.Lookup.D75ygOBQH(52592)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(52592)]; 
-                Arg_ToRow[ResourceText.Lookup.D75ygOBQH(25648)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(52592)]; 
-                Arg_ToRow[ResourceText.Lookup.D75ygOBQH(52628)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(52628)]; 
+                Arg_ToRow[ResourceText.Lookup.GetString(52592)] = Arg_FromRow[ResourceText.Lookup.GetString(52592)]; 
+                Arg_ToRow[ResourceText.Lookup.GetString(25648)] = Arg_FromRow[ResourceText.Lookup.GetString(52592)]; 
+                Arg_ToRow[ResourceText.Lookup.GetString(52628)] = Arg_FromRow[ResourceText.Lookup.GetString(52628)]; 
             }
-            Arg_ToRow[ResourceText.Lookup.D75ygOBQH(15974)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(15998)]; 
-            Arg_ToRow[ResourceText.Lookup.D75ygOBQH(16016)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(16034)];
-            Arg_ToRow[ResourceText.Lookup.D75ygOBQH(16046)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(16068)];
-            Arg_ToRow[ResourceText.Lookup.D75ygOBQH(16084)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(16102)]; 
-            Arg_ToRow[ResourceText.Lookup.D75ygOBQH(16114)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(16140)]; 
-            Arg_ToRow[ResourceText.Lookup.D75ygOBQH(15056)] = ResourceText.Lookup.D75ygOBQH(1016); 
-            Arg_ToRow[ResourceText.Lookup.D75ygOBQH(16160)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(16182)]; 
-            Arg_ToRow[ResourceText.Lookup.D75ygOBQH(25694)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(1134)]; 
-            Arg_ToRow[ResourceText.Lookup.D75ygOBQH(16218)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(16238)]; 
-            Arg_ToRow[ResourceText.Lookup.D75ygOBQH(16252)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(16276)]; 
-            Arg_ToRow[ResourceText.Lookup.D75ygOBQH(16294)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(16328)]; 
-            Arg_ToRow[ResourceText.Lookup.D75ygOBQH(16356)] = Arg_FromRow[ResourceText.Lookup.D75ygOBQH(16356)]; 
+            Arg_ToRow[ResourceText.Lookup.GetString(15974)] = Arg_FromRow[ResourceText.Lookup.GetString(15998)]; 
+            Arg_ToRow[ResourceText.Lookup.GetString(16016)] = Arg_FromRow[ResourceText.Lookup.GetString(16034)];
+            Arg_ToRow[ResourceText.Lookup.GetString(16046)] = Arg_FromRow[ResourceText.Lookup.GetString(16068)];
+            Arg_ToRow[ResourceText.Lookup.GetString(16084)] = Arg_FromRow[ResourceText.Lookup.GetString(16102)]; 
+            Arg_ToRow[ResourceText.Lookup.GetString(16114)] = Arg_FromRow[ResourceText.Lookup.GetString(16140)]; 
+            Arg_ToRow[ResourceText.Lookup.GetString(15056)] = ResourceText.Lookup.GetString(1016); 
+            Arg_ToRow[ResourceText.Lookup.GetString(16160)] = Arg_FromRow[ResourceText.Lookup.GetString(16182)]; 
+            Arg_ToRow[ResourceText.Lookup.GetString(25694)] = Arg_FromRow[ResourceText.Lookup.GetString(1134)]; 
+            Arg_ToRow[ResourceText.Lookup.GetString(16218)] = Arg_FromRow[ResourceText.Lookup.GetString(16238)]; 
+            Arg_ToRow[ResourceText.Lookup.GetString(16252)] = Arg_FromRow[ResourceText.Lookup.GetString(16276)]; 
+            Arg_ToRow[ResourceText.Lookup.GetString(16294)] = Arg_FromRow[ResourceText.Lookup.GetString(16328)]; 
+            Arg_ToRow[ResourceText.Lookup.GetString(16356)] = Arg_FromRow[ResourceText.Lookup.GetString(16356)]; 
         }
 
         public int AddOutPd(string arg_WhsFreeze_Mid, DataTable Arg_Table, DataRow[] Arg_SelectRow, string arg_type) 
@@ -232,13 +232,13 @@ namespace StoreLogic
             long tempTableid = 0; 
             foreach (DataRow dr in Arg_SelectRow) 
             { 
-                rows = Arg_Table.Select(ResourceText.Lookup.D75ygOBQH(16378)+dr[ResourceText.Lookup.D75ygOBQH(16402)].ToString()+ResourceText.Lookup.D75ygOBQH(16424)); 
+                rows = Arg_Table.Select(ResourceText.Lookup.GetString(16378)+dr[ResourceText.Lookup.GetString(16402)].ToString()+ResourceText.Lookup.GetString(16424)); 
                 if (rows.Length == 0) 
                 { 
-                    tempTableid = BaseClient.BaseOp.GetTableId(ResourceText.Lookup.D75ygOBQH(52528)); 
+                    tempTableid = BaseClient.BaseOp.GetTableId(ResourceText.Lookup.GetString(52528)); 
                     newrow = Arg_Table.NewRow(); 
-                    newrow[ResourceText.Lookup.D75ygOBQH(52498)] = arg_WhsFreeze_Mid; 
-                    newrow[ResourceText.Lookup.D75ygOBQH(52554)] = tempTableid; 
+                    newrow[ResourceText.Lookup.GetString(52498)] = arg_WhsFreeze_Mid; 
+                    newrow[ResourceText.Lookup.GetString(52554)] = tempTableid; 
                     SetItem(dr, newrow, arg_type); 
                     Arg_Table.Rows.Add(newrow); 
                 } 
@@ -248,22 +248,22 @@ namespace StoreLogic
         
         public DataTable SelectPdList(string arg_where) 
         { 
-            string tmpsql = ResourceText.Lookup.D75ygOBQH(16456)+arg_where+ResourceText.Lookup.D75ygOBQH(16558); 
+            string tmpsql = ResourceText.Lookup.GetString(16456)+arg_where+ResourceText.Lookup.GetString(16558); 
             return BaseClient.BaseOp.ReturnDataTable(tmpsql); 
         } 
 
         public DataSet BillPrint(long arg_StoreID) 
         { 
-            string strsql = ResourceText.Lookup.D75ygOBQH(52644)+arg_StoreID.ToString(); 
+            string strsql = ResourceText.Lookup.GetString(52644)+arg_StoreID.ToString(); 
             return BaseClient.BaseOp.ReturnDataSet(strsql); 
         }
 
         public double FreezeQty(long arg_storageid) 
         { 
-            string ret = ResourceText.Lookup.D75ygOBQH(1016);
+            string ret = ResourceText.Lookup.GetString(1016);
             double dreturn = 0; 
             StringBuilder tmpstr = new StringBuilder(); 
-            tmpstr.Append(ResourceText.Lookup.D75ygOBQH(52752)); 
+            tmpstr.Append(ResourceText.Lookup.GetString(52752)); 
             tmpstr.Append(arg_storageid); 
             ret = BaseClient.BaseOp.ReturnValu(tmpstr.ToString()); 
             dreturn = Convert.ToDouble(ret); 
@@ -272,10 +272,10 @@ namespace StoreLogic
 
         public double StorageQty(long arg_storageid) 
         { 
-            string ret = ResourceText.Lookup.D75ygOBQH(1016);
+            string ret = ResourceText.Lookup.GetString(1016);
             double dreturn = 0; 
             StringBuilder tmpstr = new StringBuilder(); 
-            tmpstr.Append(ResourceText.Lookup.D75ygOBQH(52864)); 
+            tmpstr.Append(ResourceText.Lookup.GetString(52864)); 
             tmpstr.Append(arg_storageid); 
             ret = BaseClient.BaseOp.ReturnValu(tmpstr.ToString()); 
             dreturn = Convert.ToDouble(ret); 
@@ -284,14 +284,14 @@ namespace StoreLogic
 
         public int IsThaw(string arg_Whsfreeze_Did) 
         { 
-            StringBuilder sbSql = new StringBuilder(ResourceText.Lookup.D75ygOBQH(53102)); 
+            StringBuilder sbSql = new StringBuilder(ResourceText.Lookup.GetString(53102)); 
             sbSql.Append(EscapeSql(arg_Whsfreeze_Did)); 
             return int.Parse(BaseClient.BaseOp.ReturnValu(sbSql.ToString())); 
         } 
 
         public int IsBillThaw(string arg_Whsfreeze_Mid) 
         { 
-            StringBuilder sbSql = new StringBuilder(ResourceText.Lookup.D75ygOBQH(53246)); 
+            StringBuilder sbSql = new StringBuilder(ResourceText.Lookup.GetString(53246)); 
             sbSql.Append(EscapeSql(arg_Whsfreeze_Mid)); 
             return int.Parse(BaseClient.BaseOp.ReturnValu(sbSql.ToString())); 
         } 
