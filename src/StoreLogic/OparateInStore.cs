@@ -593,9 +593,7 @@ namespace StoreLogic
             _sqlbuilder.Append(" SELECT * FROM Fee_Operation WITH (NOLOCK) WHERE F_StoreID = ");
             _sqlbuilder.Append(Arg_StoreID);
             _sqlbuilder.Append(" AND F_BillType='B'");
-            DataSet _set = new DataSet();
-            _set = BaseClient.BaseOp.ReturnDataSet(_sqlbuilder.ToString());
-            return _set;
+            return BaseClient.BaseOp.ReturnDataSet(_sqlbuilder.ToString());
         }
 
         public DataSet RetrieveStillqty(long Arg_StoreID, string arg_stype)
@@ -620,9 +618,7 @@ namespace StoreLogic
             }
             _sqlbuilder.Append(Arg_StoreID);
             _sqlbuilder.Append("");
-            DataSet _set = new DataSet();
-            _set = BaseClient.BaseOp.ReturnDataSet(_sqlbuilder.ToString());
-            return _set;
+            return BaseClient.BaseOp.ReturnDataSet(_sqlbuilder.ToString());
         }
 
         public string IsCanDele(long arg_StoreID)
@@ -836,21 +832,15 @@ namespace StoreLogic
 
         public DataTable CsChanged(string Arg_Csno)
         {
-            DataTable _dt = null;
-            _dt = BaseClient.BaseOp.ReturnDataTable("select * from DEF_Company WITH (NOLOCK) where  F_csstatus<>1 and F_csno='" + EscapeSql(Arg_Csno) + "'");
-            return _dt;
+            return BaseClient.BaseOp.ReturnDataTable("select * from DEF_Company WITH (NOLOCK) where  F_csstatus<>1 and F_csno='" + EscapeSql(Arg_Csno) + "'");
         }
 
         public double StorageQty(long arg_Trackid)
         {
-            string _ReturnValu = "0";
-            double _out = 0;
             StringBuilder _sqlbuilder = new StringBuilder();
             _sqlbuilder.Append("select isnull(qty,0) qty from WM_Stock WITH (NOLOCK) where f_trackid=");
             _sqlbuilder.Append(arg_Trackid);
-            _ReturnValu = BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString());
-            _out = System.Convert.ToDouble(_ReturnValu);
-            return (_out);
+            return System.Convert.ToDouble(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString()));
         }
 
         public void Export(long arg_storeid, int arg_exportid, string arg_type, string arg_filename)
@@ -907,9 +897,7 @@ namespace StoreLogic
             {
                 _strsql = " SELECT * FROM VM_WMS_St_StoreDetail_View WITH (NOLOCK) WHERE F_STOREID = " + Arg_StoreID.ToString() + " ORDER BY F_DETAILID";
             }
-            DataSet _set = new DataSet();
-            _set = BaseClient.BaseOp.ReturnDataSet(_mmsql + _strsql);
-            return _set;
+            return BaseClient.BaseOp.ReturnDataSet(_mmsql + _strsql);
         }
 
         /// <summary>

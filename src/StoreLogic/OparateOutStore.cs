@@ -665,9 +665,7 @@ namespace StoreLogic
             mySql.Append("select * from fee_d where store_id=" + Arg_StoreID + " order by feedsheetid,feecode;");
             mySql.Append("select * from fee_d where store_id=" + Arg_StoreID + " order by store_id");
 
-            DataSet v_set = new DataSet();
-            v_set = BaseOp.ReturnDataSet(mySql.ToString());
-            return v_set;
+            return BaseOp.ReturnDataSet(mySql.ToString());
         }
 
         /// <summary>
@@ -1114,13 +1112,9 @@ namespace StoreLogic
         /// <returns></returns>
         public double StorageQty(Int64 arg_Trackid)
         {
-            string m_value = "0";
-            double v_storevalue = 0;
             StringBuilder mySql = new StringBuilder();
             mySql.Append("Select battrack_whscell_rl.c_qty  from battrack_whscell_rl where track_id=" + arg_Trackid);
-            m_value = BaseOp.ReturnValu(mySql.ToString());
-            v_storevalue = Convert.ToDouble(m_value);
-            return v_storevalue;
+            return Convert.ToDouble(BaseOp.ReturnValu(mySql.ToString()));
         }
 
         /// <summary>
@@ -1130,13 +1124,9 @@ namespace StoreLogic
         /// <returns></returns>
         public double AffirmQty(string pre_id)
         {
-            string m_value = "0";
-            double v_storevalue = 0;
             StringBuilder mySql = new StringBuilder();
             mySql.Append("Select nvl(sum(s.qty),0) from store_App_d s where pre_id=" + pre_id + "");
-            m_value = BaseOp.ReturnValu(mySql.ToString());
-            v_storevalue = Convert.ToDouble(m_value);
-            return v_storevalue;
+            return Convert.ToDouble(BaseOp.ReturnValu(mySql.ToString()));
         }
 
         public void StorageQty(DataRow arg_row)
@@ -1264,9 +1254,7 @@ namespace StoreLogic
             {
                 d_mysql = ";select storedetail.commodity_descp as 货名,storedetail.pack_kind*storedetail.p_box as 货量,store.whs_code as 装柜地点,store.cs as 货主名称,store.ys_carryno as ISO,store.in_volume as 体积,store.ys_cs as 船公司,store.burden_plase as 工作品名,store.ship as 船名,store.in_traffic_no as 航次,store.shiptime as 船期,store.cust_no as Booking_no,left(ci.c_name,2) as PACN_CODE from storedetail join store on store.store_id=storedetail.store_id left join battrack_storage bs on bs.track_id=storedetail.track_id left join (r_commodity_info ci join (select * from p_commodity_category start with pc_id=101 connect by prior pc_id =p_id) cm on cm.pc_id=ci.pc_id) on storedetail.ys_goodsno=ci.commodity_no and store.org_id=ci.org_id where storedetail.store_id=" + Arg_StoreID + "";
             }
-            System.Data.DataSet v_set = new DataSet();
-            v_set = BaseOp.ReturnDataSet(m_mysql + d_mysql);
-            return v_set;
+            return BaseOp.ReturnDataSet(m_mysql + d_mysql);
         }
 
         #endregion
@@ -1347,9 +1335,7 @@ namespace StoreLogic
            mySql.Append("select * from fee_d where store_id=" + Arg_StoreID + " order by store_id");
            //托盘信息
            mySql.Append(";select * from sd_pallet where store_id=" + Arg_StoreID + "");
-           DataSet v_set = new DataSet();  
-           v_set = BaseOp.ReturnDataSet(mySql.ToString());
-           return v_set;
+           return BaseOp.ReturnDataSet(mySql.ToString());
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace StoreLogic
                 arg_Bill.Append(BaseOp.Userid);
                 arg_Bill.Append("' ) as ps)");
             }
-            return arg_where = arg_Bill.Insert(0, arg_where).ToString();
+            return arg_Bill.Insert(0, arg_where).ToString();
         }
 
         /// <summary>
@@ -253,8 +253,7 @@ and MatStatus='A'  ");
             Bill.Append(" stocknetweight='{1}'");
             Bill.Append(" where trackid='{0}'");
 
-            int a = BaseOp.ExcSql(string.Format(Bill.ToString(), (trackid ?? "").Replace("'", "''"), (netweight ?? "").Replace("'", "''")));
-            return a;
+            return BaseOp.ExcSql(string.Format(Bill.ToString(), (trackid ?? "").Replace("'", "''"), (netweight ?? "").Replace("'", "''")));
         }
 
         /// <summary>
@@ -267,8 +266,7 @@ and MatStatus='A'  ");
             Bill.Append(" stockvol='{1}'");
             Bill.Append(" where trackid='{0}'");
 
-            int a = BaseOp.ExcSql(string.Format(Bill.ToString(), (trackid ?? "").Replace("'", "''"), (vol ?? "").Replace("'", "''")));
-            return a;
+            return BaseOp.ExcSql(string.Format(Bill.ToString(), (trackid ?? "").Replace("'", "''"), (vol ?? "").Replace("'", "''")));
         }
         /// <summary>
         ///　更新库存货主　

@@ -98,9 +98,7 @@ namespace StoreLogic
 			sb.Append("; Select * from WHSCHECK_D where WhsCheck_MID = ");
 			sb.Append(Arg_WhsCheck_MID);
 			sb.Append(" order by WhsCheck_DID");
-			DataSet ResultSet = new DataSet();
-			ResultSet = BaseClient.BaseOp.ReturnDataSet(sb.ToString());
-			return ResultSet;
+			return BaseClient.BaseOp.ReturnDataSet(sb.ToString());
 		}
 		//删除单据
 		public int DelBill(long arg_WhsCheck_Mid)

@@ -147,9 +147,7 @@ namespace StoreLogic
             sbsql.Append(ResourceText.Lookup.GetString(52172)); 
             sbsql.Append(Arg_Whsfreeze_MID); 
             sbsql.Append(ResourceText.Lookup.GetString(15626)); 
-            DataSet ds = new DataSet(); 
-            ds = BaseClient.BaseOp.ReturnDataSet(sbsql.ToString()); 
-            return ds; 
+            return BaseClient.BaseOp.ReturnDataSet(sbsql.ToString());
         }
 
         public int DelBill(long arg_Whsfreeze_Mid) 
@@ -260,26 +258,18 @@ namespace StoreLogic
 
         public double FreezeQty(long arg_storageid) 
         { 
-            string ret = ResourceText.Lookup.GetString(1016);
-            double dreturn = 0; 
             StringBuilder tmpstr = new StringBuilder(); 
             tmpstr.Append(ResourceText.Lookup.GetString(52752)); 
             tmpstr.Append(arg_storageid); 
-            ret = BaseClient.BaseOp.ReturnValu(tmpstr.ToString()); 
-            dreturn = Convert.ToDouble(ret); 
-            return dreturn; 
+            return Convert.ToDouble(BaseClient.BaseOp.ReturnValu(tmpstr.ToString())); 
         } 
 
         public double StorageQty(long arg_storageid) 
         { 
-            string ret = ResourceText.Lookup.GetString(1016);
-            double dreturn = 0; 
             StringBuilder tmpstr = new StringBuilder(); 
             tmpstr.Append(ResourceText.Lookup.GetString(52864)); 
             tmpstr.Append(arg_storageid); 
-            ret = BaseClient.BaseOp.ReturnValu(tmpstr.ToString()); 
-            dreturn = Convert.ToDouble(ret); 
-            return dreturn; 
+            return Convert.ToDouble(BaseClient.BaseOp.ReturnValu(tmpstr.ToString())); 
         } 
 
         public int IsThaw(string arg_Whsfreeze_Did) 

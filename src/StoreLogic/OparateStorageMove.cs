@@ -102,7 +102,7 @@ namespace StoreLogic
                 default:
                     break;
             }
-            return arg_where = arg_Bill.Insert(0, arg_where).ToString();
+            return arg_Bill.Insert(0, arg_where).ToString();
         }
 
         /// <summary>
@@ -160,10 +160,7 @@ INNER JOIN tb_Comp AS comp ON mo.orgid = comp.comp_id "
 WHERE        (d.whsmove_M_ID = ");
             Bill.Append(Arg_whsmove_MID);
             Bill.Append(")");
-            System.Data.DataSet Query = new System.Data.DataSet();
-            Query = BaseOp.ReturnDataSet(Bill.ToString());
-            
-            return Query;
+            return BaseOp.ReturnDataSet(Bill.ToString());
         }
 
 
