@@ -810,10 +810,10 @@ namespace StoreLogic
         public DataSet BillPrint(long arg_StoreID, int arg_billreportid)
         {
             DataSet _outdataset = null;
-            DataRow[] _roweport = BaseClient.BaseOp.BillReport.Select("F_BillReportID=" + arg_billreportid.ToString() + " and F_Defeault=1", "");
-            if (_roweport.Length > 0)
+            DataRow[] _rowreport = BaseClient.BaseOp.BillReport.Select("F_BillReportID=" + arg_billreportid.ToString() + " and F_Defeault=1", "");
+            if (_rowreport.Length > 0)
             {
-                string _sql = _roweport[0]["F_SQL"] == DBNull.Value ? "" : _roweport[0]["F_SQL"].ToString();
+                string _sql = _rowreport[0]["F_SQL"] == DBNull.Value ? "" : _rowreport[0]["F_SQL"].ToString();
                 _sql = _sql.Replace("#F_StoreID#", arg_StoreID.ToString());
                 _outdataset = BaseClient.BaseOp.ReturnDataSet(_sql);
             }
@@ -933,17 +933,17 @@ namespace StoreLogic
         /// <returns>盘点日期</returns>
         public DateTime GetLastCcountday(string arg_csid)
         {
-            string _strsql = System.DateTime.Now.AddDays(730).ToString("yyyy-MM-dd");
+            string _lastday = System.DateTime.Now.AddDays(730).ToString("yyyy-MM-dd");
             string _sqlcc = @"SELECT B.F_CONFIRMDATE FROM WM_PD A JOIN 
                             (SELECT F_OPERATORID,F_CONFIRMDATE,[F_CCOUNTDAY]=ROW_NUMBER() over(order by F_CONFIRMDATE desc) 
                             FROM WM_PD WHERE F_CSID ={0}) B ON B.F_OPERATORID=A.F_OPERATORID AND B.F_CCOUNTDAY<2 WHERE F_CSID={0} ORDER BY B.F_CONFIRMDATE DESC";
             _sqlcc = string.Format(_sqlcc, arg_csid);
-            string _df = BaseClient.BaseOp.ReturnValu(_sqlcc);
-            if (_df != "0")
+            string _confirmdate = BaseClient.BaseOp.ReturnValu(_sqlcc);
+            if (_confirmdate != "0")
             {
-                _strsql = System.DateTime.Parse(_df).ToString("yyyy-MM-dd");
+                _lastday = System.DateTime.Parse(_confirmdate).ToString("yyyy-MM-dd");
             }
-            return System.DateTime.Parse(_strsql);
+            return System.DateTime.Parse(_lastday);
         }
 
         public double GetCsStorage(string csid, double outqty)

@@ -1149,13 +1149,13 @@ namespace StoreLogic
                 decimal m_volume_rate = v_table.Rows[0]["IN_VOLUME_RATE"] == System.DBNull.Value ? 0 : Convert.ToDecimal(v_table.Rows[0]["IN_VOLUME_RATE"]);
                 decimal m_in_qty = v_table.Rows[0]["IN_QTY"] == System.DBNull.Value ? 0 : Convert.ToDecimal(v_table.Rows[0]["IN_QTY"]);
                 decimal m_out_qty = v_table.Rows[0]["OUT_QTY"] == System.DBNull.Value ? 0 : Convert.ToDecimal(v_table.Rows[0]["OUT_QTY"]);
-                decimal m_out_brantching = v_table.Rows[0]["OUT_BRANCHING_QTY"] == System.DBNull.Value ? 0 : Convert.ToDecimal(v_table.Rows[0]["OUT_BRANCHING_QTY"]);
+                decimal m_out_branching = v_table.Rows[0]["OUT_BRANCHING_QTY"] == System.DBNull.Value ? 0 : Convert.ToDecimal(v_table.Rows[0]["OUT_BRANCHING_QTY"]);
                 arg_row["MARK_NO"] = v_table.Rows[0]["MARK_NO"];
                 arg_row["IN_QTY"] = m_in_qty.ToString("0.0000");
                 arg_row["IN_UNIT_RATE"] = m_unit_rate.ToString("0.0000");
                 arg_row["IN_VOLUME_RATE"] = m_volume_rate.ToString("0.0000");
                 arg_row["OUT_QTY"] = m_out_qty.ToString(GlobalSet.g_v_str);
-                arg_row["OUT_BRANCHING_QTY"] = m_out_brantching.ToString(GlobalSet.g_v_str);
+                arg_row["OUT_BRANCHING_QTY"] = m_out_branching.ToString(GlobalSet.g_v_str);
                 return;
             }
             arg_row["MARK_NO"] = 0;

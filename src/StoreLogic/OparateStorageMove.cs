@@ -242,7 +242,7 @@ WHERE        (d.whsmove_M_ID = ");
 
             System.Data.DataRow newRow = null;
             System.Data.DataRow[] PlanRows = null;
-            long MaterialID = 0;
+            long DetailID = 0;
 
             foreach (System.Data.DataRow item in Arg_SelectRow)
             {
@@ -250,10 +250,10 @@ WHERE        (d.whsmove_M_ID = ");
 
                 if (PlanRows.Length == 0)
                 {
-                    MaterialID = BaseOp.GetTableId("Tb_Whs_StoMove_D");
+                    DetailID = BaseOp.GetTableId("Tb_Whs_StoMove_D");
                     newRow = Arg_Table.NewRow();
                     newRow["whsmove_M_ID"] = arg_whsmove_Mid;
-                    newRow["whsmove_D_ID"] = MaterialID;
+                    newRow["whsmove_D_ID"] = DetailID;
 
                     SetOutPdItem(item, newRow);
 

@@ -226,8 +226,8 @@ namespace StoreLogic {
 		/// <summary>
 		/// 计算每日库存费用
 		/// </summary>
-		public void ComputeDaystorageFee(string arc_csno,string arg_bgdate,string arg_eddate) {
-			string s = "exec spComputeDayStorageFee '" + EscapeSql(arc_csno) + "','" + EscapeSql(arg_bgdate) + "','" + EscapeSql(arg_eddate) + "'," + BaseClient.BaseOp.Orgid.ToString() + ",'" + EscapeSql(BaseClient.BaseOp.Username) + "'," + BaseClient.BaseOp.Userid.ToString();
+		public void ComputeDaystorageFee(string arg_csno,string arg_bgdate,string arg_eddate) {
+			string s = "exec spComputeDayStorageFee '" + EscapeSql(arg_csno) + "','" + EscapeSql(arg_bgdate) + "','" + EscapeSql(arg_eddate) + "'," + BaseClient.BaseOp.Orgid.ToString() + ",'" + EscapeSql(BaseClient.BaseOp.Username) + "'," + BaseClient.BaseOp.Userid.ToString();
 			BaseClient.BaseOp.ExcStr(s);
 		}
 	}
