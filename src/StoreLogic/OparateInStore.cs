@@ -20,7 +20,6 @@ namespace StoreLogic
             _sqlbuilder.Append("@p0 ");
             _sqlbuilder.Append("AND F_ORGID=");
             _sqlbuilder.Append(BaseOp.Orgid);
-            _sqlbuilder.Append("");
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString(), Arg_billno));
         }
 
@@ -30,7 +29,6 @@ namespace StoreLogic
             _sqlbuilder.Append("@p0 ");
             _sqlbuilder.Append("AND F_ORGID=");
             _sqlbuilder.Append(BaseOp.Orgid);
-            _sqlbuilder.Append("");
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString(), Arg_sealno));
         }
 
@@ -40,7 +38,6 @@ namespace StoreLogic
             _sqlbuilder.Append("@p0 ");
             _sqlbuilder.Append("AND F_ORGID=");
             _sqlbuilder.Append(BaseOp.Orgid);
-            _sqlbuilder.Append("");
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString(), Arg_orderno));
         }
 
@@ -50,7 +47,6 @@ namespace StoreLogic
             _sqlbuilder.Append("@p0 ");
             _sqlbuilder.Append("AND F_ORGID=");
             _sqlbuilder.Append(BaseOp.Orgid);
-            _sqlbuilder.Append("");
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString(), Arg_instoreno));
         }
 
@@ -68,7 +64,6 @@ namespace StoreLogic
         {
             StringBuilder _sbsql = new StringBuilder("SELECT COUNT(1) CNT FROM WMS_St_StoreDetail WITH (NOLOCK) WHERE F_StoreID = ");
             _sbsql.Append(arg_storeid);
-            _sbsql.Append("");
             return int.Parse(BaseClient.BaseOp.ReturnValu(_sbsql.ToString()));
         }
 
@@ -211,7 +206,6 @@ namespace StoreLogic
             _sbsql.Append(EscapeSql(_followno));
             _sbsql.Append("' AND f_orgid=");
             _sbsql.Append(arg_orgid);
-            _sbsql.Append("");
             DataTable _table = BaseClient.BaseOp.ReturnDataTable(_sbsql.ToString());
             DataRow _newrow = null;
             if (_table.Rows.Count > 0)
@@ -559,7 +553,6 @@ namespace StoreLogic
                 + " LEFT JOIN DEF_Company C WITH (NOLOCK) ON (C.F_CsID = A.F_CsID)"
                 + " WHERE F_StoreID = ");
             _sqlbuilder.Append(Arg_StoreID);
-            _sqlbuilder.Append("");
             _sqlbuilder.Append(" SELECT D.F_GOODSID,D.F_PALLETTYPE,D.F_LOTNO ,D.F_MANUID,D.F_PCOUNTER,D.F_PALLETTYPEQTY,D.F_QTY,D.F_NET,D.F_TARE,D.F_GROSS,"
                 + "D.F_WEIGHT,D.F_VOLUME,D.F_TMP,DRR.F_CSNO,DRR.F_CSTYPE,DRR.F_PRICE,DRR.F_PRICEU, "
                 + "DRR.F_PRICE2,DRR.F_PRICEU2,DRR.F_PRICE3,DRR.F_PRICEU3,DRR.F_PRICE4,DRR.F_PRICEU4,DRR.F_PRICE5,DRR.F_PRICEU5,"
@@ -607,7 +600,6 @@ namespace StoreLogic
                 + " LEFT JOIN DEF_Company C WITH (NOLOCK) ON (C.F_CsID = A.F_CsID)"
                 + " WHERE F_StoreID = ");
             _sqlbuilder.Append(Arg_StoreID);
-            _sqlbuilder.Append("");
             if (arg_stype == "在建")
             {
                 _sqlbuilder.Append(" SELECT f_remark = (select f_remark from BS_OriginInstockNt(NOLOCK) where F_DNID=A.F_NO4998) FROM WMS_St_StoreDetail A WITH (NOLOCK) WHERE A.F_StoreID = ");
@@ -617,7 +609,6 @@ namespace StoreLogic
                 _sqlbuilder.Append(" SELECT f_remark = (select f_remark from BS_DestinationNt(NOLOCK) where F_DNID=A.F_NO4998) FROM WMS_St_StoreDetail A WITH (NOLOCK) WHERE A.F_StoreID = ");
             }
             _sqlbuilder.Append(Arg_StoreID);
-            _sqlbuilder.Append("");
             return BaseClient.BaseOp.ReturnDataSet(_sqlbuilder.ToString());
         }
 
@@ -626,7 +617,6 @@ namespace StoreLogic
             StringBuilder _sqlbuilder = new StringBuilder();
             _sqlbuilder.Append("SELECT COUNT(1) FROM  WM_InTransit WITH (NOLOCK) WHERE F_StoreID=");
             _sqlbuilder.Append(arg_StoreID);
-            _sqlbuilder.Append("");
             string _ReturnValu = BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString());
             if (int.Parse(_ReturnValu) > 0)
             {
@@ -640,10 +630,8 @@ namespace StoreLogic
             StringBuilder _sqlbuilder = new StringBuilder();
             _sqlbuilder.Append("DELETE dbo.WMS_St_StoreDetail WHERE f_storeid=");
             _sqlbuilder.Append(arg_StoreID);
-            _sqlbuilder.Append("");
             _sqlbuilder.Append(" Delete dbo.WMS_St_StoreDetailv2  where  f_storeid=");
             _sqlbuilder.Append(arg_StoreID);
-            _sqlbuilder.Append("");
 
             int _result = BaseClient.BaseOp.ExcSql(_sqlbuilder.ToString());
             if (_result > 0)
@@ -661,7 +649,6 @@ namespace StoreLogic
             _sbsql.Append(EscapeSql(Arg_pdno));
             _sbsql.Append("' AND f_orgid=");
             _sbsql.Append(BaseOp.Orgid);
-            _sbsql.Append("");
             return BaseClient.BaseOp.ReturnDataTable(_sbsql.ToString());
         }
 
@@ -794,7 +781,6 @@ namespace StoreLogic
             StringBuilder _sqlbuilder = new StringBuilder();
             _sqlbuilder.Append(" SELECT F_StatusID FROM  WMS_St_StoreDetail WITH (NOLOCK) WHERE F_StoreID=");
             _sqlbuilder.Append(arg_storID);
-            _sqlbuilder.Append("");
             return BaseClient.BaseOp.ReturnValu(_sqlbuilder.ToString());
         }
 
@@ -802,7 +788,6 @@ namespace StoreLogic
         {
             StringBuilder _sqlbuilder = new StringBuilder("select * from f_wmstock WITH (NOLOCK) where f_storeid=");
             _sqlbuilder.Append(_storeid);
-            _sqlbuilder.Append("");
             DataSet _set = BaseClient.BaseOp.ReturnDataSet(_sqlbuilder.ToString());
             BaseClient.BaseOp.Print(_set, arg_reportname, "", "");
         }
@@ -854,7 +839,7 @@ namespace StoreLogic
             }
             string _file = _dir + @"\" + arg_filename + ".xls";
             CallFileManageService _service = new CallFileManageService();
-            byte[] _repbuff = _service.Compress("dd;" + BaseOp.Orgid.ToString() + "", arg_exportid.ToString() + ".xls");
+            byte[] _repbuff = _service.Compress("dd;" + BaseOp.Orgid.ToString(), arg_exportid.ToString() + ".xls");
             if (_repbuff != null)
             {
                 int _result = _service.Decompress(_repbuff, _file);
@@ -883,11 +868,11 @@ namespace StoreLogic
             string _strsql = "";
             if (arg_mtype == "0")
             {
-                _mmsql = "SELECT  * FROM dbo.WMS_St_StoreDetail WITH (NOLOCK) WHERE F_STOREID =" + Arg_StoreID.ToString() + "";
+                _mmsql = "SELECT  * FROM dbo.WMS_St_StoreDetail WITH (NOLOCK) WHERE F_STOREID =" + Arg_StoreID.ToString();
             }
             else
             {
-                _mmsql = "SELECT  * FROM dbo.WMS_St_StoreDetail_View WITH (NOLOCK) WHERE F_STOREID =" + Arg_StoreID.ToString() + "";
+                _mmsql = "SELECT  * FROM dbo.WMS_St_StoreDetail_View WITH (NOLOCK) WHERE F_STOREID =" + Arg_StoreID.ToString();
             }
             if (arg_dtype == "0")
             {

@@ -59,7 +59,7 @@ namespace StoreLogic
         /// <returns></returns>
         public int IsExistStoredetail(Int64 arg_storeid)
         {
-            StringBuilder mysql = new StringBuilder("select count(*) from storedetail  where store_id=" + arg_storeid.ToString() + "");
+            StringBuilder mysql = new StringBuilder("select count(*) from storedetail  where store_id=" + arg_storeid.ToString());
             return (Int32.Parse(BaseOp.ReturnValu(mysql.ToString())));
         }
         /// <summary>
@@ -70,7 +70,7 @@ namespace StoreLogic
         public string isApprove(Int64 arg_ID)
         {
             String mysql = "";
-            mysql = "select approve from store where store_id=" + arg_ID + "";
+            mysql = "select approve from store where store_id=" + arg_ID;
             return BaseOp.ReturnValu(mysql);
         }
         /// <summary>
@@ -86,14 +86,14 @@ namespace StoreLogic
                 v_prv_name = "";
             }
             String mysql = "";
-            mysql = "update store set approve='" + (arg_approve ?? "").Replace("'", "''") + "',prv_time=sysdate,prv_id='" + v_prv_name + "' where store_id=" + arg_ID + "";
+            mysql = "update store set approve='" + (arg_approve ?? "").Replace("'", "''") + "',prv_time=sysdate,prv_id='" + v_prv_name + "' where store_id=" + arg_ID;
             return BaseOp.ExcStr(mysql);
         }
 
         public int isAffirm(Int64 arg_ID)
         {
             String mysql = "";
-            mysql = "select count(*) from storedetail where pre_type='1' and store_id=" + arg_ID + "";
+            mysql = "select count(*) from storedetail where pre_type='1' and store_id=" + arg_ID;
             return (Int32.Parse(BaseOp.ReturnValu(mysql)));
         }
         public void IniStore(DataTable arg_table)
@@ -676,7 +676,7 @@ namespace StoreLogic
         public string IsCanDele(Int64 arg_StoreID)
         {
             StringBuilder v_Sql = new StringBuilder();
-            v_Sql.Append("select count(*) from operateinstore where store_id=" + arg_StoreID + ""); 
+            v_Sql.Append("select count(*) from operateinstore where store_id=" + arg_StoreID); 
             String v_msg = BaseOp.ReturnValu(v_Sql.ToString());
             if (Int32.Parse(v_msg) > 0)
             {
@@ -997,7 +997,7 @@ namespace StoreLogic
         /// <param name="arg_StoreID"></param>
         public DataSet BillPrint(Int64 arg_StoreID)
         {
-            return (BaseOp.ReturnDataSet("ShippingBillSql_Print @sv_id=" + arg_StoreID.ToString() + ""));
+            return (BaseOp.ReturnDataSet("ShippingBillSql_Print @sv_id=" + arg_StoreID.ToString()));
         }
         /// <summary>
         /// 批量进仓操作
@@ -1125,7 +1125,7 @@ namespace StoreLogic
         public double AffirmQty(string pre_id)
         {
             StringBuilder mySql = new StringBuilder();
-            mySql.Append("Select nvl(sum(s.qty),0) from store_App_d s where pre_id=" + pre_id + "");
+            mySql.Append("Select nvl(sum(s.qty),0) from store_App_d s where pre_id=" + pre_id);
             return Convert.ToDouble(BaseOp.ReturnValu(mySql.ToString()));
         }
 
@@ -1237,22 +1237,22 @@ namespace StoreLogic
             string d_mysql = "";
             if (arg_mtype == "礼多")
             {
-                m_mysql = "select store.store_id,sheet.sheet_content as 托数,store.cs_no as 货主代码,store.whs_code as 仓库代码,store.cs as 货主名称,store.fee_uname as 开单人,b.c_name as 方式,c.cs as 装卸组 from store LEFT JOIN WHBPRO.BASECOLLECT b ON b.c_no=store.beg_type LEFT JOIN (select store_id,sheet_content from ldep_sheetrl  where sheet_no='1040') sheet on sheet.store_id=store.store_id LEFT JOIN PARTNER c ON c.cs_no=store.ys_carryno where store.store_id=" + Arg_StoreID + "";
+                m_mysql = "select store.store_id,sheet.sheet_content as 托数,store.cs_no as 货主代码,store.whs_code as 仓库代码,store.cs as 货主名称,store.fee_uname as 开单人,b.c_name as 方式,c.cs as 装卸组 from store LEFT JOIN WHBPRO.BASECOLLECT b ON b.c_no=store.beg_type LEFT JOIN (select store_id,sheet_content from ldep_sheetrl  where sheet_no='1040') sheet on sheet.store_id=store.store_id LEFT JOIN PARTNER c ON c.cs_no=store.ys_carryno where store.store_id=" + Arg_StoreID;
             }
             else
             {
-                m_mysql = "select store.whs_code as 装柜地点,store.cs as 货主名称,store.ys_carryno as ISO,store.in_volume as 体积,store.ys_cs as 船公司,store.burden_plase as 工作品名,store.ship as 船名,store.in_traffic_no as 航次,store.shiptime as 船期,store.cust_no as Booking_no from store where store.store_id=" + Arg_StoreID + "";
+                m_mysql = "select store.whs_code as 装柜地点,store.cs as 货主名称,store.ys_carryno as ISO,store.in_volume as 体积,store.ys_cs as 船公司,store.burden_plase as 工作品名,store.ship as 船名,store.in_traffic_no as 航次,store.shiptime as 船期,store.cust_no as Booking_no from store where store.store_id=" + Arg_StoreID;
             }
             if (arg_dtype == "礼多")
             {
                 d_mysql = @";select storedetail.commodity_descp as 货名,storedetail.spec as 规格,(storedetail.WHS_LONG * storedetail.WHS_WIDTH * storedetail.WHS_HIGH / 1000000) as 每件体积, 
                          storedetail.p_box as 件数,(storedetail.pack_kind * storedetail.p_box / 1000) as 件重,storedetail.mark_no as 右唛,store.cs_no as 货主代码,store.whs_code as 仓库代码,store.cs as 货主名称,storedetail.remark7 as 警惕性物品,
                          DECODE(nvl(storedetail.remark2, '0'),'1','是','0','否') as 危险品属性, storedetail.pallet_no as 提单号,cm.NAME as 商品类型,pallet.PALLET_SHOW_NO as 托号 from storedetail join store on store.store_id=storedetail.store_id LEFT JOIN P_PALLET pallet ON storedetail.PALLET_ID = pallet.PALLET_ID
-                        left join (r_commodity_info ci join (select * from p_commodity_category start with pc_id=101 connect by prior pc_id =p_id) cm on cm.pc_id=ci.pc_id) on storedetail.goodsno=ci.commodity_no and store.org_id=ci.org_id where storedetail.store_id=" + Arg_StoreID + "";
+                        left join (r_commodity_info ci join (select * from p_commodity_category start with pc_id=101 connect by prior pc_id =p_id) cm on cm.pc_id=ci.pc_id) on storedetail.goodsno=ci.commodity_no and store.org_id=ci.org_id where storedetail.store_id=" + Arg_StoreID;
             }
             else
             {
-                d_mysql = ";select storedetail.commodity_descp as 货名,storedetail.pack_kind*storedetail.p_box as 货量,store.whs_code as 装柜地点,store.cs as 货主名称,store.ys_carryno as ISO,store.in_volume as 体积,store.ys_cs as 船公司,store.burden_plase as 工作品名,store.ship as 船名,store.in_traffic_no as 航次,store.shiptime as 船期,store.cust_no as Booking_no,left(ci.c_name,2) as PACN_CODE from storedetail join store on store.store_id=storedetail.store_id left join battrack_storage bs on bs.track_id=storedetail.track_id left join (r_commodity_info ci join (select * from p_commodity_category start with pc_id=101 connect by prior pc_id =p_id) cm on cm.pc_id=ci.pc_id) on storedetail.ys_goodsno=ci.commodity_no and store.org_id=ci.org_id where storedetail.store_id=" + Arg_StoreID + "";
+                d_mysql = ";select storedetail.commodity_descp as 货名,storedetail.pack_kind*storedetail.p_box as 货量,store.whs_code as 装柜地点,store.cs as 货主名称,store.ys_carryno as ISO,store.in_volume as 体积,store.ys_cs as 船公司,store.burden_plase as 工作品名,store.ship as 船名,store.in_traffic_no as 航次,store.shiptime as 船期,store.cust_no as Booking_no,left(ci.c_name,2) as PACN_CODE from storedetail join store on store.store_id=storedetail.store_id left join battrack_storage bs on bs.track_id=storedetail.track_id left join (r_commodity_info ci join (select * from p_commodity_category start with pc_id=101 connect by prior pc_id =p_id) cm on cm.pc_id=ci.pc_id) on storedetail.ys_goodsno=ci.commodity_no and store.org_id=ci.org_id where storedetail.store_id=" + Arg_StoreID;
             }
             return BaseOp.ReturnDataSet(m_mysql + d_mysql);
         }
@@ -1334,7 +1334,7 @@ namespace StoreLogic
            mySql.Append("select * from fee_d where store_id=" + Arg_StoreID + " order by feedsheetid,feecode;");
            mySql.Append("select * from fee_d where store_id=" + Arg_StoreID + " order by store_id");
            //托盘信息
-           mySql.Append(";select * from sd_pallet where store_id=" + Arg_StoreID + "");
+           mySql.Append(";select * from sd_pallet where store_id=" + Arg_StoreID);
            return BaseOp.ReturnDataSet(mySql.ToString());
         }
 
@@ -1404,12 +1404,12 @@ namespace StoreLogic
         public DataSet RetrieveWhsDayhFee(string arg_where)
         { 
            StringBuilder v_sql = new StringBuilder();
-           v_sql.Append(@"select * from fee_stockage where rownum<=1 and " + arg_where + "");
+           v_sql.Append(@"select * from fee_stockage where rownum<=1 and " + arg_where);
            v_sql.Append(@";select fd.*,cs.cs_no,p.PARA_NAME1 as car_attribute_descp,st.beg_type,oi.cs_no as CO_CUSTOM_NO,oi.cs as CO_CUSTOM,fs.p_id as P_ID,fs.s_id as S_ID,fs.T_ID as T_ID 
                             from jiekou.fee_d fd left join fee_stockage fs on fs.org_id=fd.org_id and fs.store_id=fd.store_id
                             left join store st on st.org_id=fd.org_id and st.store_id=fd.store_id  left join carinfo.partner cs on st.cs_id=cs.cs_id
                              left join carinfo.partner oi on st.CO_CUSTOMID=oi.cs_id left join partnercescension p on p.dept_id=oi.cs_id
-                            where "+ arg_where +"");
+                            where "+ arg_where);
            
            DataSet v_set = BaseOp.ReturnDataSet(v_sql.ToString());
            return v_set;

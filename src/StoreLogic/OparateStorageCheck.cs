@@ -168,7 +168,7 @@ namespace StoreLogic
 			long tableid = 0;
 			foreach(DataRow ChoseRow in Arg_SelectRow)
 			{
-				DetailRows = Arg_Table.Select("STOCK_ID =" + ChoseRow["STOCK_ID"].ToString()+ "");
+				DetailRows = Arg_Table.Select("STOCK_ID =" + ChoseRow["STOCK_ID"].ToString());
 				if(DetailRows.Length == 0)
 				{
 					tableid = BaseClient.BaseOp.GetTableId("WHSCHECK_D");
