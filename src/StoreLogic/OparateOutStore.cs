@@ -1499,11 +1499,9 @@ namespace StoreLogic
             }
             if (v_sheetno == "")
                 v_sheetno = "''";
-            {
-                string v_sql = @"select * from tc_drivertipsrl where DEL_FLAG=0 and cs_id=" + csid + @"
+            string v_sql = @"select * from tc_drivertipsrl where DEL_FLAG=0 and cs_id=" + csid + @"
                 and TIPS_NO in (select TIPS_NO from tc_trackdrivertipsrl where DEL_FLAG=0 and PALLET_NO in (" + v_sheetno + @"))";
-                return BaseOp.ReturnDataTable(v_sql);
-            }
+            return BaseOp.ReturnDataTable(v_sql);
         }
         #endregion
     }
